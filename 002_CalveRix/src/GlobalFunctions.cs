@@ -10,6 +10,26 @@ namespace CalveRix
     static class GlobalFunctions
     {
         /// <summary>
+        /// Node status codes for DevicesUsrControl.SetNodeIcons.
+        /// </summary>
+        public enum nodeStatusType
+        {
+            unlock = 0
+        }
+
+        /// <summary>
+        /// Rows of DeviceNode.aboutElement. Version: the first 45xx section of a DCF (4500, the
+        /// software row whose value starts with the controller type and version). Firmware: the
+        /// fourth About= row of a classic node, the firmware row that the DCF conversion also
+        /// reads for its "-00" suffix.
+        /// </summary>
+        public enum rowAbout
+        {
+            Version = 0,
+            Firmware = 3
+        }
+
+        /// <summary>
         /// Node type value of online nodes.
         /// </summary>
         private const int NodeTypeOnline = 1;

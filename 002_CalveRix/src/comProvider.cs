@@ -160,7 +160,7 @@ namespace CalveRix {
 
                 StringBuilder sb = new System.Text.StringBuilder(5000);
                 StringBuilder errorMsg = new System.Text.StringBuilder(5000);
-                StringBuilder classicProtocol = new System.Text.StringBuilder(2);
+                StringBuilder classicProtocol = new System.Text.StringBuilder(10);
 
                 int res = ScanNode("//./" + portName, sb, errorMsg, protocol, classicProtocol);
                 switch (res)

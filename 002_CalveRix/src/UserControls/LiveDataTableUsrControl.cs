@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using WinFormAnimation;
 using System.Globalization;
 
 namespace CalveRix.UserControls

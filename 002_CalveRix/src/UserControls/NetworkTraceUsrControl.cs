@@ -74,7 +74,7 @@ namespace CalveRix.UserControls
 
             if (providers.ComProvider.SetFilter(Globals.comPort.device, new string[] { }, 2) != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.ERR_SET_FILTER, errorLevel = Message.ErrorLevel.ERROR }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00073, errorLevel = Message.ErrorLevel.ERROR }, null);
                 Globals.readingStatus = Globals.status.IDLE;
                 Globals.recInProgress = Globals.recStatus.NO_REC;
                 EventHandlers.onResetRec?.Invoke(null, e);
@@ -93,7 +93,7 @@ namespace CalveRix.UserControls
             {
                 if (providers.ComProvider.StartRecordingPDO(Globals.comPort.device) != 0)
                 {
-                    EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.ERR_PDO_REC_START, errorLevel = Message.ErrorLevel.ERROR }, null);
+                    EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00072, errorLevel = Message.ErrorLevel.ERROR }, null);
                     Globals.readingStatus = Globals.status.IDLE;
                     Globals.recInProgress = Globals.recStatus.NO_REC;
                     EventHandlers.onResetRec?.Invoke(null, e);
@@ -118,12 +118,12 @@ namespace CalveRix.UserControls
             // first. Cancel ends without saving.
             do
             {
-                if (MessageBox.Show(Resources.CONF_SAVE, Resources.TITLE_SAVE, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
+                if (MessageBox.Show(Resources.str00053, Resources.str00054, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                 {
                     switch (IOProvider.SaveTraceFile(liveDataRec.ToString(), Convert.ToDateTime(startTime.ToString()), string.Empty, (int)Globals.sectionIndex.SECTION_TRACE))
                     {
                         case 0:
-                            EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.INFO_TRACE_SAVED, errorLevel = Message.ErrorLevel.OK }, null);
+                            EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00055, errorLevel = Message.ErrorLevel.OK }, null);
                             retry = false;
                             break;
 
@@ -132,7 +132,7 @@ namespace CalveRix.UserControls
                             break;
 
                         default:
-                            EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.ERR_TRACE_FAIL, errorLevel = Message.ErrorLevel.ERROR }, null);
+                            EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00004, errorLevel = Message.ErrorLevel.ERROR }, null);
                             retry = true;
                             break;
                     }

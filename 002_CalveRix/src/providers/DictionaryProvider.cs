@@ -20,6 +20,7 @@ namespace CalveRix.providers
         private readonly static DirectoryInfo folderPath = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\RENVAREL GmbH\RENVAREL Configurator\");
         public static string objectVersion, menuVersion, enumVersion, descVersion, dataVersion, convertVersion, miscVersion;
         public static int SettingsMaxSize { get; private set; }
+        private static readonly string downloadUrl = Environment.GetEnvironmentVariable("CALVERIX_DOWNLOAD_URL") ?? @"https://downloads.example/dmcconfigurator/";
         private readonly static DirectoryInfo dictionariesPath = CreateDictionaryFolder();
 
         public static DirectoryInfo CreateDictionaryFolder()
@@ -30,6 +31,8 @@ namespace CalveRix.providers
             else
                 di = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\RENVAREL GmbH\RENVAREL Configurator\dictionaries\");
 
+            try
+            {
             DirectorySecurity ds = di.GetAccessControl();
             FileSystemAccessRule fsar = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
                                                      FileSystemRights.FullControl,
@@ -38,6 +41,8 @@ namespace CalveRix.providers
                                                      AccessControlType.Allow);
             ds.AddAccessRule(fsar);
             di.SetAccessControl(ds);
+            }
+            catch (PlatformNotSupportedException) { }
 
 
             return di;
@@ -48,7 +53,7 @@ namespace CalveRix.providers
             try
             {
                 //Request version file
-                string webreply = wc.DownloadString(@"https://downloads.example/dmcconfigurator/setup/version");
+                string webreply = wc.DownloadString(downloadUrl + "setup/version");
                 if (webreply.Length > 20)
                     return false;
                 webreply = webreply.Replace("\n", "").Replace("\r", "");
@@ -77,7 +82,7 @@ namespace CalveRix.providers
             try
             {
                 string userfolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                wc.DownloadFile(@"https://downloads.example/dmcconfigurator/setup/" + execName, userfolder + "\\" + execName);
+                wc.DownloadFile(downloadUrl + "setup/" + execName, userfolder + "\\" + execName);
                 return true;
             }
             catch
@@ -90,12 +95,12 @@ namespace CalveRix.providers
         public static int DownloadAuthFile() {
             try {
                 DateTime lastwrite = File.GetLastWriteTime(folderPath.FullName + @"RENVARELAuth.cfg");
-                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(@"https://downloads.example/dmcconfigurator/RENVARELAuth.cfg");
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(downloadUrl + "RENVARELAuth.cfg");
                 httpWebRequest.Method = "HEAD";
                 if (((HttpWebResponse)httpWebRequest.GetResponse()).LastModified > lastwrite) {
                     MyWebClient wc = new MyWebClient();
                     wc.Encoding = Encoding.UTF8;
-                    string authfile = wc.DownloadString(@"https://downloads.example/dmcconfigurator/RENVARELAuth.cfg");
+                    string authfile = wc.DownloadString(downloadUrl + "RENVARELAuth.cfg");
                     File.WriteAllText(folderPath.FullName + @"RENVARELAuth.cfg",
                         authfile, Encoding.UTF8);
                 }
@@ -562,7 +567,7 @@ namespace CalveRix.providers
             MyWebClient wc = new MyWebClient();
             wc.Encoding = encoding;
             try {
-                string webreply = wc.DownloadString(@"https://downloads.example/dmcconfigurator/" + dictionary);
+                string webreply = wc.DownloadString(downloadUrl + dictionary);
                 IniDataParser ip = new IniDataParser();
                 ip.Configuration.AllowDuplicateKeys = true;
                 string dicver = "";

@@ -1,0 +1,10 @@
+namespace CalveRix.UserControls
+{
+    /// <summary>
+    /// PDO frame types (PdoElement.frameType).
+    /// </summary>
+    public enum FrameType
+    {
+        frame_std = 0
+    }
+}
