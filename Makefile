@@ -12,8 +12,8 @@ export DONGLE_SIM_DIR ?= $(ROOT)/stubs/dongle/bus
 export CALVERIX_DOWNLOAD_URL ?= http://127.0.0.1:$(PORT)/
 export MONO_IOMAP := all
 export LD_LIBRARY_PATH := $(NATIVE):$(LD_LIBRARY_PATH)
-SERVE = python3 -m http.server --bind 127.0.0.1 $(PORT) --directory $(WWW) >/dev/null 2>&1 & echo $$! > $(ROOT)/build/server.pid; sleep 1
-STOP = kill `cat $(ROOT)/build/server.pid` 2>/dev/null || true
+SERVE = python3 -m http.server --bind 127.0.0.1 $(PORT) --directory $(WWW) >/dev/null 2>&1 & echo $$! > $(ROOT)/build/server-$(PORT).pid; sleep 1
+STOP = kill `cat $(ROOT)/build/server-$(PORT).pid` 2>/dev/null || true
 XRUN = $(if $(DISPLAY),,xvfb-run -a)
 
 .PHONY: build native www test run clean

@@ -14,7 +14,7 @@ namespace CalveRix.Tests
         [Fact]
         public void FirstStartDownloadsAndLoadsAllSevenDictionaries()
         {
-            Assert.Equal(2, TestEnv.DictionaryStatus);
+            Assert.Equal(Properties.Resources.str00018, TestEnv.FirstMessage);
             foreach (string name in new[] { "RENVAREL_ObjectDictionary.eds", "RENVAREL_MenuDictionary.prn", "RENVAREL_EnumDictionary.prn", "RENVAREL_DescDictionary.prn", "DataDictionary.prn", "RENVAREL_ConvertRules.prn", "RENVAREL_Miscellaneous.prn" })
                 Assert.True(File.Exists(TestEnv.DataFolder + @"dictionaries\" + name), name);
             Assert.Contains(Globals.objectDictionary, x => x.indexValue == "0x2100" && x.pdoMapping == 1);

@@ -590,6 +590,8 @@ namespace CalveRix.UserControls
                         };
 
                         dgvParams.Rows[s].Cells[2] = combobox;
+                        // Mono's cell setter inserts instead of replacing; drop the displaced text cell.
+                        if (dgvParams.Rows[s].Cells.Count > dgvParams.Columns.Count) dgvParams.Rows[s].Cells.RemoveAt(3);
                     }
                 }
 
