@@ -118,7 +118,8 @@ namespace CalveRix
 
             Dialog.FlashDialog form = new Dialog.FlashDialog(Globals.comPort.device, nodeToSend.canNode, sFileName, lengthFile)
             {
-                StartPosition = FormStartPosition.CenterScreen
+                StartPosition = FormStartPosition.CenterScreen,
+                HardFlash = flashType == 1
             };
             form.ShowDialog(this);
             // The dongle is disconnected after the dialog closes, whatever the flash result.

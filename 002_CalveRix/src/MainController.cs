@@ -32,8 +32,8 @@ namespace CalveRix {
 
         // message levels
         private const int MESSAGE_INFO = 0;
-        private const int MESSAGE_WARNING = 1;
-        private const int MESSAGE_ERROR = 2;
+        private const int MESSAGE_WARNING = 2;
+        private const int MESSAGE_ERROR = 1;
 
         // download status
         private const int EDS_FILE_NOT_DOWNLOADED = 0;
@@ -92,8 +92,9 @@ namespace CalveRix {
             this.advLiveDataUsrControl = advLiveDataUsrControl;
             this.graphUsrControl = graphUsrControl;
 
-            // The watcher is static, but each controller adds its own handler.
-            usbEventWatcher.UsbDeviceRemoved += (_, device) => DongleRemoved(device);
+            // The watcher is static, but each controller adds its own handler. The watcher raises
+            // the event on its own thread, so the handler is run on the UI thread.
+            usbEventWatcher.UsbDeviceRemoved += (_, device) => mainForm.BeginInvoke((Action)(() => DongleRemoved(device)));
             /*-----------------------------------------------------------------------------------------------*/
             /*---------------------------------- Handle form controls events ------------------------------ */
             /*-----------------------------------------------------------------------------------------------*/
@@ -173,7 +174,9 @@ namespace CalveRix {
                 menuUsrControl.SetRecordButtons(true, false, false);
                 menuUsrControl.SetPlayButtons(true, false);
                 EventHandlers.onBtnStopPlayClick?.Invoke(tsBtnStop, null);
-                EventHandlers.onBtnStopClick?.Invoke(tsBtnStop, null);
+                if (Globals.recInProgress != 0) {
+                    EventHandlers.onBtnStopClick?.Invoke(tsBtnStop, null);
+                }
                 // We clear the devices tables
                 foreach (DeviceNode deviceNode in Globals.globalDeviceList) {
                     if (deviceNode.nodeType == NODE_ONLINE) {
@@ -192,7 +195,7 @@ namespace CalveRix {
 
                 // Set the auth level to zero
                 Globals.authLevel = 0;
-                mainForm.SetLblAuthLevel("0");
+                EventHandlers.onSetAuthLevel?.Invoke("0", null);
             }
         }
 
@@ -365,7 +368,7 @@ namespace CalveRix {
                 }
             }
             menuUsrControl.SetConnectedLabel(Globals.comPort.connected);
-            mainForm.SetLblAuthLevel(Globals.authLevel.ToString());
+            EventHandlers.onSetAuthLevel?.Invoke(Globals.authLevel.ToString(), null);
         }
 
         private async Task ScanBusAsync(CancellationToken token) {
@@ -573,9 +576,8 @@ namespace CalveRix {
                 await Task.Run(() => fetchResult = ComProvider.FetchDevice(Globals.comPort.device, deviceNode.canNode,
                     ref iniFile, ref errorDescription));
 
-                if (fetchResult == FUNC_OK) {
-                    // A successful fetch that returns no sections leaves the old tables removed
-                    // and the status at downloading.
+                // A fetch that returns only the dictionary headers is a failed read.
+                if (fetchResult == FUNC_OK && iniFile.Sections.Count > Globals.objectDictionaryHeaders.Sections.Count) {
                     if (iniFile.Sections.Count > 0) {
                         // Clear already-existing data in the node
                         deviceNode.aboutElement.Clear();
@@ -652,8 +654,6 @@ namespace CalveRix {
 
                 devicesUsrControl.OpenLoadingBar(READ_CLASSIC, DISPLAY_READING_INTERNALLY);
 
-                deviceNode.downloadStatus = EDS_FILE_DOWNLOADING;
-
                 await Task.Run(() => result = ComProvider.StopPulsingClassic(Globals.comPort.device, nodesToStop.ToArray(), 
                     ref errorDescription));
 
@@ -673,7 +673,7 @@ namespace CalveRix {
                     await Task.Run(() => fetchResult = ComProvider.FetchDeviceClassic(Globals.comPort.device, deviceNode.canNode,
                         ref renvarelData, ref errorDescription));
 
-                    if (fetchResult == FUNC_OK) {
+                    if (fetchResult == FUNC_OK && renvarelData.RENVARELElements.Count > 0) {
                         if (renvarelData.RENVARELElements.Count > 0) {
                             // Clear already-existing data in the node
                             deviceNode.aboutElement.Clear();
@@ -811,9 +811,9 @@ namespace CalveRix {
                 liveDataUsrControl.RemoveTable(idNode);
                 advLiveDataUsrControl.RemoveTable(idNode);
 
-                // Decrement can node number
+                // Decrement can node number (only online nodes are counted)
                 int cNodePos = Int32.Parse(deviceNode.canNode);
-                if (Globals.canNumbers[cNodePos] > 0) {
+                if (deviceNode.nodeType == NODE_ONLINE && Globals.canNumbers[cNodePos] > 0) {
                     Globals.canNumbers[cNodePos]--;
                 }
             }

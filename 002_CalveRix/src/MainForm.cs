@@ -175,7 +175,7 @@ namespace CalveRix
                 }
 
                 // If someone tries to close the program while device is in recording, pop up message
-                if (Globals.readingStatus == 2)
+                if (Globals.readingStatus == 4)
                 {
                     if (MessageBox.Show(Resources.str00042, Resources.str00010, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                     {

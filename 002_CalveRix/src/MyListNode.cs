@@ -40,10 +40,11 @@ namespace CalveRix
             lblDescription.Text = myListNodeParams.description;
             // A version of 0 gets the CAN image. Any other value gets the classic one.
             picVersion.Image = myListNodeParams.version == 0 ? Properties.Resources.canversion : Properties.Resources.classicversion;
-            // Reading Handle forces each PictureBox's native window to be created now rather than
-            // when the row is first shown. The value is discarded.
+            // Reading Handle forces each visible PictureBox's native window to be created now
+            // rather than when the row is first shown. The value is discarded. Under Mono a hidden
+            // one made before the row has a parent never shows once made visible.
             foreach (Control control in Controls) {
-                if (control is PictureBox) {
+                if (control is PictureBox && control.Visible) {
                     _ = control.Handle;
                 }
             }

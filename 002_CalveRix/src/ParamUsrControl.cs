@@ -270,14 +270,14 @@ namespace CalveRix
 
             Globals.readingStatus = 0;
 
-            // Only -22 and -6 are reported as failures. Any other nonzero result falls through and
-            // is reported as a success, with the upload icon cleared.
+            // -22 is reported with the write errors; any other nonzero result (-6, or -1 when the
+            // classic nodes could not be stopped) as an unexpected error.
             if (result == -22)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + node.canNode + " " + node.fileName + Properties.Resources.str00049, errorLevel = 1 }, null);
                 return -1;
             }
-            else if (result == -6)
+            else if (result != 0)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00094 + " " + node.canNode + " " + node.fileName, errorLevel = 1 }, null);
                 return -1;

@@ -27,6 +27,7 @@ namespace ScottPlot
         private bool showBenchmark;
         private double lastRenderMs;
         private readonly ContextMenuStrip rightClickMenu = new ContextMenuStrip();
+        private System.Windows.Forms.Control paintedParent;
 
         public Plot Plot { get; } = new Plot();
         public ScottPlot.Control.Configuration Configuration { get; } = new ScottPlot.Control.Configuration();
@@ -91,6 +92,21 @@ namespace ScottPlot
             e.Graphics.DrawImage(bmp, 0, 0);
         }
 
+        // Mono's DrawToBitmap of a container draws none of its child controls, so the plot also
+        // paints its image in its parent's Paint event: a capture of the parent then shows it.
+        protected override void OnParentChanged(EventArgs e)
+        {
+            if (paintedParent != null) paintedParent.Paint -= ParentPaint;
+            paintedParent = Parent;
+            if (paintedParent != null) paintedParent.Paint += ParentPaint;
+            base.OnParentChanged(e);
+        }
+
+        private void ParentPaint(object sender, PaintEventArgs e)
+        {
+            if (bmp != null && Visible) e.Graphics.DrawImage(bmp, Left, Top);
+        }
+
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
@@ -109,6 +125,7 @@ namespace ScottPlot
         {
             if (disposing)
             {
+                if (paintedParent != null) paintedParent.Paint -= ParentPaint;
                 bmp?.Dispose();
                 rightClickMenu.Dispose();
             }

@@ -7,6 +7,7 @@
 #include <stdint.h>
 #include <sys/time.h>
 #include <time.h>
+#include <unistd.h>
 
 #include "sim_common.h"
 
@@ -168,12 +169,16 @@ static int node_cmp(const void *a, const void *b)
     return strcmp(x->file, y->file);
 }
 
-/* Adds the node files not seen before; the text itself is loaded on first use. */
+/* Adds the node files not seen before and forgets those removed since; the text itself is
+ * loaded on first use. */
 static void list_nodes(void)
 {
     DIR *dir = opendir(sim_dir());
     struct dirent *e;
     listed = 1;
+    for (int k = nnodes - 1; k >= 0; k--)
+        if (access(nodes[k].file, F_OK) != 0)
+            memmove(&nodes[k], &nodes[k + 1], sizeof(node_t) * (--nnodes - k));
     if (!dir)
         return;
     while ((e = readdir(dir)))

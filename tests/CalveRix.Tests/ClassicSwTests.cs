@@ -53,6 +53,7 @@ namespace CalveRix.Tests
         [Fact]
         public void ConvertRulesMapByControllerAndApplyMacros()
         {
+            List<ConvertRule> loaded = new List<ConvertRule>(ClassicSwProvider.Globals.convertRules);
             ClassicSwProvider.Globals.convertRules.Clear();
             ClassicSwFunctions.LoadRules(";Version = 1.0" + Environment.NewLine
                 + "0x2000;0x00;1059;0;ALL" + Environment.NewLine
@@ -77,6 +78,7 @@ namespace CalveRix.Tests
             Assert.Equal("0x3500", output[2].index);
             Assert.Equal("0x01", output[2].subIndex);
             ClassicSwProvider.Globals.convertRules.Clear();
+            ClassicSwProvider.Globals.convertRules.AddRange(loaded);
         }
     }
 }

@@ -35,6 +35,8 @@ namespace CalveRix.Dialog
 
         public int Result { get; private set; } = SEnums.eRc.abordted;
         public string ErrorMsg { get; private set; } = "";
+        /// <summary>Hard flash (FlashUsrControl's flash type 1): the boot loader catches a node without a running firmware.</summary>
+        public bool HardFlash { get; set; }
 
         public FlashDialog(string portName, string canNode, string fileName, long fileLength)
         {
@@ -74,7 +76,7 @@ namespace CalveRix.Dialog
             try
             {
                 SetStatus("Setting node " + canNode + " into boot loading mode...");
-                int result = FlashProvider.SetBootLoadingMode(portName, ref node, false, ref bitrate, ref error);
+                int result = FlashProvider.SetBootLoadingMode(portName, ref node, HardFlash, ref bitrate, ref error);
                 if (result != 0)
                 {
                     Result = result;

@@ -672,7 +672,7 @@ namespace CalveRix.UserControls
                             {
                                 mAdvLiveData.values[liveDataDetails.BytePos + j] = hexString.Substring((liveDataDetails.ByteSize - 1 - j) * 2, 2);
                             }
-                            uint frameType = (mAdvLiveData.cobId.Length > 3) ? 0xE0000000 : 0x80000000;
+                            uint frameType = (mAdvLiveData.cobId.Length > 3) ? 0xA0000000 : 0x80000000;
                             mAdvLiveData.cobId = (UtilityFunctions.HexToUInt(mAdvLiveData.cobId) | frameType).ToString("X8");
                             advLiveDatasList.Add(mAdvLiveData);
                         }

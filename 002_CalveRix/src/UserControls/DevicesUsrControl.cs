@@ -237,8 +237,11 @@ namespace CalveRix.UserControls
                 return;
             }
 
+            // The SW type is the about row the version check reads: the 4500 row of a DCF node
+            // (its key is the dictionary's name), the firmware row of a classic node.
             string deviceName = deviceNode.fileName ?? "";
-            string swType = deviceNode.aboutElement?.Find(x => x.Key == "SWtyp " || x.Key == "SW type")?.Value ?? "";
+            int versionRow = deviceNode.version == 0 ? (int)GlobalFunctions.rowAbout.Version : (int)GlobalFunctions.rowAbout.Firmware;
+            string swType = deviceNode.aboutElement != null && deviceNode.aboutElement.Count > versionRow ? deviceNode.aboutElement[versionRow].Value ?? "" : "";
             bool listed = Globals.flashList.Exists(x =>
                 !string.IsNullOrWhiteSpace(x) &&
                 (deviceName.IndexOf(x.Trim(), StringComparison.OrdinalIgnoreCase) >= 0 ||
@@ -251,11 +254,8 @@ namespace CalveRix.UserControls
 
             // The normal flash compares the image name with the first 7-8 characters of the
             // version row, so that row must be there.
-            int versionRow = deviceNode.version == 0 ? (int)GlobalFunctions.rowAbout.Version : (int)GlobalFunctions.rowAbout.Firmware;
             downloadStatus.TryGetValue(idNode, out int status);
-            bool hasVersion = status == EDS_FILE_DOWNLOADED && deviceNode.aboutElement != null && deviceNode.aboutElement.Count > versionRow &&
-                              deviceNode.aboutElement[versionRow].Value != null &&
-                              deviceNode.aboutElement[versionRow].Value.Length >= 8;
+            bool hasVersion = status == EDS_FILE_DOWNLOADED && swType.Length >= 8;
             myListNode.FlashVisible(hasVersion ? FLASH_NORMAL : FLASH_HARD);
         }
 

@@ -475,7 +475,11 @@ namespace CalveRix.UserControls
         private void ExportToCSV()
         {
             EventHandlers.onClearMessage?.Invoke(null, null);
-            var timeZero = Convert.ToDateTime(lblTime.Text);
+            if (!DateTime.TryParse(lblTime.Text, out var timeZero))
+            {
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00077, errorLevel = 1 }, null);
+                return;
+            }
             var text = new StringBuilder();
             // The array holds one list per grid row, in grid order. Row j of the output takes the
             // j-th sample of each.

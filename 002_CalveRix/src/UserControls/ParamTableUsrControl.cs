@@ -63,7 +63,7 @@ namespace CalveRix.UserControls
             }
 
             // if corrupted then lock param table to editing
-            if (CurrentDeviceNode.corrupted) dgvParams.Columns["parameterValue"].ReadOnly = true;
+            if (CurrentDeviceNode.corrupted) dgvParams.ReadOnly = true;
         }
 
         // fill menu treeview for pre 5.2 models
@@ -580,7 +580,7 @@ namespace CalveRix.UserControls
                         dgvParams.Rows[s].Cells[2].Value = null;
 
                         DGVComboOptions dgv = new DGVComboOptions(enumDicEl.options);
-                        DataGridViewComboBoxCell combobox = new DataGridViewComboBoxCell
+                        DataGridViewComboBoxCell combobox = new DGVComboBoxCell
                         {
                             DataSource = dgv.GetOptions(),
                             DisplayMember = "Name",
@@ -609,7 +609,8 @@ namespace CalveRix.UserControls
         public void LockParams()
         {
             foreach (DataGridViewRow dataGridViewRow in dgvParams.Rows)
-                if (CanModify(int.Parse(dataGridViewRow.Cells["AuthCode"].Value.ToString())))
+                // Placeholder rows (AuthCode -1) have no parameter and stay locked.
+                if (dataGridViewRow.Cells["AuthCode"].Value.ToString() != "-1" && CanModify(int.Parse(dataGridViewRow.Cells["AuthCode"].Value.ToString())))
                 {
                     dataGridViewRow.Cells["ParameterValue"].ReadOnly = false;
                     dataGridViewRow.Cells["ParameterValue"].Style.ForeColor = Color.Black;
@@ -771,10 +772,9 @@ namespace CalveRix.UserControls
             // number / order of rows match device results, can loop to keep error list
             if (result == 0 || result == -22)
             {
-                // Every error entry must match a modified parameter. Otherwise FindIndex returns
-                // -1 and RemoveAt throws.
-                foreach (ErrDataType errData in errDataList) modifiedParamList.RemoveAt(modifiedParamList
-                   .FindIndex(x => x.index == errData.index && x.subIndex == errData.subindex));
+                // Rejected entries are not stored; errors with no modified parameter (COB-IDs) are
+                // skipped.
+                ParamFunctions.FilterModifiedParamList(ref modifiedParamList, errDataList);
 
                 ParamFunctions.UpdateInifile(IdNode, modifiedParamList);
                 UpdateGridModifiedValues();

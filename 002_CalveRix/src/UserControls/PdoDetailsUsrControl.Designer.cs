@@ -222,7 +222,7 @@ namespace CalveRix.UserControls
             this.pnlDetails.Dock = System.Windows.Forms.DockStyle.Top;
             this.pnlDetails.Location = new System.Drawing.Point(0, 0);
             this.pnlDetails.Name = "pnlDetails";
-            this.pnlDetails.Size = new System.Drawing.Size(456, 96);
+            this.pnlDetails.Size = new System.Drawing.Size(456, 146);
             this.pnlDetails.TabIndex = 0;
             // 
             // chkEnabled
@@ -237,9 +237,9 @@ namespace CalveRix.UserControls
             // 
             // lblFrameType
             // 
-            this.lblFrameType.Location = new System.Drawing.Point(200, 6);
+            this.lblFrameType.Location = new System.Drawing.Point(8, 90);
             this.lblFrameType.Name = "lblFrameType";
-            this.lblFrameType.Size = new System.Drawing.Size(120, 22);
+            this.lblFrameType.Size = new System.Drawing.Size(110, 22);
             this.lblFrameType.TabIndex = 1;
             this.lblFrameType.Text = "Frame type";
             this.lblFrameType.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
@@ -250,9 +250,9 @@ namespace CalveRix.UserControls
             this.cmbFrameType.Items.AddRange(new object[] {
             "11 bit CAN-ID",
             "29 bit CAN-ID"});
-            this.cmbFrameType.Location = new System.Drawing.Point(320, 6);
+            this.cmbFrameType.Location = new System.Drawing.Point(120, 90);
             this.cmbFrameType.Name = "cmbFrameType";
-            this.cmbFrameType.Size = new System.Drawing.Size(120, 21);
+            this.cmbFrameType.Size = new System.Drawing.Size(100, 21);
             this.cmbFrameType.TabIndex = 2;
             this.cmbFrameType.SelectedIndexChanged += new System.EventHandler(this.CmbFrameType_SelectedIndexChanged);
             // 
@@ -260,39 +260,39 @@ namespace CalveRix.UserControls
             // 
             this.lblCobId.Location = new System.Drawing.Point(8, 34);
             this.lblCobId.Name = "lblCobId";
-            this.lblCobId.Size = new System.Drawing.Size(90, 22);
+            this.lblCobId.Size = new System.Drawing.Size(110, 22);
             this.lblCobId.TabIndex = 3;
             this.lblCobId.Text = "COB-ID (hex)";
             this.lblCobId.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // txtCobId
             // 
-            this.txtCobId.Location = new System.Drawing.Point(100, 34);
+            this.txtCobId.Location = new System.Drawing.Point(120, 34);
             this.txtCobId.Name = "txtCobId";
-            this.txtCobId.Size = new System.Drawing.Size(88, 20);
+            this.txtCobId.Size = new System.Drawing.Size(100, 20);
             this.txtCobId.TabIndex = 4;
             this.txtCobId.KeyDown += new System.Windows.Forms.KeyEventHandler(this.TxtCobId_KeyDown);
             this.txtCobId.Leave += new System.EventHandler(this.TxtCobId_Leave);
             // 
             // lblTransmissionType
             // 
-            this.lblTransmissionType.Location = new System.Drawing.Point(200, 34);
+            this.lblTransmissionType.Location = new System.Drawing.Point(8, 118);
             this.lblTransmissionType.Name = "lblTransmissionType";
-            this.lblTransmissionType.Size = new System.Drawing.Size(120, 22);
+            this.lblTransmissionType.Size = new System.Drawing.Size(110, 22);
             this.lblTransmissionType.TabIndex = 5;
             this.lblTransmissionType.Text = "Transmission type";
             this.lblTransmissionType.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // nudTransmissionType
             // 
-            this.nudTransmissionType.Location = new System.Drawing.Point(320, 34);
+            this.nudTransmissionType.Location = new System.Drawing.Point(120, 118);
             this.nudTransmissionType.Maximum = new decimal(new int[] {
             255,
             0,
             0,
             0});
             this.nudTransmissionType.Name = "nudTransmissionType";
-            this.nudTransmissionType.Size = new System.Drawing.Size(120, 20);
+            this.nudTransmissionType.Size = new System.Drawing.Size(100, 20);
             this.nudTransmissionType.TabIndex = 6;
             this.nudTransmissionType.ValueChanged += new System.EventHandler(this.NudTransmissionType_ValueChanged);
             // 
@@ -300,21 +300,21 @@ namespace CalveRix.UserControls
             // 
             this.lblTimer.Location = new System.Drawing.Point(8, 62);
             this.lblTimer.Name = "lblTimer";
-            this.lblTimer.Size = new System.Drawing.Size(90, 22);
+            this.lblTimer.Size = new System.Drawing.Size(110, 22);
             this.lblTimer.TabIndex = 7;
             this.lblTimer.Text = "Event timer (ms)";
             this.lblTimer.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // nudTimer
             // 
-            this.nudTimer.Location = new System.Drawing.Point(100, 62);
+            this.nudTimer.Location = new System.Drawing.Point(120, 62);
             this.nudTimer.Maximum = new decimal(new int[] {
             65535,
             0,
             0,
             0});
             this.nudTimer.Name = "nudTimer";
-            this.nudTimer.Size = new System.Drawing.Size(88, 20);
+            this.nudTimer.Size = new System.Drawing.Size(100, 20);
             this.nudTimer.TabIndex = 8;
             this.nudTimer.ValueChanged += new System.EventHandler(this.NudTimer_ValueChanged);
             // 

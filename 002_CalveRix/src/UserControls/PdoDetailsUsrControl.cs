@@ -69,16 +69,7 @@ namespace CalveRix.UserControls
 
             if (result == 0 || result == -22)
             {
-                if (node.dcfData != null)
-                {
-                    // 0x2A03/0x2A06 live in plain sections ("2A06"), which PdoFunctions.UpdateInifile
-                    // would name "2A06sub0", so they are stored here.
-                    foreach (ComDataElement comData in comDataList)
-                        if ((comData.index == "0x2A03" || comData.index == "0x2A06") && !errDataList.Exists(x => x.index == comData.index))
-                            node.dcfData[comData.index.Substring(2)]["ParameterValue"] = comData.value;
-
-                    PdoFunctions.UpdateInifile(IdNode, comDataList.FindAll(x => x.index != "0x2A03" && x.index != "0x2A06"), errDataList);
-                }
+                if (node.dcfData != null) PdoFunctions.UpdateInifile(IdNode, comDataList, errDataList);
 
                 foreach (PdoElement pdo in modifiedPdos) pdo.modified = HasError(pdo, errDataList);
             }
@@ -257,6 +248,8 @@ namespace CalveRix.UserControls
             pdo.modified = true;
             CurrentDeviceNode.modifiedPdo = true;
             RefreshTree();
+            // shows the save icon of a file node, the upload icon of a device
+            EventHandlers.onModifiedCell?.Invoke(IdNode, EventArgs.Empty);
             EventHandlers.onParamPdoModified?.Invoke(IdNode, EventArgs.Empty);
         }
 
@@ -392,6 +385,7 @@ namespace CalveRix.UserControls
             ApplyIdFormula();
             foreach (PdoElement pdo in CurrentDeviceNode.pdoElement) pdo.modified = true;
             CurrentDeviceNode.modifiedPdo = true;
+            EventHandlers.onModifiedCell?.Invoke(IdNode, EventArgs.Empty);
 
             // The parameter table takes the new 0x2A06 value and locks/unlocks its PDO rows.
             EventHandlers.onFreeMappingEnabled?.Invoke(IdNode, null);

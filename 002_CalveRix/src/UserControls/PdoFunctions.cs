@@ -225,10 +225,11 @@ namespace CalveRix.UserControls
                 
                 // The key takes the last two characters with leading zeros removed, so "0x05"
                 // gives "sub5" and "0x00" gives "sub0". With the index, the key reads like
-                // "1800sub1".
+                // "1800sub1". Sub-index 0 of a single object is its plain section ("2A03").
                 string subindexTemp = (comData.subIndex.Substring(comData.subIndex.Length - 2)).TrimStart('0');
                 if (subindexTemp == string.Empty) { subindexTemp = "0"; }
-                key += ("sub" + subindexTemp);
+                if (subindexTemp != "0" || !node.dcfData.Sections.ContainsSection(key))
+                    key += ("sub" + subindexTemp);
                 string newValue = (comData.value);
                 // aggiorno il dizionario
                 node.dcfData[key]["ParameterValue"] = newValue;

@@ -176,9 +176,9 @@ namespace CalveRix.UserControls
             EventHandlers.onClearMessage?.Invoke(null, null);
             foreach (DeviceNode node in Globals.globalDeviceList)
             {
-                // Only nodeType 0 nodes with modifiedParam set are saved. The first failure stops
+                // Only nodeType 0 nodes with modifiedPdo set are saved. The first failure stops
                 // the loop, and files saved before it stay saved.
-                if (node.nodeType == 0 && node.modifiedParam)
+                if (node.nodeType == 0 && node.modifiedPdo)
                 {
                     if (SaveFile(node.idNode) != 0)
                     {
@@ -328,7 +328,7 @@ namespace CalveRix.UserControls
                 pdo.modified = false;
             }
             devicesUsrControl.SetUploadIconVisible(destIdNode, false);
-            destNode.modifiedParam = false;
+            destNode.modifiedPdo = false;
 
             if (destIdNode != idNode)
             {

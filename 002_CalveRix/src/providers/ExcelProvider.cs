@@ -47,7 +47,7 @@ namespace CalveRix.providers
             // how many menu column blocks are checked and sorted below.
             int subMenuIndex = Globals.menuDictionary.FindAll(x => x.menuCode.PadLeft(5).Substring(3, 2) == "00").Count;//index of subsheets
 
-            int[] row = new int[subMenuIndex];
+            int[] row = new int[subMenuIndex + 1];
 
             foreach (DeviceElement element in deviceNode.deviceElements)
             {
@@ -67,8 +67,7 @@ namespace CalveRix.providers
                     workSheet.Cells[1, column + 6] = "Unit";
                     workSheet.Cells[1, column].EntireRow.Font.Bold = true;
                     // The row array is indexed by IdMenu directly, while the column math uses
-                    // IdMenu - 1. So IdMenu must stay below subMenuIndex, or this index is out of
-                    // range.
+                    // IdMenu - 1.
                     row[element.IdMenu] = 2;
                 }
                 // Assumes a tree node always exists for this menu/submenu pair. Find returns null
@@ -260,7 +259,7 @@ namespace CalveRix.providers
         {
             Excel.Worksheet workSheet = workBook.Sheets.Add() as Excel.Worksheet;
             workSheet.Name = "Parameters";
-            int[] row = new int[Globals.classicMenuDictionary.Count];
+            int[] row = new int[Globals.classicMenuDictionary.Count + 1];
             foreach (DeviceElement element in deviceNode.deviceElements)
             {
                 // The classic layout uses 5-column blocks. Column 1 of each block holds the row
