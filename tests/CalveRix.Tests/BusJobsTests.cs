@@ -18,12 +18,12 @@ namespace CalveRix.Tests
     /// <summary>
     /// Jobs on the dongle and the bus (connect, scan, read, write, section write, convert, unplug,
     /// authorization), raised the way the tool bar and the node rows raise them, on the simulated
-    /// bus. Writes go to node copies of the test's own (canopen_21, classic_22...), which the
-    /// dongle forgets once their file is gone.
+    /// bus. Writes go to node copies of the test's own (numbers 41-44), which the dongle forgets
+    /// once their file is gone and the bus is scanned again.
     /// </summary>
     public class BusJobsTests
     {
-        static readonly string Bus = Environment.GetEnvironmentVariable("DONGLE_SIM_DIR");
+        static readonly string Bus = Environment.GetEnvironmentVariable("DONGLE_SIM_DIR") ?? Path.Combine(TestEnv.Root, "stubs", "dongle", "bus");
         static readonly string Ports = Path.Combine(Bus, "ports");
         static readonly string Auth = Path.Combine(Bus, "auth");
         static MainForm App => TestEnv.App;
@@ -184,6 +184,24 @@ namespace CalveRix.Tests
             return file;
         }
 
+        /// <summary>Takes the test's node copies off the bus, and out of the device panel by a new scan.</summary>
+        static void RemoveNodes(params string[] files)
+        {
+            foreach (string file in files)
+                File.Delete(file);
+            Scan(0);
+        }
+
+        /// <summary>Closes a file node, confirming when it has unsaved changes.</summary>
+        static void Close(DeviceNode node)
+        {
+            bool modified = node.modifiedParam;
+            Ui.Post(() => EventHandlers.onNodeCloseClick?.Invoke(node.idNode, EventArgs.Empty));
+            if (modified)
+                Ui.Answer(DialogResult.OK);
+            Assert.True(Ui.WaitFor(() => !Globals.globalDeviceList.Contains(node)));
+        }
+
         [Fact]
         public void ConnectTakesTheOnlyPortAsksAmongSeveralAndSaysWhenThereIsNone()
         {
@@ -244,55 +262,70 @@ namespace CalveRix.Tests
             }
             finally
             {
-                File.Delete(twin);
-                Scan(0);
+                RemoveNodes(twin);
             }
         }
 
         [Fact]
         public void ReadingAsksBeforeReadingAgainAndAFailedReadLeavesTheNodeClosable()
         {
+            // Node 44 answers the scan but its settings come back empty.
+            string empty = Path.Combine(Bus, "canopen_44_BUS-EMPTY.txt");
+            File.WriteAllText(empty, "");
             Section("btnParameters");
-            Scan(0);
-            DeviceNode canopen = Online("5");
-            Read(canopen);
-            Assert.Equal(1, canopen.downloadStatus);
-            Assert.NotEmpty(canopen.deviceElements);
-            Read(canopen, DialogResult.Cancel);
-            Assert.Equal(1, canopen.downloadStatus);
-
-            Scan(2);
-            DeviceNode classic = Online("7");
-            Read(classic, DialogResult.OK);
-            Assert.Equal(1, classic.downloadStatus);
-            Assert.Contains(classic.deviceElements, x => x.IndexValue == "1050");
-
-            // The dongle stops answering: the classic nodes cannot be stopped.
-            string port = Globals.comPort.device;
             try
             {
-                Globals.comPort.device = "COM9";
-                Read(classic, DialogResult.OK, DialogResult.OK);
+                Scan(0);
+                DeviceNode canopen = Online("5");
+                Read(canopen);
+                Assert.Equal(1, canopen.downloadStatus);
+                Assert.NotEmpty(canopen.deviceElements);
+                Read(canopen, DialogResult.Cancel);
+                Assert.Equal(1, canopen.downloadStatus);
+
+                DeviceNode silent = Online("44");
+                Read(silent);
+                Assert.Equal(Resources.str00031 + ": " + Resources.str00121, Message());
+                Ui.Run(() => EventHandlers.onNodeCloseClick?.Invoke(silent.idNode, EventArgs.Empty));
+                Assert.DoesNotContain(silent, Online());
+
+                Scan(2);
+                DeviceNode classic = Online("7");
+                Read(classic, DialogResult.OK);
+                Assert.Equal(1, classic.downloadStatus);
+                Assert.Contains(classic.deviceElements, x => x.IndexValue == "1050");
+
+                // The dongle stops answering: the classic nodes cannot be stopped.
+                string port = Globals.comPort.device;
+                try
+                {
+                    Globals.comPort.device = "COM9";
+                    Read(classic, DialogResult.OK, DialogResult.OK);
+                }
+                finally
+                {
+                    Globals.comPort.device = port;
+                }
+                Assert.Equal(Resources.str00093, Message());
+                Ui.Run(() => EventHandlers.onNodeCloseClick?.Invoke(classic.idNode, EventArgs.Empty));
+                Assert.DoesNotContain(classic, Online());
             }
             finally
             {
-                Globals.comPort.device = port;
+                RemoveNodes(empty);
             }
-            Assert.Equal(Resources.str00093, Message());
-            Ui.Run(() => EventHandlers.onNodeCloseClick?.Invoke(classic.idNode, EventArgs.Empty));
-            Assert.DoesNotContain(classic, Online());
         }
 
         [Fact]
         public void WrittenParametersAreThereWhenTheNodeIsReadAgain()
         {
-            string canopenFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_21_BUS-WRITE.txt");
-            string classicFile = AddNode("classic_7_DCM-SIM.txt", "classic_22_BUS-WRITE.txt");
+            string canopenFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_41_BUS-WRITE.txt");
+            string classicFile = AddNode("classic_7_DCM-SIM.txt", "classic_42_BUS-WRITE.txt");
             Section("btnParameters");
             try
             {
                 Scan(0);
-                DeviceNode canopen = Online("21");
+                DeviceNode canopen = Online("41");
                 Read(canopen);
                 Edit(canopen, "0x2000", "4500");
                 Upload(canopen);
@@ -301,7 +334,7 @@ namespace CalveRix.Tests
                 Assert.Equal(4500f, Value(canopen, "0x2000"));
 
                 Scan(2);
-                DeviceNode classic = Online("22");
+                DeviceNode classic = Online("42");
                 Read(classic, DialogResult.OK);
                 Edit(classic, "1050", "250");
                 Upload(classic, DialogResult.OK);
@@ -311,8 +344,7 @@ namespace CalveRix.Tests
             }
             finally
             {
-                File.Delete(canopenFile);
-                File.Delete(classicFile);
+                RemoveNodes(canopenFile, classicFile);
             }
         }
 
@@ -339,19 +371,20 @@ namespace CalveRix.Tests
             ListView errors = Ui.Get(() => (ListView)dialog.Controls.Find("lvErrors", true)[0]);
             Assert.Equal(new[] { "0x2000" }, Ui.Get(() => errors.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray()));
             Ok(dialog);
+            Close(node);
         }
 
         [Fact]
         public void AWriteErrorOnACobIdThatWasNotEditedLeavesTheProgramFree()
         {
-            // Node 23 has no RPDO8: a new node number rewrites every COB-ID, and it refuses 0x1407.
-            string file = Path.Combine(Bus, "canopen_23_BUS-NORPDO8.txt");
+            // Node 43 has no RPDO8: a new node number rewrites every COB-ID, and it refuses 0x1407.
+            string file = Path.Combine(Bus, "canopen_43_BUS-NORPDO8.txt");
             File.WriteAllText(file, Regex.Replace(File.ReadAllText(Path.Combine(Bus, "canopen_6_RENVAREL-SIM2.txt")), @"\[1407sub\d\][^\[]*", ""));
             Section("btnParameters");
             try
             {
                 Scan(0);
-                DeviceNode node = Online("23");
+                DeviceNode node = Online("43");
                 Read(node);
                 Edit(node, "0x2A03", "24");
                 Upload(node);
@@ -360,7 +393,7 @@ namespace CalveRix.Tests
             }
             finally
             {
-                File.Delete(file);
+                RemoveNodes(file);
             }
         }
 
@@ -384,12 +417,13 @@ namespace CalveRix.Tests
             }
             Assert.Equal(Resources.str00094 + " 7 " + node.fileName, Message());
             Assert.True(node.modifiedParam);
+            Scan(0);
         }
 
         [Fact]
         public void ASectionOfAFileIsWrittenToTheOnlineNodeChosen()
         {
-            string destinationFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_21_BUS-SECTION.txt");
+            string destinationFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_41_BUS-SECTION.txt");
             Section("btnParameters");
             try
             {
@@ -399,23 +433,24 @@ namespace CalveRix.Tests
 
                 Ui.Post(() => EventHandlers.onWriteSectionClick?.Invoke(source.idNode, EventArgs.Empty));
                 Ok(Dialog<WriteSectionDialog>());
-                DeviceNode destination = Online("21");
+                DeviceNode destination = Online("41");
                 Choose(destination);
-                Assert.True(Ui.WaitFor(() => Globals.readingStatus == 0 && Message().StartsWith(Resources.str00035 + " 21")));
+                Assert.True(Ui.WaitFor(() => Globals.readingStatus == 0 && Message().StartsWith(Resources.str00035 + " 41")));
 
                 Read(destination);
                 Assert.Equal(4400f, Value(destination, "0x2000"));
+                Close(source);
             }
             finally
             {
-                File.Delete(destinationFile);
+                RemoveNodes(destinationFile);
             }
         }
 
         [Fact]
         public void AClassicFileIsConvertedAndWrittenToACanOpenNode()
         {
-            string destinationFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_21_BUS-CONVERT.txt");
+            string destinationFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_41_BUS-CONVERT.txt");
             RENVARELData data = new RENVARELData();
             string error = "";
             Assert.Equal(0, providers.ComProvider.FetchDeviceClassic("COM3", "7", ref data, ref error));
@@ -430,17 +465,18 @@ namespace CalveRix.Tests
 
                 Ui.Post(() => EventHandlers.onConvertClick?.Invoke(source.idNode, EventArgs.Empty));
                 Ui.Answer(DialogResult.OK);
-                DeviceNode destination = Online("21");
+                DeviceNode destination = Online("41");
                 Choose(destination);
                 Assert.True(Ui.WaitFor(() => Globals.readingStatus == 0 && Message().StartsWith(Resources.str00083)));
 
                 // Rule 1050 -> 0x2000, value times 10.
                 Read(destination);
                 Assert.Equal(4200f, Value(destination, "0x2000"));
+                Close(source);
             }
             finally
             {
-                File.Delete(destinationFile);
+                RemoveNodes(destinationFile);
             }
         }
 
@@ -525,6 +561,7 @@ namespace CalveRix.Tests
             Assert.EndsWith("0", Level());
             Assert.True(Ui.Get(() => Row(grid, "0x2002").Cells["ParameterValue"].ReadOnly));
             Assert.False(Ui.Get(() => Row(grid, "0x2000").Cells["ParameterValue"].ReadOnly));
+            Close(node);
         }
     }
 }

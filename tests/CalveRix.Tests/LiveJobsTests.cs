@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using CalveRix.Properties;
 using CalveRix.UserControls;
@@ -36,9 +37,9 @@ namespace CalveRix.Tests
             Ui.Run(() => item.PerformClick());
         }
 
-        static void Until(Func<bool> condition, int milliseconds = 10000)
+        static void Until(Func<bool> condition, int milliseconds = 10000, [CallerLineNumber] int line = 0)
         {
-            Assert.True(Ui.WaitFor(condition, milliseconds), "status: " + Status());
+            Assert.True(Ui.WaitFor(condition, milliseconds), "line " + line + ", status: " + Status());
         }
 
         static string Status()
@@ -65,6 +66,20 @@ namespace CalveRix.Tests
             return node;
         }
 
+        /// <summary>Opens a DCF saved from the simulated node 5 with some objects changed (section, value pairs).</summary>
+        static DeviceNode FileNode(string name, params string[] changes)
+        {
+            Section("btnParameters");
+            IniParser.Model.IniData ini = new IniParser.Model.IniData();
+            string error = "";
+            Assert.Equal(0, providers.ComProvider.FetchDevice("COM3", "5", ref ini, ref error));
+            for (int i = 0; i < changes.Length; i += 2)
+                ini[changes[i]]["ParameterValue"] = changes[i + 1];
+            string file = TestEnv.TempFile(name);
+            IOProvider.SaveFileToDisk(new DeviceNode { dcfData = ini, deviceElements = new List<DeviceElement>() }, file);
+            return TestEnv.Open(file);
+        }
+
         static T Table<T>(ContainerUsrControl section, DeviceNode node) where T : CommonUsrControl
         {
             Ui.Run(() => EventHandlers.onDescriptionDoubleClick?.Invoke(node.idNode, EventArgs.Empty));
@@ -72,13 +87,12 @@ namespace CalveRix.Tests
         }
 
         /// <summary>Drags a variable of the section's list onto a panel of a table.</summary>
-        static void Drop(ContainerUsrControl section, Control panel, string index, string cobId = null)
+        static void Drop(ContainerUsrControl section, Control panel, string index)
         {
             Ui.Run(() =>
             {
                 ListView list = (ListView)section.Panel3.Controls.Find("lvVariables", true)[0];
-                MappingParam param = list.Items.Cast<ListViewItem>().Select(x => (MappingParam)x.Tag)
-                    .First(x => x.IndexValue == index && (cobId == null || x.CobId == cobId));
+                MappingParam param = list.Items.Cast<ListViewItem>().Select(x => (MappingParam)x.Tag).First(x => x.IndexValue == index);
                 DragEventArgs args = new DragEventArgs(new DataObject(param), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
                 typeof(Control).GetMethod("OnDragEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { args });
                 Assert.Equal(DragDropEffects.Copy, args.Effect);
@@ -166,7 +180,7 @@ namespace CalveRix.Tests
                 Assert.Equal(2, Globals.recInProgress);
                 Assert.Equal("Recording paused", Ui.Get(() => recording.Text));
 
-                string file = TestEnv.TempFile("live.trc");
+                string file = TestEnv.TempFile("livejobs-live.trc");
                 StopAndSave(file);
                 string trace = File.ReadAllText(file);
                 Assert.Contains(";   LiveDataTrace", trace);
@@ -184,45 +198,55 @@ namespace CalveRix.Tests
         [Fact]
         public void LiveDataTemplatesSaveAndOpenTheVariablesOfBothSections()
         {
-            DeviceNode node = Online("5");
-            Section("btnLiveData");
-            LiveDataUsrControl live = App.LiveDataUsrControl;
-            LiveDataTableUsrControl table = Table<LiveDataTableUsrControl>(live, node);
-            Drop(live, Ui.Get(() => table.Controls.Find("pnlMain", true)[0]), "0x2101");
-            string sld = TestEnv.TempFile("template.sld");
-            Ui.Post(() => Tool("tsBtnSaveAll").PerformClick());
-            FileDialog(sld);
-            Until(() => File.Exists(sld));
-            Assert.Equal("5,0x2101;", File.ReadAllText(sld));
-            Ui.Run(() => live.RemoveTable(node.idNode));
+            // Templates name the node by its number and open on the first node with it, so a
+            // number no other node has is used.
+            int number = Enumerable.Range(100, 28).First(n => !Globals.globalDeviceList.Exists(x => x.canNode == n.ToString()));
+            DeviceNode node = FileNode("livejobs-template.dcf", "2A03", "0x" + number.ToString("X"));
+            try
+            {
+                Section("btnLiveData");
+                LiveDataUsrControl live = App.LiveDataUsrControl;
+                Drop(live, Ui.Get(() => Table<LiveDataTableUsrControl>(live, node).Controls.Find("pnlMain", true)[0]), "0x2101");
+                string sld = TestEnv.TempFile("livejobs-template.sld");
+                Ui.Post(() => Tool("tsBtnSaveAll").PerformClick());
+                FileDialog(sld);
+                Until(() => File.Exists(sld));
+                Assert.Equal(number + ",0x2101;", File.ReadAllText(sld));
+                Ui.Run(() => live.RemoveTable(node.idNode));
 
-            Ui.Post(() => Tool("tsBtnOpen").PerformClick());
-            FileDialog(sld);
-            Until(() => live.Panel2.Controls.OfType<LiveDataTableUsrControl>().Any(x => x.IdNode == node.idNode));
-            table = Ui.Get(() => live.Panel2.Controls.OfType<LiveDataTableUsrControl>().Single(x => x.IdNode == node.idNode));
-            Assert.Equal("0x2101", Row(Ui.Get(() => table.Controls.Find("pnlMain", true)[0]), "0x2101").LblIndex.Text);
-            Ui.Run(() => live.RemoveTable(node.idNode));
+                Ui.Post(() => Tool("tsBtnOpen").PerformClick());
+                FileDialog(sld);
+                Until(() => live.Panel2.Controls.OfType<LiveDataTableUsrControl>().Any(x => x.IdNode == node.idNode));
+                Control panel = Ui.Get(() => live.Panel2.Controls.OfType<LiveDataTableUsrControl>().Single(x => x.IdNode == node.idNode).Controls.Find("pnlMain", true)[0]);
+                Assert.Equal("0x2101", Row(panel, "0x2101").LblIndex.Text);
+                Ui.Run(() => live.RemoveTable(node.idNode));
 
-            Section("btnAdvLiveData");
-            AdvLiveDataUsrControl adv = App.AdvLiveDataUsrControl;
-            AdvLiveDataTableUsrControl advTable = Table<AdvLiveDataTableUsrControl>(adv, node);
-            Drop(adv, advTable.ReceiveControl, "0x2103");
-            Drop(adv, Ui.Get(() => advTable.Controls.Find("pnlTransmit", true)[0]), "0x2101");
-            string ald = TestEnv.TempFile("template.ald");
-            Ui.Post(() => Tool("tsBtnSaveAll").PerformClick());
-            FileDialog(ald);
-            Until(() => File.Exists(ald));
-            Assert.Equal("5,80000185,0x2101;5,80000205,0x2103;", File.ReadAllText(ald));
-            Ui.Run(() => adv.RemoveTable(node.idNode));
+                Section("btnAdvLiveData");
+                AdvLiveDataUsrControl adv = App.AdvLiveDataUsrControl;
+                AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(adv, node);
+                Drop(adv, table.ReceiveControl, "0x2103");
+                Drop(adv, Ui.Get(() => table.Controls.Find("pnlTransmit", true)[0]), "0x2101");
+                string ald = TestEnv.TempFile("livejobs-template.ald");
+                Ui.Post(() => Tool("tsBtnSaveAll").PerformClick());
+                FileDialog(ald);
+                Until(() => File.Exists(ald));
+                Assert.Equal(number + ",80000185,0x2101;" + number + ",80000205,0x2103;", File.ReadAllText(ald));
+                Ui.Run(() => adv.RemoveTable(node.idNode));
 
-            Ui.Post(() => Tool("tsBtnOpen").PerformClick());
-            FileDialog(ald);
-            Until(() => adv.Panel2.Controls.OfType<AdvLiveDataTableUsrControl>().Any(x => x.IdNode == node.idNode));
-            advTable = Ui.Get(() => adv.Panel2.Controls.OfType<AdvLiveDataTableUsrControl>().Single(x => x.IdNode == node.idNode));
-            Assert.Equal("0x205", Row(advTable.ReceiveControl, "0x2103").LblMsgId.Text);
-            Assert.Equal("0x185", Row(Ui.Get(() => advTable.Controls.Find("pnlTransmit", true)[0]), "0x2101").LblMsgId.Text);
-            Ui.Run(() => adv.RemoveTable(node.idNode));
+                Ui.Post(() => Tool("tsBtnOpen").PerformClick());
+                FileDialog(ald);
+                Until(() => adv.Panel2.Controls.OfType<AdvLiveDataTableUsrControl>().Any(x => x.IdNode == node.idNode));
+                table = Ui.Get(() => adv.Panel2.Controls.OfType<AdvLiveDataTableUsrControl>().Single(x => x.IdNode == node.idNode));
+                Assert.Equal("0x205", Row(table.ReceiveControl, "0x2103").LblMsgId.Text);
+                Assert.Equal("0x185", Row(Ui.Get(() => table.Controls.Find("pnlTransmit", true)[0]), "0x2101").LblMsgId.Text);
+                Ui.Run(() => adv.RemoveTable(node.idNode));
+            }
+            finally
+            {
+                Ui.Run(() => EventHandlers.onNodeCloseClick?.Invoke(node.idNode, EventArgs.Empty));
+            }
         }
+
         [Fact]
         public void AdvancedLiveDataRecordsThePdosOfTheOperationalNodesAndSavesTraceAndSym()
         {
@@ -242,7 +266,7 @@ namespace CalveRix.Tests
                 ValueChanges(Row(transmit, "0x2100"));
                 ValueChanges(Row(transmit, "0x2101"));
 
-                string file = TestEnv.TempFile("adv.trc");
+                string file = TestEnv.TempFile("livejobs-adv.trc");
                 StopAndSave(file);
                 Assert.Contains(";   AdvancedLiveDataTrace", File.ReadAllText(file));
                 Assert.Contains(" 1  Rx        0185 -  4    ", File.ReadAllText(file));
@@ -280,7 +304,8 @@ namespace CalveRix.Tests
 
                 ToolStripItem stopPlay = Tool("tsBtnStopPlay");
                 Ui.Post(() => stopPlay.PerformClick());
-                Assert.Equal(Resources.str00120, Ui.Get(() => Ui.Dialog().Text));
+                Form question = Ui.Dialog();
+                Assert.Equal(Resources.str00120, Ui.Get(() => question.Text));
                 Ui.Answer(DialogResult.Yes);
                 Until(() => Globals.playInProgress == 0 && !Operational(node));
 
@@ -319,7 +344,7 @@ namespace CalveRix.Tests
             Until(() => text.Text.Contains(" -     0705 - 7F"));
             Click("tsBtnPause");
             Assert.Equal(6, Globals.recInProgress);
-            string file = TestEnv.TempFile("network.trc");
+            string file = TestEnv.TempFile("livejobs-network.trc");
             StopAndSave(file);
             Assert.Contains(";   CanNetworktrace", File.ReadAllText(file));
             Assert.Contains(" 1  Rx        0705 -  8    7F", File.ReadAllText(file));
@@ -366,7 +391,7 @@ namespace CalveRix.Tests
             Click("tsBtnCsv");
             Assert.Equal(Resources.str00077, Status());
 
-            string live = TestEnv.TempFile("graph.trc");
+            string live = TestEnv.TempFile("livejobs-graph.trc");
             File.WriteAllText(live, Header("LiveDataTrace") + SdoLine(1, 0, "0x2100", 10) + SdoLine(2, 50, "0x2101", 250) + SdoLine(3, 100, "0x2100", 11) + SdoLine(4, 150, "0x2101", 260));
             OpenTrace(live);
             Until(() => Grid().Rows.Count == 2);
@@ -374,7 +399,7 @@ namespace CalveRix.Tests
             Tick(1);
             Control top = Ui.Get(() => App.GraphUsrControl.Controls.Find("pnlTop", true)[0]);
             Assert.Equal(3, Ui.Get(() => top.Controls.OfType<RadioButton>().Count(x => x.Visible)));
-            string csv = TestEnv.TempFile("graph.csv");
+            string csv = TestEnv.TempFile("livejobs-graph.csv");
             ToolStripItem export = Tool("tsBtnCsv");
             Ui.Post(() => export.PerformClick());
             FileDialog(csv);
@@ -384,7 +409,7 @@ namespace CalveRix.Tests
             Assert.Equal(new[] { "10", "25" }, lines[1].Split(';').Where((x, i) => i % 2 == 1 && x != "").ToArray());
             Assert.Equal(new[] { "11", "26" }, lines[2].Split(';').Where((x, i) => i % 2 == 1 && x != "").ToArray());
 
-            string unmarked = TestEnv.TempFile("unmarked.trc");
+            string unmarked = TestEnv.TempFile("livejobs-unmarked.trc");
             File.WriteAllText(unmarked, Header(null) + SdoLine(1, 0, "0x2101", 100));
             OpenTrace(unmarked);
             Form dialog = Ui.Dialog();
@@ -392,7 +417,7 @@ namespace CalveRix.Tests
             Ui.Run(() => ((Button)dialog.Controls.Find("btnOk", true)[0]).PerformClick());
             Until(() => Grid().Rows.Count == 1 && (string)Grid().Rows[0].Cells["IndexValue"].Value == "0x2101");
 
-            string adv = TestEnv.TempFile("graphadv.trc");
+            string adv = TestEnv.TempFile("livejobs-graphadv.trc");
             File.WriteAllText(adv, Header("AdvancedLiveDataTrace")
                 + "     1)         0.000 1  Rx        0185 -  4    0A 00 FA 00\n"
                 + "     2)       100.000 1  Rx        0185 -  4    0B 00 06 FF\n");
@@ -403,7 +428,7 @@ namespace CalveRix.Tests
             Tick(1);
             Assert.Equal(new[] { 25.0, -25.0 }, Globals.graphDataList.Where(x => x.parameterName == "Motor current").Select(x => x.numValue).ToArray());
 
-            string jpg = TestEnv.TempFile("graph.jpg");
+            string jpg = TestEnv.TempFile("livejobs-graph.jpg");
             ToolStripItem shot = Tool("tsBtnScreenShot");
             Ui.Post(() => shot.PerformClick());
             FileDialog(jpg);
@@ -417,6 +442,7 @@ namespace CalveRix.Tests
                 Assert.True(drawn, "the screenshot shows no plot");
             }
         }
+
         [Fact]
         public void RecordingRefusesMoreThanTwentyFiveVariables()
         {
@@ -458,16 +484,7 @@ namespace CalveRix.Tests
         {
             // A file node (number 9, free COB-IDs) whose RPDO1 is the 29-bit frame 0x205; the
             // simulated node 5 takes it as its own RPDO1, whose 29-bit id matches.
-            Section("btnParameters");
-            IniParser.Model.IniData ini = new IniParser.Model.IniData();
-            string error = "";
-            Assert.Equal(0, providers.ComProvider.FetchDevice("COM3", "5", ref ini, ref error));
-            ini["1400sub1"]["ParameterValue"] = "0x20000205";
-            ini["2A06"]["ParameterValue"] = "0x2";
-            ini["2A03"]["ParameterValue"] = "0x9";
-            string file = TestEnv.TempFile("extended.dcf");
-            IOProvider.SaveFileToDisk(new DeviceNode { dcfData = ini, deviceElements = new List<DeviceElement>() }, file);
-            DeviceNode node = TestEnv.Open(file);
+            DeviceNode node = FileNode("livejobs-extended.dcf", "2A03", "0x9", "2A06", "0x2", "1400sub1", "0x20000205");
             Section("btnAdvLiveData");
             AdvLiveDataUsrControl section = App.AdvLiveDataUsrControl;
             AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(section, node);

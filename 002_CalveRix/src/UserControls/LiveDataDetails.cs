@@ -215,7 +215,6 @@ namespace CalveRix.UserControls
             this.nudValue.Dock = DockStyle.Fill;
             this.nudValue.Name = "nudValue";
             this.nudValue.TabIndex = 1;
-            this.nudValue.TextAlign = HorizontalAlignment.Right;
             // 
             // pnlEditor
             // 
