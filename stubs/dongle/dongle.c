@@ -299,6 +299,26 @@ static node_t *find_node(int kind, int number)
     return NULL;
 }
 
+/* The port is plugged; otherwise the message says so. */
+static int plugged(const char *portName, char *msg, size_t cap)
+{
+    if (port_plugged(portName))
+        return 1;
+    put_fmt(msg, cap, "Dongle not found on port %s", strip_port(portName));
+    return 0;
+}
+
+/* The node of that kind and number behind a plugged port; otherwise NULL and ErrorMsg says why. */
+static node_t *answering_node(const char *portName, int kind, int number, char *ErrorMsg)
+{
+    node_t *nd;
+    if (!plugged(portName, ErrorMsg, CAP_MSG))
+        return NULL;
+    if (!(nd = find_node(kind, number)))
+        put_fmt(ErrorMsg, CAP_MSG, "Node %d does not answer", number);
+    return nd;
+}
+
 static section_t *find_section(node_t *nd, const char *name)
 {
     int i;
@@ -757,11 +777,8 @@ EXPORT int IsConnected(const char *portName, char *calibratorVersion, char *cali
     put_text(calibratorVersion, CAP_CONNECT, "");
     put_text(calibratorAuthCode, CAP_CONNECT, "");
     put_text(errorMsg, CAP_CONNECT, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(errorMsg, CAP_CONNECT, "Dongle not found on port %s", strip_port(portName));
+    if (!plugged(portName, errorMsg, CAP_CONNECT))
         rc = RC_ERROR;
-    }
     else
     {
         char path[1024], buf[64] = "", *p;
@@ -804,11 +821,8 @@ EXPORT int ScanNode(const char *portName, char *nodeList, char *ErrorMsg, int pr
     put_text(nodeList, CAP_NODELIST, "");
     put_text(ErrorMsg, CAP_MSG, "");
     put_text(classicProtocol, CAP_PROTOCOL, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Dongle not found on port %s", strip_port(portName));
+    if (!plugged(portName, ErrorMsg, CAP_MSG))
         rc = RC_ERROR;
-    }
     else
     {
         list_nodes();
@@ -845,16 +859,8 @@ static int fetch(int kind, const char *portName, char *settings, char *ErrorMsg,
     pthread_mutex_lock(&lock);
     put_text(settings, CAP_FETCH, "");
     put_text(ErrorMsg, CAP_MSG, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Dongle not found on port %s", strip_port(portName));
+    if (!(nd = answering_node(portName, kind, node, ErrorMsg)))
         rc = RC_ERROR;
-    }
-    else if (!(nd = find_node(kind, node)))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Node %d does not answer", node);
-        rc = RC_ERROR;
-    }
     else
     {
         char *text = node_text(nd);
@@ -905,16 +911,8 @@ EXPORT int WriteSettings(const char *portName, unsigned char NodeNumber, char *E
     pthread_mutex_lock(&lock);
     put_text(ErrorMsg, CAP_MSG, "");
     put_text(ErrorString, CAP_ERRSTR, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Dongle not found on port %s", strip_port(portName));
+    if (!(nd = answering_node(portName, KIND_CANOPEN, NodeNumber, ErrorMsg)))
         rc = RC_ERROR;
-    }
-    else if (!(nd = find_node(KIND_CANOPEN, NodeNumber)))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Node %d does not answer", NodeNumber);
-        rc = RC_ERROR;
-    }
     else
     {
         ds_puts(&errs, "");
@@ -953,16 +951,8 @@ EXPORT int OldRENVARELWriteSettings(const char *portName, unsigned char NodeNumb
     pthread_mutex_lock(&lock);
     put_text(ErrorMsg, CAP_MSG, "");
     put_text(ErrorString, CAP_ERRSTR, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Dongle not found on port %s", strip_port(portName));
+    if (!(nd = answering_node(portName, KIND_CLASSIC, NodeNumber, ErrorMsg)))
         rc = RC_ERROR;
-    }
-    else if (!(nd = find_node(KIND_CLASSIC, NodeNumber)))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Node %d does not answer", NodeNumber);
-        rc = RC_ERROR;
-    }
     else
     {
         ds_puts(&errs, "");
@@ -1007,11 +997,8 @@ EXPORT int OldRENVARELStopPulsing(const char *portName, const char **NodesToStop
     pthread_mutex_lock(&lock);
     put_text(ErrorMsg, CAP_MSG, "");
     put_text(ErrorString, CAP_ERRSTR, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Dongle not found on port %s", strip_port(portName));
+    if (!plugged(portName, ErrorMsg, CAP_MSG))
         rc = RC_ERROR;
-    }
     pthread_mutex_unlock(&lock);
     return rc;
 }
@@ -1026,16 +1013,8 @@ EXPORT int SDOReadData(const char *portName, unsigned char NodeNumber, char *set
     put_text(settings, cap, "");
     put_text(ErrorMsg, CAP_MSG, "");
     put_text(errString, CAP_ERRSTR, "");
-    if (!port_plugged(portName))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Dongle not found on port %s", strip_port(portName));
+    if (!(nd = answering_node(portName, KIND_CANOPEN, NodeNumber, ErrorMsg)))
         rc = RC_ERROR;
-    }
-    else if (!(nd = find_node(KIND_CANOPEN, NodeNumber)))
-    {
-        put_fmt(ErrorMsg, CAP_MSG, "Node %d does not answer", NodeNumber);
-        rc = RC_ERROR;
-    }
     else
     {
         dstr d = {0};
