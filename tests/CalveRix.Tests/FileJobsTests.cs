@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using CalveRix.UserControls;
 using ClassicSwProvider;
@@ -305,14 +304,13 @@ namespace CalveRix.Tests
             DeviceNode first = TestEnv.Open(file);
             DeviceNode second = TestEnv.Open(copy);
             Edit(second, "0x2000", "2000");
-            MethodInfo onDragDrop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
             try
             {
                 Ui.Run(() =>
                 {
                     foreach (var drop in new[] { Tuple.Create("lblCompareFirst", first), Tuple.Create("lblCompareSecond", second) })
-                        onDragDrop.Invoke(App.DevicesUsrControl.Controls.Find(drop.Item1, true)[0], new object[] { new DragEventArgs(
-                            new DataObject(new MyListNode.DragNode(drop.Item2.idNode, drop.Item2.fileName)), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                        Ui.Raise(App.DevicesUsrControl.Controls.Find(drop.Item1, true)[0], "OnDragDrop", new DragEventArgs(
+                            new DataObject(new MyListNode.DragNode(drop.Item2.idNode, drop.Item2.fileName)), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
                     ((Button)App.DevicesUsrControl.Controls.Find("btnCompare", true)[0]).PerformClick();
                 });
                 Assert.Equal(Color.Orange, Ui.Get(() => Row(first, "0x2000").Cells[1].Style.ForeColor));
@@ -379,8 +377,7 @@ namespace CalveRix.Tests
             Settle();
             Assert.Equal(new Rectangle(80, 120, 330, 210), Ui.Get(() => a.Bounds));
 
-            MethodInfo onClick = typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
-            Ui.Run(() => onClick.Invoke(a.Controls.Find("lblHide", true)[0], new object[] { EventArgs.Empty }));
+            Ui.Run(() => Ui.Raise(a.Controls.Find("lblHide", true)[0], "OnClick", EventArgs.Empty));
             Assert.False(Ui.Get(() => a.Visible));
             Ui.Run(() => EventHandlers.onDescriptionDoubleClick?.Invoke(first.idNode, EventArgs.Empty));
             Assert.True(Ui.Get(() => a.Visible));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using CalveRix.Properties;
@@ -94,9 +93,9 @@ namespace CalveRix.Tests
                 ListView list = (ListView)section.Panel3.Controls.Find("lvVariables", true)[0];
                 MappingParam param = list.Items.Cast<ListViewItem>().Select(x => (MappingParam)x.Tag).First(x => x.IndexValue == index);
                 DragEventArgs args = new DragEventArgs(new DataObject(param), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-                typeof(Control).GetMethod("OnDragEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { args });
+                Ui.Raise(panel, "OnDragEnter", args);
                 Assert.Equal(DragDropEffects.Copy, args.Effect);
-                typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { args });
+                Ui.Raise(panel, "OnDragDrop", args);
             });
         }
 
@@ -373,7 +372,7 @@ namespace CalveRix.Tests
             Ui.Run(() =>
             {
                 grid.CurrentCell = grid.Rows[row].Cells[3];
-                typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(3, row) });
+                Ui.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, row));
             });
         }
 

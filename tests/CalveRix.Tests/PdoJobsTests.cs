@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using CalveRix.providers;
 using CalveRix.UserControls;
@@ -54,12 +53,11 @@ namespace CalveRix.Tests
         /// <summary>Drops the variables list's entry for the index onto the mapping grid.</summary>
         static void Drop(PdoDetailsUsrControl table, string index)
         {
-            MethodInfo onDragDrop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
             Ui.Run(() =>
             {
                 ListView list = Find<ListView>(App.PdoUsrControl.Panel3, "lvVariables");
                 object param = list.Items.Cast<ListViewItem>().First(x => x.Text == index).Tag;
-                onDragDrop.Invoke(Find<DataGridView>(table, "dgvMapping"), new object[] { new DragEventArgs(new DataObject(param), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                Ui.Raise(Find<DataGridView>(table, "dgvMapping"), "OnDragDrop", new DragEventArgs(new DataObject(param), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
             });
         }
 
@@ -186,7 +184,7 @@ namespace CalveRix.Tests
                 Find<NumericUpDown>(table, "nudTimer").Value = 300;
                 TextBox cobId = Find<TextBox>(table, "txtCobId");
                 cobId.Text = "0x190";
-                typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cobId, new object[] { EventArgs.Empty });
+                Ui.Raise(cobId, "OnLeave", EventArgs.Empty);
             });
             PdoElement tx1 = node.pdoElement[8];
             Assert.Equal(new object[] { false, 1, 300, 0x190u }, new object[] { tx1.enabled, tx1.transmissionType, tx1.timer, tx1.id });

@@ -111,7 +111,7 @@ namespace CalveRix.Tests
             Ui.Post(() =>
             {
                 Control picFlash = All(App.DevicesUsrControl).OfType<MyListNode>().Single(x => x.IdNode == idNode).Controls["picFlash"];
-                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(picFlash, new object[] { EventArgs.Empty });
+                Ui.Raise(picFlash, "OnClick", EventArgs.Empty);
             });
             Ui.Answer(DialogResult.OK);
             Form dialog = null;

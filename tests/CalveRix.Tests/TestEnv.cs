@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -134,6 +135,12 @@ namespace CalveRix.Tests
             if (dialog == null)
                 throw new Exception("no dialog is open");
             Run(() => { dialog.DialogResult = result; dialog.Close(); });
+        }
+
+        /// <summary>Raises a control's protected handler (OnClick, OnDragDrop, ...) as the mouse would; call it on the UI thread.</summary>
+        public static void Raise(Control control, string handler, EventArgs args)
+        {
+            control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
         }
 
         /// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
