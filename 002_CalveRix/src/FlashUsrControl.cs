@@ -84,9 +84,8 @@ namespace CalveRix
             // check that the image matches the firmware version of the device
             if (flashType == 0)
             {
-                // File name only, taken after the last backslash; with no backslash the whole path
-                // is kept.
-                String imageName = sFileName.Substring(sFileName.LastIndexOf("\\") + 1);
+                // File name only, without its folder.
+                String imageName = System.IO.Path.GetFileName(sFileName);
                 String currVersion;
                 // A device with version 0 reports its release in the Version row; any other value
                 // uses the Firmware row.

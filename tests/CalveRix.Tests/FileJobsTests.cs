@@ -123,7 +123,7 @@ namespace CalveRix.Tests
             Assert.True(HasTable(App.ParamUsrControl, node));
             Assert.True(HasTable(App.PdoUsrControl, node));
             Assert.True(HasTable(App.LogViewerUsrControl, node));
-            Assert.Contains(Ui.Get(() => App.DevicesUsrControl.GetNodeList()), x => x.IdNode == node.idNode);
+            Assert.Equal("files-open.dcf", Ui.Get(() => App.DevicesUsrControl.GetNodeList().Single(x => x.IdNode == node.idNode).LblDescription.Text));
 
             Ui.Run(() => EventHandlers.onBtnOpenClick?.Invoke(dcf, EventArgs.Empty));
             Assert.Single(Globals.globalDeviceList, x => x.fileName == dcf);
@@ -183,8 +183,10 @@ namespace CalveRix.Tests
             try
             {
                 Ui.Run(() => synch.Checked = true);
-                Ui.Run(() => Tree(first).SelectedNode = Tree(first).Nodes[1].Nodes[0]);
-                Assert.Equal(@"Communication\CAN bus", Ui.Get(() => Tree(second).SelectedNode.FullPath));
+                Ui.Run(() => Tree(first).SelectedNode = Tree(first).Nodes[1].Nodes[1]);
+                Assert.Equal(@"2 Communication\2.2 PDO", Ui.Get(() => Tree(second).SelectedNode.FullPath));
+                Ui.Run(() => Tree(first).SelectedNode = Tree(first).Nodes[0]);
+                Assert.Equal("1 Drive", Ui.Get(() => Tree(second).SelectedNode.FullPath));
             }
             finally
             {

@@ -346,7 +346,7 @@ namespace CalveRix.Tests
             string file = TestEnv.TempFile("livejobs-network.trc");
             StopAndSave(file);
             Assert.Contains(";   CanNetworktrace", File.ReadAllText(file));
-            Assert.Contains(" 1  Rx        0705 -  8    7F", File.ReadAllText(file));
+            Assert.Contains(" 1  Rx        0705 -  1    7F", File.ReadAllText(file));
         }
 
         static string SdoLine(int row, int ms, string index, int value)

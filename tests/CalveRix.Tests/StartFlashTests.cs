@@ -101,6 +101,7 @@ namespace CalveRix.Tests
         static string Hex(string name, bool bad = false)
         {
             string file = TestEnv.TempFile(name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, ":020000040000FA\r\n:10000000000102030405060708090A0B0C0D0E0F" + (bad ? "00" : "78") + "\r\n:00000001FF\r\n");
             return file;
         }
@@ -240,7 +241,7 @@ namespace CalveRix.Tests
             Section("btnFlashing");
             try
             {
-                Flash(node.idNode, Hex("RSM0999A_app.hex"));
+                Flash(node.idNode, Hex(Version5 + "/RSM0999A_app.hex"));
                 Assert.IsNotType<FlashDialog>(Ui.Dialog());
                 Ui.Answer(DialogResult.Cancel);
 
@@ -284,6 +285,7 @@ namespace CalveRix.Tests
         public void AFileGivenOnTheCommandLineOpensAtStart()
         {
             string file = TestEnv.SavedDcf("5", "start_cmdline.dcf");
+            Section("btnParameters");
             // A second controller joined to the window, as MainForm makes it; its subscriptions
             // are taken back afterwards so the window's own controller stays the only one.
             FieldInfo[] handlers = typeof(EventHandlers).GetFields(BindingFlags.Public | BindingFlags.Static);

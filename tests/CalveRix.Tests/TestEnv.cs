@@ -61,6 +61,8 @@ namespace CalveRix.Tests
         /// <summary>Opens a file the way the tool bar's Open and the command line do, and returns its node.</summary>
         public static DeviceNode Open(string file)
         {
+            // The tests run in any order; Open reads no parameter file in the live data and graph sections.
+            Ui.Run(() => ((Button)App.Controls.Find("btnParameters", true)[0]).PerformClick());
             Ui.Run(() => EventHandlers.onBtnOpenClick?.Invoke(file, EventArgs.Empty));
             DeviceNode node = Globals.globalDeviceList.Find(x => x.fileName == file);
             if (node == null) throw new Exception("the file did not open: " + Ui.Get(() => App.Controls.Find("lblMessage", true)[0].Text));
@@ -85,10 +87,18 @@ namespace CalveRix.Tests
         {
             ManualResetEvent ready = new ManualResetEvent(false);
             Control control = null;
+            Exception failed = null;
             Thread thread = new Thread(() =>
             {
-                control = new Control();
-                IntPtr handle = control.Handle;
+                try
+                {
+                    control = new Control();
+                    IntPtr handle = control.Handle;
+                }
+                catch (Exception e)
+                {
+                    failed = e;
+                }
                 ready.Set();
                 Application.Run();
             });
@@ -96,6 +106,8 @@ namespace CalveRix.Tests
             thread.IsBackground = true;
             thread.Start();
             ready.WaitOne();
+            if (failed != null)
+                throw new Exception("the UI thread did not start", failed);
             marshal = control;
         }
 

@@ -513,7 +513,7 @@ namespace CalveRix.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No online node available for this operation..
+        ///   Looks up a localized string similar to No online node is available or open for this operation..
         /// </summary>
         internal static string str00036 {
             get {
@@ -972,7 +972,7 @@ namespace CalveRix.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No CANopen node answered. Scan for classic nodes? This stops all nodes on the bus..
+        ///   Looks up a localized string similar to Scan the bus for classic nodes? This stops all nodes on the bus..
         /// </summary>
         internal static string str00103 {
             get {

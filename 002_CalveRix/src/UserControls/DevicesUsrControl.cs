@@ -271,7 +271,7 @@ namespace CalveRix.UserControls
         private static string BuildDescription(DeviceNode deviceNode)
         {
             string name = deviceNode.fileName ?? "";
-            name = name.Substring(name.LastIndexOf("\\") + 1);
+            name = System.IO.Path.GetFileName(name);
             return deviceNode.nodeType == NODE_ONLINE ? "Node " + deviceNode.canNode + " - " + name : name;
         }
 

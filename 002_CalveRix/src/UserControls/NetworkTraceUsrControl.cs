@@ -202,7 +202,7 @@ namespace CalveRix.UserControls
                             // "         1.500".
                             string sTime = Math.Round((decimal)(data.timeSpan - startTime).TotalMilliseconds, 3).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture).PadLeft(14);
 
-                            liveDataRec.Append(progressive + sTime + " 1  Rx    " + nodeId + " -  8    " + sData + "\n");
+                            liveDataRec.Append(progressive + sTime + " 1  Rx    " + nodeId + " -  " + data.nOfBytes.ToString() + "    " + sData + "\n");
                             rowIndex += 1;
 
                             // lineTrace is local to this run, so the text box restarts empty after

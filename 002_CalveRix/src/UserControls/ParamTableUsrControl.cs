@@ -620,6 +620,8 @@ namespace CalveRix.UserControls
                     dataGridViewRow.Cells["ParameterValue"].ReadOnly = true;
                     dataGridViewRow.Cells["ParameterValue"].Style.ForeColor = Color.Blue;
                 }
+
+            dgvParams.Invalidate();
         }
 
         // auth data:
