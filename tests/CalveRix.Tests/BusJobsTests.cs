@@ -43,11 +43,6 @@ namespace CalveRix.Tests
             return Ui.Get(() => App.Controls.Find("lblAuthLevel", true)[0].Text);
         }
 
-        static void Section(string button)
-        {
-            Ui.Run(() => ((Button)App.Controls.Find(button, true)[0]).PerformClick());
-        }
-
         static void Connect()
         {
             Ui.Run(() => EventHandlers.onBtnConnectClick?.Invoke(null, EventArgs.Empty));
@@ -241,7 +236,7 @@ namespace CalveRix.Tests
         public void ScanListsTheOnlineNodesMarksADuplicatedNumberAndAsksBeforeClassic()
         {
             string twin = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_6_BUS-TWIN.txt");
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             try
             {
                 Scan(0);
@@ -272,7 +267,7 @@ namespace CalveRix.Tests
             // Node 44 answers the scan but its settings come back empty.
             string empty = Path.Combine(Bus, "canopen_44_BUS-EMPTY.txt");
             File.WriteAllText(empty, "");
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             try
             {
                 Scan(0);
@@ -321,7 +316,7 @@ namespace CalveRix.Tests
         {
             string canopenFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_41_BUS-WRITE.txt");
             string classicFile = AddNode("classic_7_DCM-SIM.txt", "classic_42_BUS-WRITE.txt");
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             try
             {
                 Scan(0);
@@ -358,7 +353,7 @@ namespace CalveRix.Tests
             ini["2000"]["DMCxyz Max"] = "0x2710";
             string file = TestEnv.TempFile("busjobs-wider.dcf");
             IOProvider.SaveFileToDisk(new DeviceNode { dcfData = ini, deviceElements = new List<DeviceElement>() }, file);
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             DeviceNode node = TestEnv.Open(file);
 
             Edit(node, "0x2000", "8000");
@@ -380,7 +375,7 @@ namespace CalveRix.Tests
             // Node 43 has no RPDO8: a new node number rewrites every COB-ID, and it refuses 0x1407.
             string file = Path.Combine(Bus, "canopen_43_BUS-NORPDO8.txt");
             File.WriteAllText(file, Regex.Replace(File.ReadAllText(Path.Combine(Bus, "canopen_6_RENVAREL-SIM2.txt")), @"\[1407sub\d\][^\[]*", ""));
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             try
             {
                 Scan(0);
@@ -400,7 +395,7 @@ namespace CalveRix.Tests
         [Fact]
         public void AClassicWriteWhoseNodesCannotBeStoppedIsNotReportedAsWritten()
         {
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             Scan(2);
             DeviceNode node = Online("7");
             Read(node, DialogResult.OK);
@@ -424,7 +419,7 @@ namespace CalveRix.Tests
         public void ASectionOfAFileIsWrittenToTheOnlineNodeChosen()
         {
             string destinationFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_41_BUS-SECTION.txt");
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             try
             {
                 Scan(0);
@@ -456,7 +451,7 @@ namespace CalveRix.Tests
             Assert.Equal(0, providers.ComProvider.FetchDeviceClassic("COM3", "7", ref data, ref error));
             string file = TestEnv.TempFile("busjobs-classic.renvarel");
             IOProvider.SaveFileToDisk(new DeviceNode { renvarelData = data, deviceElements = new List<DeviceElement>() }, file);
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             try
             {
                 Scan(0);
@@ -487,11 +482,11 @@ namespace CalveRix.Tests
             {
                 File.WriteAllText(Auth, "2");
                 Connect();
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
                 Scan(0);
                 DeviceNode node = Online("5");
                 Read(node);
-                Section("btnLiveData");
+                TestEnv.Section("btnLiveData");
                 Ui.Run(() => EventHandlers.onDescriptionDoubleClick?.Invoke(node.idNode, EventArgs.Empty));
                 Ui.Run(() => ((ToolStrip)App.MenuUsrControl.Controls.Find("toolStrip", true)[0]).Items["tsBtnRec"].PerformClick());
                 Assert.Equal(1, Globals.recInProgress);
@@ -515,14 +510,14 @@ namespace CalveRix.Tests
                 File.WriteAllText(Ports, "COM3\n");
                 Settle();
                 Connect();
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
             }
         }
 
         [Fact]
         public void UnpluggingWhileNothingIsRecordedAsksNothing()
         {
-            Section("btnLiveData");
+            TestEnv.Section("btnLiveData");
             try
             {
                 File.WriteAllText(Ports, "");
@@ -535,14 +530,14 @@ namespace CalveRix.Tests
                 File.WriteAllText(Ports, "COM3\n");
                 Settle();
                 Connect();
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
             }
         }
 
         [Fact]
         public void ALevelChangeReachesTheOpenTablesAndCellsAboveTheLevelStayLocked()
         {
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             DeviceNode node = TestEnv.Open(TestEnv.SavedDcf("5", "busjobs-level.dcf"));
             DataGridView grid = Grid(node);
             Assert.True(Ui.Get(() => Row(grid, "0x2002").Cells["ParameterValue"].ReadOnly));

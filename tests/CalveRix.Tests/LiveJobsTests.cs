@@ -20,11 +20,6 @@ namespace CalveRix.Tests
     {
         static MainForm App => TestEnv.App;
 
-        static void Section(string button)
-        {
-            Ui.Run(() => ((Button)App.Controls.Find(button, true)[0]).PerformClick());
-        }
-
         static ToolStripItem Tool(string name)
         {
             return Ui.Get(() => ((ToolStrip)App.MenuUsrControl.Controls.Find("toolStrip", true)[0]).Items[name]);
@@ -58,7 +53,7 @@ namespace CalveRix.Tests
             DeviceNode node = find();
             if (read && node.pdoElement.Count == 0)
             {
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
                 Ui.Run(() => EventHandlers.onDownloadClick?.Invoke(node.idNode, EventArgs.Empty));
                 Until(() => Globals.readingStatus == 0 && node.pdoElement.Count > 0, 20000);
             }
@@ -68,7 +63,7 @@ namespace CalveRix.Tests
         /// <summary>Opens a DCF saved from the simulated node 5 with some objects changed (section, value pairs).</summary>
         static DeviceNode FileNode(string name, params string[] changes)
         {
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             IniParser.Model.IniData ini = new IniParser.Model.IniData();
             string error = "";
             Assert.Equal(0, providers.ComProvider.FetchDevice("COM3", "5", ref ini, ref error));
@@ -155,7 +150,7 @@ namespace CalveRix.Tests
         public void LiveDataPollsDroppedVariablesPausesStopsAndSavesTheTrace()
         {
             DeviceNode node = Online("5");
-            Section("btnLiveData");
+            TestEnv.Section("btnLiveData");
             LiveDataUsrControl section = App.LiveDataUsrControl;
             LiveDataTableUsrControl table = Table<LiveDataTableUsrControl>(section, node);
             Control panel = Ui.Get(() => table.Controls.Find("pnlMain", true)[0]);
@@ -203,7 +198,7 @@ namespace CalveRix.Tests
             DeviceNode node = FileNode("livejobs-template.dcf", "2A03", "0x" + number.ToString("X"));
             try
             {
-                Section("btnLiveData");
+                TestEnv.Section("btnLiveData");
                 LiveDataUsrControl live = App.LiveDataUsrControl;
                 Drop(live, Ui.Get(() => Table<LiveDataTableUsrControl>(live, node).Controls.Find("pnlMain", true)[0]), "0x2101");
                 string sld = TestEnv.TempFile("livejobs-template.sld");
@@ -220,7 +215,7 @@ namespace CalveRix.Tests
                 Assert.Equal("0x2101", Row(panel, "0x2101").LblIndex.Text);
                 Ui.Run(() => live.RemoveTable(node.idNode));
 
-                Section("btnAdvLiveData");
+                TestEnv.Section("btnAdvLiveData");
                 AdvLiveDataUsrControl adv = App.AdvLiveDataUsrControl;
                 AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(adv, node);
                 Drop(adv, table.ReceiveControl, "0x2103");
@@ -250,7 +245,7 @@ namespace CalveRix.Tests
         public void AdvancedLiveDataRecordsThePdosOfTheOperationalNodesAndSavesTraceAndSym()
         {
             DeviceNode node = Online("5");
-            Section("btnAdvLiveData");
+            TestEnv.Section("btnAdvLiveData");
             AdvLiveDataUsrControl section = App.AdvLiveDataUsrControl;
             AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(section, node);
             Control transmit = Ui.Get(() => table.Controls.Find("pnlTransmit", true)[0]);
@@ -283,7 +278,7 @@ namespace CalveRix.Tests
         public void PlaySendsTheRxPdoWithEditedValuesAndStopPlayAsksForPreOperational()
         {
             DeviceNode node = Online("5");
-            Section("btnAdvLiveData");
+            TestEnv.Section("btnAdvLiveData");
             AdvLiveDataUsrControl section = App.AdvLiveDataUsrControl;
             AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(section, node);
             try
@@ -324,7 +319,7 @@ namespace CalveRix.Tests
         {
             DeviceNode node5 = Online("5", false);
             DeviceNode node6 = Online("6", false);
-            Section("btnAdvLiveData");
+            TestEnv.Section("btnAdvLiveData");
             Click("tsBtnOperational");
             Assert.True(Operational(node5) && Operational(node6));
             Click("tsBtnPreOperational");
@@ -337,7 +332,7 @@ namespace CalveRix.Tests
         public void NetworkTraceShowsTheBusFramesAndSavesThemOnStop()
         {
             Online("5", false);
-            Section("btnNetworkTrace");
+            TestEnv.Section("btnNetworkTrace");
             TextBox text = Ui.Get(() => (TextBox)App.NetworkTraceUsrControl.Controls.Find("txtTrace", true)[0]);
             Click("tsBtnRec");
             Until(() => text.Text.Contains(" -     0705 - 7F"));
@@ -386,7 +381,7 @@ namespace CalveRix.Tests
         [Fact]
         public void GraphPlotsLiveAndAdvancedTracesAndExportsCsvAndScreenshot()
         {
-            Section("btnGraph");
+            TestEnv.Section("btnGraph");
             Click("tsBtnCsv");
             Assert.Equal(Resources.str00077, Status());
 
@@ -447,7 +442,7 @@ namespace CalveRix.Tests
         {
             string bus = Environment.GetEnvironmentVariable("DONGLE_SIM_DIR");
             string[] copies = Enumerable.Range(10, 5).Select(n => Path.Combine(bus, "canopen_" + n + "_LIMIT.txt")).ToArray();
-            Section("btnLiveData");
+            TestEnv.Section("btnLiveData");
             LiveDataUsrControl section = App.LiveDataUsrControl;
             Func<List<DeviceNode>> online = () => Globals.globalDeviceList.Where(x => x.nodeType == 1).ToList();
             try
@@ -484,7 +479,7 @@ namespace CalveRix.Tests
             // A file node (number 9, free COB-IDs) whose RPDO1 is the 29-bit frame 0x205; the
             // simulated node 5 takes it as its own RPDO1, whose 29-bit id matches.
             DeviceNode node = FileNode("livejobs-extended.dcf", "2A03", "0x9", "2A06", "0x2", "1400sub1", "0x20000205");
-            Section("btnAdvLiveData");
+            TestEnv.Section("btnAdvLiveData");
             AdvLiveDataUsrControl section = App.AdvLiveDataUsrControl;
             AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(section, node);
             try

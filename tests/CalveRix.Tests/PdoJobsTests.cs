@@ -20,11 +20,6 @@ namespace CalveRix.Tests
             Assert.NotNull(TestEnv.App);
         }
 
-        static void Section(string button)
-        {
-            Ui.Run(() => ((Button)App.Controls.Find(button, true)[0]).PerformClick());
-        }
-
         static string Message()
         {
             return App.Controls.Find("lblMessage", true)[0].Text;
@@ -147,7 +142,7 @@ namespace CalveRix.Tests
         public void TableShowsTheSixteenPdosAsTheDcfHasThem()
         {
             DeviceNode node = TestEnv.Open(TestEnv.SavedDcf("5", "pdo-show.dcf"));
-            Section("btnPdo");
+            TestEnv.Section("btnPdo");
             PdoDetailsUsrControl table = Table(node);
             Assert.Equal(16, Ui.Get(() => Find<TreeView>(table, "treePdo").Nodes.Count));
 
@@ -166,7 +161,7 @@ namespace CalveRix.Tests
         public void EditsMarkTheNodeAndTheParameterTableFollows()
         {
             DeviceNode node = TestEnv.Open(TestEnv.SavedDcf("5", "pdo-edit.dcf"));
-            Section("btnPdo");
+            TestEnv.Section("btnPdo");
             PdoDetailsUsrControl table = Table(node);
             SetIdType(table, 2);
             Assert.True(node.modifiedPdo);
@@ -210,7 +205,7 @@ namespace CalveRix.Tests
         public void SaveAllWritesThePdosAndTheFileOpensAgainAsEdited()
         {
             DeviceNode node = TestEnv.Open(TestEnv.SavedDcf("5", "pdo-save.dcf"));
-            Section("btnPdo");
+            TestEnv.Section("btnPdo");
             PdoDetailsUsrControl table = Table(node);
             SetIdType(table, 1);
             Ui.Run(() => EventHandlers.onSaveClick?.Invoke(node.idNode, EventArgs.Empty));
@@ -239,7 +234,7 @@ namespace CalveRix.Tests
             IniData original = Fetch("6");
             try
             {
-                Section("btnPdo");
+                TestEnv.Section("btnPdo");
                 DeviceNode node = ReadOnline("6");
                 PdoDetailsUsrControl table = Table(node);
                 SetIdType(table, 2);
@@ -277,7 +272,7 @@ namespace CalveRix.Tests
             try
             {
                 DeviceNode online = ReadOnline("6");
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
                 Ui.Run(() =>
                 {
                     DataGridView grid = Find<DataGridView>(App.ParamUsrControl.Panel2.Controls.OfType<ParamTableUsrControl>().Single(x => x.IdNode == online.idNode), "dgvParams");
@@ -287,7 +282,7 @@ namespace CalveRix.Tests
                     grid.EndEdit();
                 });
                 Assert.True(online.modifiedParam);
-                Section("btnPdo");
+                TestEnv.Section("btnPdo");
 
                 Ui.Post(() => EventHandlers.onWriteBmsClick?.Invoke(file.idNode, EventArgs.Empty));
                 ChooseNode("6");

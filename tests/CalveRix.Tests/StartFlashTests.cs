@@ -33,11 +33,6 @@ namespace CalveRix.Tests
             return Ui.Get(() => App.Controls.Find("lblMessage", true)[0].Text);
         }
 
-        static void Section(string button)
-        {
-            Ui.Run(() => ((Button)App.Controls.Find(button, true)[0]).PerformClick());
-        }
-
         static IEnumerable<Control> All(Control control)
         {
             foreach (Control child in control.Controls)
@@ -215,7 +210,7 @@ namespace CalveRix.Tests
             DeviceNode node = TestEnv.Open(TestEnv.SavedDcf("5", "start_log.dcf"));
             try
             {
-                Section("btnLogViewer");
+                TestEnv.Section("btnLogViewer");
                 string[] codes = Ui.Get(() =>
                 {
                     LogViewerTableUsrControl table = All(App.LogViewerUsrControl).OfType<LogViewerTableUsrControl>().Single(x => x.IdNode == node.idNode);
@@ -226,7 +221,7 @@ namespace CalveRix.Tests
             }
             finally
             {
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
                 Ui.Run(() => EventHandlers.onNodeCloseClick?.Invoke(node.idNode, EventArgs.Empty));
             }
         }
@@ -238,7 +233,7 @@ namespace CalveRix.Tests
             DeviceNode node = Online("5");
             Ui.Post(() => EventHandlers.onDownloadClick?.Invoke(node.idNode, EventArgs.Empty));
             Assert.True(Ui.WaitFor(() => Globals.readingStatus == 0 && node.aboutElement.Count > 0));
-            Section("btnFlashing");
+            TestEnv.Section("btnFlashing");
             try
             {
                 Flash(node.idNode, Hex(Version5 + "/RSM0999A_app.hex"));
@@ -256,7 +251,7 @@ namespace CalveRix.Tests
             }
             finally
             {
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
             }
         }
 
@@ -269,7 +264,7 @@ namespace CalveRix.Tests
             {
                 Scan();
                 DeviceNode node = Online("28");
-                Section("btnFlashing");
+                TestEnv.Section("btnFlashing");
                 Flash(node.idNode, Hex("RSM0999A_boot.hex"));
                 Assert.True(Ui.WaitFor(() => GlobalFunctions.GetNode(node.idNode) == null, 20000));
                 Assert.True(Ui.Get(() => Globals.comPort.connected));
@@ -277,7 +272,7 @@ namespace CalveRix.Tests
             finally
             {
                 File.Delete(file);
-                Section("btnParameters");
+                TestEnv.Section("btnParameters");
             }
         }
 
@@ -285,7 +280,7 @@ namespace CalveRix.Tests
         public void AFileGivenOnTheCommandLineOpensAtStart()
         {
             string file = TestEnv.SavedDcf("5", "start_cmdline.dcf");
-            Section("btnParameters");
+            TestEnv.Section("btnParameters");
             // A second controller joined to the window, as MainForm makes it; its subscriptions
             // are taken back afterwards so the window's own controller stays the only one.
             FieldInfo[] handlers = typeof(EventHandlers).GetFields(BindingFlags.Public | BindingFlags.Static);

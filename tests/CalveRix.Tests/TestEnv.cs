@@ -62,11 +62,17 @@ namespace CalveRix.Tests
         public static DeviceNode Open(string file)
         {
             // The tests run in any order; Open reads no parameter file in the live data and graph sections.
-            Ui.Run(() => ((Button)App.Controls.Find("btnParameters", true)[0]).PerformClick());
+            Section("btnParameters");
             Ui.Run(() => EventHandlers.onBtnOpenClick?.Invoke(file, EventArgs.Empty));
             DeviceNode node = Globals.globalDeviceList.Find(x => x.fileName == file);
             if (node == null) throw new Exception("the file did not open: " + Ui.Get(() => App.Controls.Find("lblMessage", true)[0].Text));
             return node;
+        }
+
+        /// <summary>Opens a section from its button on the left, as a click does.</summary>
+        public static void Section(string button)
+        {
+            Ui.Run(() => ((Button)App.Controls.Find(button, true)[0]).PerformClick());
         }
 
         static string FindRoot()
