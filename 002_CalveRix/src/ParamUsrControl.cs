@@ -121,10 +121,10 @@ namespace CalveRix
                 return -1;
             }
 
-            // The title is the file name with the folder part after the last backslash removed.
-            selectedParamTableUsrControl.LblTitle.Text = deviceNode.fileName.Substring(deviceNode.fileName.LastIndexOf("\\") + 1);
+            // The title is the file name without its folder part.
+            selectedParamTableUsrControl.LblTitle.Text = System.IO.Path.GetFileName(deviceNode.fileName);
             devicesUsrControl.SetSaveIconVisible(idNode, false);
-            devicesUsrControl.SetDescription(idNode, deviceNode.fileName.Substring(deviceNode.fileName.LastIndexOf("\\") + 1));
+            devicesUsrControl.SetDescription(idNode, System.IO.Path.GetFileName(deviceNode.fileName));
             deviceNode.modifiedParam = false;
             EventHandlers.onShowMessage?.Invoke(new Message() { text = deviceNode.fileName + " " + Properties.Resources.str00040 + " " + Properties.Resources.str00003, errorLevel = 0 }, null); 
 

@@ -223,6 +223,7 @@ namespace CalveRix.Tests
             Edit(dcf, "0x2000", "2555");
             Ui.Run(() => EventHandlers.onSaveClick?.Invoke(dcf.idNode, EventArgs.Empty));
             Assert.False(dcf.modifiedParam);
+            Assert.Equal("files-save.dcf", Ui.Get(() => App.DevicesUsrControl.GetNodeList().Single(x => x.IdNode == dcf.idNode).LblDescription.Text));
 
             DeviceNode classic = TestEnv.Open(SavedRenvarel("files-save.renvarel"));
             Edit(classic, "1050", "312");

@@ -90,9 +90,8 @@ namespace CalveRix.UserControls
                 ? "Node " + this._deviceNode.canNode + " - "
                 : string.Empty;
 
-            // LastIndexOf gives -1 when there is no backslash, so +1 starts at 0 and keeps the
-            // whole name. "C:\cfg\a.ini" becomes "a.ini".
-            this.lblTitle.Text = nodeNum + this._deviceNode.fileName.Substring(this._deviceNode.fileName.LastIndexOf("\\") + 1);
+            // The file name without its folder part: "C:\cfg\a.ini" becomes "a.ini".
+            this.lblTitle.Text = nodeNum + System.IO.Path.GetFileName(this._deviceNode.fileName);
 
             if (this._deviceNode.corrupted)
             {

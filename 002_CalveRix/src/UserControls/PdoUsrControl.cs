@@ -159,11 +159,9 @@ namespace CalveRix.UserControls
                 EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00004 + " " + node.fileName, errorLevel = 1 }, null);
                 return -1;
             }
-            // LastIndexOf returns -1 when there is no backslash, so +1 gives 0 and the whole name
-            // is shown.
-            pdoDetailsUsrControl.LblTitle.Text = node.fileName.Substring(node.fileName.LastIndexOf("\\") + 1);
+            pdoDetailsUsrControl.LblTitle.Text = System.IO.Path.GetFileName(node.fileName);
             devicesUsrControl.SetSaveIconVisible(idNode, false);
-            devicesUsrControl.SetDescription(idNode, node.fileName.Substring(node.fileName.LastIndexOf("\\") + 1));
+            devicesUsrControl.SetDescription(idNode, System.IO.Path.GetFileName(node.fileName));
             node.modifiedPdo = false;
             EventHandlers.onPDOSaved?.Invoke(idNode, null);
             EventHandlers.onShowMessage?.Invoke(new Message { text = node.fileName + " " + Properties.Resources.str00041 + " " + Properties.Resources.str00003, errorLevel = 0 }, null);
