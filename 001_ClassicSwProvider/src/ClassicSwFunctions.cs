@@ -42,9 +42,8 @@ namespace ClassicSwProvider
                     Byte menuNo = (Byte)(Convert.ToByte(fileString.Substring(offset, 2), 16) + 1);
                     offset = offset + 2;
 
-                    // Convert.ToByte throws for a 16-bit menu id above 0xFF, and the catch below
-                    // then makes the whole decode return false.
-                    string menuId = Convert.ToByte(fileString.Substring(offset + 2, 2) + fileString.Substring(offset, 2), 16).ToString();
+                    // The menu id is a 16-bit field, as EncodeRENVARELFile writes it.
+                    string menuId = Convert.ToInt32(fileString.Substring(offset + 2, 2) + fileString.Substring(offset, 2), 16).ToString();
                     offset = offset + 4;
 
                     Byte numOfItems = Convert.ToByte(fileString.Substring(offset, 2), 16);
@@ -233,22 +232,23 @@ namespace ClassicSwProvider
                     fileString = fileString + s.Substring(2) + s.Substring(0, 2);
                     fileString = fileString + renvarelElement.parameterFormat.ToString("X2");
 
-                    // The value is multiplied back by the same divisor the decoder used.
-                    // Convert.ToInt16 rounds to the nearest integer and throws above 32767. In
-                    // that case the catch returns false, so unsigned values from 32768 to 65535
-                    // cannot be written back.
-                    s = Convert.ToInt16(renvarelElement.parameterValue * divideValue).ToString("X4");
+                    // The value is multiplied back by the same divisor the decoder used, and
+                    // written signed when format flag 64 is set, else unsigned, as the decoder
+                    // reads it. The conversion rounds to the nearest integer and throws for a
+                    // value outside 16 bits; the catch then returns false.
+                    bool signedValue = (renvarelElement.parameterFormat & 64) == 64;
+                    s = signedValue ? Convert.ToInt16(renvarelElement.parameterValue * divideValue).ToString("X4") : Convert.ToUInt16(renvarelElement.parameterValue * divideValue).ToString("X4");
 
                     fileString = fileString + s.Substring(2) + s.Substring(0, 2);
                     fileString = fileString + renvarelElement.authCode.ToString("X2");
 
-                    s = Convert.ToInt16(renvarelElement.minValue * divideValue).ToString("X4");
+                    s = signedValue ? Convert.ToInt16(renvarelElement.minValue * divideValue).ToString("X4") : Convert.ToUInt16(renvarelElement.minValue * divideValue).ToString("X4");
                     fileString = fileString + s.Substring(2) + s.Substring(0, 2);
 
-                    s = Convert.ToInt16(renvarelElement.maxValue * divideValue).ToString("X4");
+                    s = signedValue ? Convert.ToInt16(renvarelElement.maxValue * divideValue).ToString("X4") : Convert.ToUInt16(renvarelElement.maxValue * divideValue).ToString("X4");
                     fileString = fileString + s.Substring(2) + s.Substring(0, 2);
 
-                    s = Convert.ToInt16(renvarelElement.stepSize * divideValue).ToString("X4");
+                    s = Convert.ToUInt16(renvarelElement.stepSize * divideValue).ToString("X4");
                     fileString = fileString + s.Substring(2) + s.Substring(0, 2);
                 }
 
@@ -259,9 +259,9 @@ namespace ClassicSwProvider
                 {
                     // The key is padded to 6 characters to match the decoder's fixed key width.
                     // The value is written as it is, so its length is what keeps the 25-byte
-                    // record size the decoder expects. Encoding.Default depends on the machine's
-                    // code page.
-                    byte[] b = Encoding.Default.GetBytes(renvarelAbout.key.PadRight(6) + renvarelAbout.value);
+                    // record size the decoder expects. Latin-1 writes each character as the one
+                    // byte the decoder reads it from.
+                    byte[] b = Encoding.GetEncoding(28591).GetBytes(renvarelAbout.key.PadRight(6) + renvarelAbout.value);
                     fileString = fileString + BitConverter.ToString(b).Replace("-", "");
                 }
 
@@ -464,10 +464,9 @@ namespace ClassicSwProvider
                                     c.value = ConvertMacros.ScalingFactor(convert2Process.value);
                                     break;
                                 case Constants.NODE_NUMBER:
-                                    // This reads id1111 without a null check, so it throws when
-                                    // index 1111 is absent from the input. The +48 applies only
-                                    // when CANopen-compatible and 1111 is not 4.
-                                    if (IsCANOpenCompatible && id1111.value != (float)4)
+                                    // The +48 applies only when CANopen-compatible and 1111 is
+                                    // present and not 4.
+                                    if (IsCANOpenCompatible && id1111 != null && id1111.value != (float)4)
                                     {
                                         c.value = convert2Process.value + 48;
                                     } else

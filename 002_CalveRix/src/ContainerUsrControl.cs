@@ -200,8 +200,8 @@ namespace CalveRix
                 do
                 {
                     // col holds the row count, ceil(numVisible / j) for j columns. For 5 views in
-                    // 800x400 (ratio 2): j=1 gives 1x5 (0.2), and j=2 gives 2 columns by 3 rows
-                    // (0.67), which wins. The loop then stops because j=3 is not below 3 rows.
+                    // 800x400 (ratio 2): j=1 gives 1x5 (0.2), j=3 gives 3 columns by 2 rows (1.5),
+                    // and j=4 gives 4 by 2 (2.0), which wins. Every count up to numVisible is tried.
                     col = (numVisible + j - 1) / j;
                     float aspectRatio = (float)j / (float)col;
 
@@ -214,7 +214,7 @@ namespace CalveRix
 
                     j++;
                 }
-                while (j < col);
+                while (j <= numVisible);
 
                 int i = 0;
                 foreach (var itemList in devicesUsrControl.GetNodeList().AsEnumerable().Reverse())
@@ -251,14 +251,18 @@ namespace CalveRix
                 {
                     item.PnlTitle.BackColor = Color.FromArgb(255, 0, 115, 181);
                     item.LblTitle.ForeColor = Color.White;
-                    item.LblTitle.Font = new Font(item.LblTitle.Font, FontStyle.Bold);
+                    Font font = item.LblTitle.Font;
+                    item.LblTitle.Font = new Font(font, FontStyle.Bold);
+                    font.Dispose();
                     item.BringToFront();
                 }
                 else
                 {
                     item.PnlTitle.BackColor = Color.FromArgb(255, 176, 196, 222);
                     item.LblTitle.ForeColor = Color.Black;
-                    item.LblTitle.Font = new Font(item.LblTitle.Font, FontStyle.Regular);
+                    Font font = item.LblTitle.Font;
+                    item.LblTitle.Font = new Font(font, FontStyle.Regular);
+                    font.Dispose();
                 }
             }
 

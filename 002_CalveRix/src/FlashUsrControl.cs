@@ -143,6 +143,7 @@ namespace CalveRix
                 // After a successful flash the node is closed before the reconnect below.
                 EventHandlers.onNodeCloseClick?.Invoke(nodeToSend.idNode, null);
             }
+            form.Dispose();
             EventHandlers.onBtnConnectClick?.Invoke(null, null);
         }
 

@@ -14,6 +14,7 @@ namespace CalveRix
             // PBKDF2 with 1000 iterations and the fixed class salt, producing a 20-byte key.
             Rfc2898DeriveBytes pbkdf = new Rfc2898DeriveBytes(sDcfFile, salt, 1000);
             byte[] dcfHash = pbkdf.GetBytes(20);
+            pbkdf.Dispose();
 
             // Layout is 10 salt bytes followed by 20 key bytes, 30 bytes in all, which gives 40
             // Base64 characters.
@@ -33,13 +34,14 @@ namespace CalveRix
 
         public static string HashString(string plainString, byte[] salt)
         {
-            Rfc2898DeriveBytes pbkdf = new Rfc2898DeriveBytes(plainString, salt, 1000);
+            Rfc2898DeriveBytes pbkdf = new Rfc2898DeriveBytes(plainString, salt, 600000, HashAlgorithmName.SHA256);
             byte[] pHash = pbkdf.GetBytes(20);
+            pbkdf.Dispose();
 
             // Only the first 10 salt bytes are stored, so a salt longer than 10 bytes cannot be
-            // recovered from the output.
+            // recovered from the output; a shorter one (8 bytes at least) is followed by zeros.
             byte[] output = new byte[30];
-            Array.Copy(salt, 0, output, 0, 10);
+            Array.Copy(salt, 0, output, 0, Math.Min(salt.Length, 10));
             Array.Copy(pHash, 0, output, 10, 20);
 
             return Convert.ToBase64String(output);

@@ -56,8 +56,8 @@ namespace CalveRix
         public static int LoadFileFromDisk(ref IniData dcfFile, string filename, ref bool corrupted, ref RENVARELData renvarelData, ref int version)
         {
 
-            // The extension match is case sensitive, so ".RENVAREL" is read through the dcf branch.
-            if (Path.GetExtension(filename) == ".renvarel")
+            // The extension match ignores case, so ".RENVAREL" is read as a renvarel file too.
+            if (Path.GetExtension(filename).ToLower() == ".renvarel")
             {
                 version = 1; //renvarel
                 
@@ -193,7 +193,7 @@ namespace CalveRix
         /// <returns>0 ok; -1 not ok</returns>
         public static int SaveFileToDisk(DeviceNode deviceNode, string filename)
         {
-            if (Path.GetExtension(filename) == ".renvarel")
+            if (Path.GetExtension(filename).ToLower() == ".renvarel")
             {
                 //Copy the values of deviceElements to renvarelData.
 
@@ -413,10 +413,10 @@ namespace CalveRix
 
 
 
-            // The start time is stored both as an OLE Automation date and in readable form. Its
-            // number format follows the current culture.
+            // The start time is stored both as an OLE Automation date, with a decimal point
+            // whatever the culture, and in readable form.
             string traceString = ";$FILEVERSION=1.3\n" +
-                                    ";$STARTTIME=" + startTime.ToOADate().ToString() + "\n" +
+                                    ";$STARTTIME=" + startTime.ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture) + "\n" +
                                     ";\n" +
                                     ";   " + saveFileDialog.FileName + "\n" +
                                     ";   Start time: " + startTime.ToString("yyyy-MM-dd HH:mm:ss.fff.ffff") + "\n";

@@ -253,8 +253,15 @@ namespace CalveRix {
             string canNode;
             // Version 0 files take the CAN node from the hex ParameterValue of section 2A03; other
             // versions take it from the element with index 1059, or use "0" when it is missing. A
-            // missing 2A03 section in a version 0 file throws here.
+            // version 0 file without a 2A03 section is reported as a file that could not be read.
             if (version == VERSION_0) {
+                if (iniFile.Sections.GetSectionData("2A03") == null) {
+                    EventHandlers.onShowMessage?.Invoke(new Message {
+                        text = Properties.Resources.str00005,
+                        errorLevel = MESSAGE_WARNING
+                    }, null);
+                    return;
+                }
                 canNode = UtilityFunctions.HexToUInt(iniFile.Sections.GetSectionData("2A03").Keys["ParameterValue"]).ToString();
             } else {
                 var tmpRENVARELElement = renvarelData.RENVARELElements.Find(x => x.indexValue == "1059");
@@ -291,7 +298,7 @@ namespace CalveRix {
                 paramUsrControl.AddTable(deviceNode.idNode, null);
             }
             catch {
-                RemoveNodeFromList(deviceNode.idNode);
+                DoRemoveNodeFromList(deviceNode.idNode);
                 EventHandlers.onShowMessage?.Invoke(new Message {
                     text = Properties.Resources.str00016,
                     errorLevel = MESSAGE_WARNING
@@ -307,7 +314,7 @@ namespace CalveRix {
                 }
             }
             catch (Exception ex) {
-                RemoveNodeFromList(deviceNode.idNode);
+                DoRemoveNodeFromList(deviceNode.idNode);
                 EventHandlers.onShowMessage?.Invoke(new Message {
                     text = Properties.Resources.str00024 + ex.Message + Properties.Resources.str00025,
                     errorLevel = MESSAGE_WARNING
@@ -447,7 +454,7 @@ namespace CalveRix {
                 }
 
                 // There is no error, we update the device tree
-                if (result == FUNC_OK) {
+                if (result == FUNC_OK && !token.IsCancellationRequested) {
                     // First we remove the every device already scanned
                     for (int i = Globals.globalDeviceList.Count - 1; i >= 0; i--) {
                         // Walks the list backwards because DoRemoveNodeFromList takes nodes out of

@@ -145,6 +145,7 @@ namespace CalveRix
             {
                 MessageBox.Show(Resources.str00021, Resources.str00010, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.Exit();
+                return;
             }
 
             if (update && MessageBox.Show(Resources.str00123, Resources.str00124, MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
@@ -164,10 +165,14 @@ namespace CalveRix
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Each question is asked once, and none after the user has cancelled.
+            bool askedChanges = false;
+            bool askedReading = false;
             Globals.globalDeviceList.ForEach(delegate (DeviceNode node)
             {
-                if (node.modifiedParam || node.modifiedPdo)
+                if (!e.Cancel && !askedChanges && (node.modifiedParam || node.modifiedPdo))
                 {
+                    askedChanges = true;
                     if (MessageBox.Show(Resources.str00009, Resources.str00010, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                     {
                         e.Cancel = true;
@@ -175,8 +180,9 @@ namespace CalveRix
                 }
 
                 // If someone tries to close the program while device is in recording, pop up message
-                if (Globals.readingStatus == 4)
+                if (!e.Cancel && !askedReading && Globals.readingStatus == 4)
                 {
+                    askedReading = true;
                     if (MessageBox.Show(Resources.str00042, Resources.str00010, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                     {
                         e.Cancel = true;
@@ -197,7 +203,8 @@ namespace CalveRix
                     ComProvider.DisconnectDongle(Globals.comPort.device, true);
             }
 
-            KillAnyZombie();
+            if (!e.Cancel)
+                KillAnyZombie();
         }
 
 

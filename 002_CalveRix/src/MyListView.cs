@@ -10,15 +10,16 @@ namespace CalveRix
     public partial class MyListView : UserControl
     {
         /// <summary>
-        /// Both start false, matching the closed glyph "4" that the designer gives each toggle
-        /// label.
+        /// Both start true, as the nodes added to each list show; the constructor sets the open
+        /// glyph "6" over the closed glyph "4" that the designer gives each toggle label.
         /// </summary>
-        private bool offlineOpenStatus;
-        private bool onlineOpenStatus;
+        private bool offlineOpenStatus = true;
+        private bool onlineOpenStatus = true;
 
         public MyListView()
         {
             InitializeComponent();
+            lblOpenOffline.Text = lblOpenOnline.Text = "6";
         }
 
         /// <summary>
@@ -103,12 +104,16 @@ namespace CalveRix
                     // Same blue as the designer's header text, so the selected entry matches the
                     // section title.
                     item.LblDescription.ForeColor = Color.FromArgb(255, 0, 115, 181);
-                    item.LblDescription.Font = new Font(item.LblDescription.Font, FontStyle.Bold);
+                    Font font = item.LblDescription.Font;
+                    item.LblDescription.Font = new Font(font, FontStyle.Bold);
+                    font.Dispose();
                 }
                 else
                 {
                     item.LblDescription.ForeColor = Color.Black;
-                    item.LblDescription.Font = new Font(item.LblDescription.Font, FontStyle.Regular);
+                    Font font = item.LblDescription.Font;
+                    item.LblDescription.Font = new Font(font, FontStyle.Regular);
+                    font.Dispose();
                 }
             }
         }

@@ -137,11 +137,12 @@ namespace CalveRix
             EventHandlers.onClearMessage?.Invoke(null, null);
             foreach (DeviceNode deviceNode in Globals.globalDeviceList)
             {
-                // Only modified file tables are saved. The first failure stops the loop, so later
-                // files stay unsaved.
+                // Only modified file tables are saved. A cancelled save dialog skips that file; the
+                // first failure stops the loop, so later files stay unsaved.
                 if (deviceNode.nodeType == 0 && deviceNode.modifiedParam)
                 {
                     int iRes = SaveToDisk(deviceNode.idNode);
+                    if (iRes == 1) continue;
                     if (iRes != 0)
                     {
                         EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00004 + " " + deviceNode.fileName, errorLevel = 1 }, null); 
@@ -189,8 +190,6 @@ namespace CalveRix
                 await Task.Run(() => { selectedParamTableUsrControl.ExportToXls(); });
                 devicesUsrControl.CloseLoadingBar();
                 int iRes = IOProvider.SaveXlsFile(providers.ExcelProvider.WorkBook, node.fileName);
-                // The workbook is closed only on the success path; the catch block below closes
-                // the loading bar but does not close the workbook.
                 providers.ExcelProvider.CloseXls();
                 switch (iRes)
                 {
@@ -207,6 +206,7 @@ namespace CalveRix
             catch
             {
                 devicesUsrControl.CloseLoadingBar();
+                if (providers.ExcelProvider.WorkBook != null) providers.ExcelProvider.CloseXls();
                 EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = 1 }, null);
             }
 
@@ -351,10 +351,8 @@ namespace CalveRix
             if (destNode.version == 0)
             {
                 List<ComDataElement> comDataList = new List<ComDataElement>();
-                // comDataList is still empty at this point, so the loading bar duration is always
-                // (int)(0.25 * 10) = 2, whatever BuildWritingList adds afterwards.
-                devicesUsrControl.OpenLoadingBar(3, (int) ((0.25 + 0.061 * comDataList.Count) * 10));
                 CalveRix.UserControls.ParamFunctions.BuildWritingList(node, WriteSectionDialog.SelectedSection, ref comDataList, ref modifiedParamList);
+                devicesUsrControl.OpenLoadingBar(3, (int) ((0.25 + 0.061 * comDataList.Count) * 10));
                 await Task.Run(() => result = CalveRix.providers.ComProvider.WriteDevice(Globals.comPort.device, destNode.canNode, comDataList, ref errDataList));
                 devicesUsrControl.CloseLoadingBar();
                 Globals.readingStatus = 0;
@@ -377,10 +375,8 @@ namespace CalveRix
                 if (result == 0)
                 {
                     List<RenvarelComDataElement> dcmComDataList = new List<RenvarelComDataElement>();
-                    // dcmComDataList is empty here as well, so the loading bar duration is fixed
-                    // at 2.
-                    devicesUsrControl.OpenLoadingBar(3, (int) ((0.25 + 0.061 * dcmComDataList.Count) * 10));
                     CalveRix.UserControls.ParamFunctions.BuildWritingListClassic(node, WriteSectionDialog.SelectedSection, ref dcmComDataList, ref modifiedParamList);
+                    devicesUsrControl.OpenLoadingBar(3, (int) ((0.25 + 0.061 * dcmComDataList.Count) * 10));
                     await Task.Run(() => result = CalveRix.providers.ComProvider.WriteDeviceClassic(Globals.comPort.device, destNode.canNode, dcmComDataList, ref errDataList));
                     devicesUsrControl.CloseLoadingBar();
                 }
@@ -555,6 +551,7 @@ namespace CalveRix
             CalveRix.UserControls.ParamTableUsrControl paramTableUsrControl = (CalveRix.UserControls.ParamTableUsrControl) GetDetailsControl(destIdNode);
             if (paramTableUsrControl != null)
             {
+                CalveRix.UserControls.ParamFunctions.FilterModifiedParamList(ref modifiedParamList, errDataList);
                 CalveRix.UserControls.ParamFunctions.UpdateInifile(destIdNode, modifiedParamList);
                 paramTableUsrControl.SetErrorColor(errDataList);
                 paramTableUsrControl.UpdateGridModifiedValues();

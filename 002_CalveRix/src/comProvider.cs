@@ -137,8 +137,7 @@ namespace CalveRix {
                 StringBuilder sbAuthCode = new System.Text.StringBuilder(msgLength);
                 StringBuilder sbError = new System.Text.StringBuilder(msgLength);
                 // The "//./" prefix turns the port name into a Win32 device path, which is how
-                // names such as COM10 and above must be opened; every dongle call here except
-                // StopLiveData adds it.
+                // names such as COM10 and above must be opened; every dongle call here adds it.
                 int res = IsConnected("//./" + portName, sbVersion, sbAuthCode, sbError);
                 if (res == 0)
                 {
@@ -186,7 +185,7 @@ namespace CalveRix {
                         string buffer = sb.ToString();
                         // Slashes in device names are changed to dashes.
                         buffer = buffer.Replace("/", "-");
-                        do
+                        while (startIndex < buffer.Length)
                         {
                             endIndex = buffer.IndexOf(",", startIndex);
                             string canNode = buffer.Substring(startIndex, endIndex - startIndex);
@@ -198,7 +197,7 @@ namespace CalveRix {
                             DeviceHeader newDevice = new DeviceHeader(canNode, deviceName);
                             deviceList.Add(newDevice);
 
-                        } while (startIndex < buffer.Length);
+                        }
 
                         return 0;
 
@@ -642,7 +641,7 @@ namespace CalveRix {
 
             public static void StopLiveData(string portName, int liveDataType)
             {
-                StopRecording(portName, liveDataType);
+                StopRecording("//./" + portName, liveDataType);
             }
 
             public static string GetDllVersion()
@@ -776,7 +775,7 @@ namespace CalveRix {
             }
             public static int FetchOperationalStatus(string portName, string canNode, ref string nodeStatus)
             {
-                StringBuilder responseBuffer = new System.Text.StringBuilder(10); 
+                StringBuilder responseBuffer = new System.Text.StringBuilder(40); 
                 StringBuilder errMsg = new System.Text.StringBuilder(5000);
                 StringBuilder errString = new System.Text.StringBuilder(50000);
 

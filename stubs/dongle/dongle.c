@@ -1,6 +1,7 @@
 /* Stand-in for DongleProvider.dll, the DLL of the USB CAN dongle (a device), built as
  * libDongleProvider.so. It simulates the dongle and a CAN bus from files in DONGLE_SIM_DIR
- * (default "stubs/dongle/bus"): "ports" (plugged dongles), "auth" (authorization code),
+ * (default "stubs/dongle/bus"): "ports" (plugged dongles), "auth" (authorization code), "busy"
+ * (the dongle refuses to start recording or sending),
  * canopen_<node>_<name>.txt and classic_<node>_<name>.txt (the settings text of each node). */
 #include <dirent.h>
 #include <pthread.h>
@@ -1030,7 +1031,7 @@ EXPORT int SDOReadData(const char *portName, unsigned char NodeNumber, char *set
             if (arr[i].subIndex && !parse_hex(arr[i].subIndex, &sub))
                 sub = 0;
             if (idx == 0x4128)
-                snprintf(line, sizeof line, "4128;0x%X\n", nd->nmt);
+                snprintf(line, sizeof line, "0x4128;0x%X\n", nd->nmt);
             else if (sub <= 0xFF && object_value(nd, (unsigned)idx, (unsigned)sub, t, &v))
                 snprintf(line, sizeof line, "0x%04X;0x%X\n", (unsigned)idx, v);
             else
@@ -1066,11 +1067,18 @@ EXPORT int SetFilters(const char *portName, const char **cobIds, int arraySize, 
     return rc;
 }
 
+/* A "busy" file in DONGLE_SIM_DIR makes the dongle refuse to start recording or sending. */
+static int busy(void)
+{
+    char path[1024];
+    return access(sim_path(path, sizeof path, "busy"), F_OK) == 0;
+}
+
 EXPORT int PDOStartRecording(const char *portName)
 {
     int rc = 0;
     pthread_mutex_lock(&lock);
-    if (!port_plugged(portName))
+    if (!port_plugged(portName) || busy())
         rc = RC_ERROR;
     else
     {
@@ -1165,7 +1173,7 @@ EXPORT int PDOStartSending(const char *portName)
 {
     int rc = 0;
     pthread_mutex_lock(&lock);
-    if (!port_plugged(portName))
+    if (!port_plugged(portName) || busy())
         rc = RC_ERROR;
     else
         sending = 1;

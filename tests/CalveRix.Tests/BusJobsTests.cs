@@ -445,7 +445,9 @@ namespace CalveRix.Tests
         [Fact]
         public void AClassicFileIsConvertedAndWrittenToACanOpenNode()
         {
-            string destinationFile = AddNode("canopen_6_RENVAREL-SIM2.txt", "canopen_41_BUS-CONVERT.txt");
+            // Node 41 takes at most 5000 for 0x2000.
+            string destinationFile = Path.Combine(Bus, "canopen_41_BUS-CONVERT.txt");
+            File.WriteAllText(destinationFile, Regex.Replace(File.ReadAllText(Path.Combine(Bus, "canopen_6_RENVAREL-SIM2.txt")), @"(\[2000\][^\[]*Max=)0x1770", "${1}0x1388"));
             RENVARELData data = new RENVARELData();
             string error = "";
             Assert.Equal(0, providers.ComProvider.FetchDeviceClassic("COM3", "7", ref data, ref error));
@@ -466,6 +468,14 @@ namespace CalveRix.Tests
 
                 // Rule 1050 -> 0x2000, value times 10.
                 Read(destination);
+                Assert.Equal(4200f, Value(destination, "0x2000"));
+
+                // A value the node rejects is not taken as written.
+                Edit(source, "1050", "510");
+                Ui.Post(() => EventHandlers.onConvertClick?.Invoke(source.idNode, EventArgs.Empty));
+                Ui.Answer(DialogResult.OK);
+                Choose(destination);
+                Assert.True(Ui.WaitFor(() => Globals.readingStatus == 0 && Message().StartsWith(Resources.str00034)));
                 Assert.Equal(4200f, Value(destination, "0x2000"));
                 Close(source);
             }

@@ -77,6 +77,13 @@ namespace CalveRix.Tests
             Assert.Equal(25f, output[1].value);
             Assert.Equal("0x3500", output[2].index);
             Assert.Equal("0x01", output[2].subIndex);
+
+            // a node-number rule converts when index 1111 is not in the input
+            ClassicSwFunctions.LoadRules("0x2A03;0x00;1059;17;ALL" + Environment.NewLine);
+            output.Clear();
+            ClassicSwFunctions.Renvarel2Dcf(input.GetRange(0, 1), true, ref output);
+            Assert.Equal(new[] { "0x2000", "0x2A03" }, output.ConvertAll(x => x.index));
+            Assert.Equal(5f, output[1].value);
             ClassicSwProvider.Globals.convertRules.Clear();
             ClassicSwProvider.Globals.convertRules.AddRange(loaded);
         }

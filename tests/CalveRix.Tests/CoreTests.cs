@@ -79,8 +79,13 @@ namespace CalveRix.Tests
         {
             RENVARELData data = new RENVARELData
             {
-                idController = 7, numOfMenus = 12, numOfAdjMenus = 1, aboutMenuIndex = 13,
-                RENVARELElements = new List<RENVARELElement> { new RENVARELElement { menuNo = 4, menuId = "4", nOfItems = 1, indexValue = "1059", subindexValue = "0", parameterValue = 5, maxValue = 127, stepSize = 1 } },
+                idController = 7, numOfMenus = 12, numOfAdjMenus = 2, aboutMenuIndex = 13,
+                RENVARELElements = new List<RENVARELElement>
+                {
+                    new RENVARELElement { menuNo = 4, menuId = "4", nOfItems = 1, indexValue = "1059", subindexValue = "0", parameterValue = 5, maxValue = 127, stepSize = 1 },
+                    // a 16-bit menu id and an unsigned value above 32767, as the decoder reads them
+                    new RENVARELElement { menuNo = 5, menuId = "300", nOfItems = 1, indexValue = "1060", subindexValue = "0", parameterValue = 40000, maxValue = 65535, stepSize = 1 }
+                },
                 RENVARELAbouts = new List<RENVARELAbout> { new RENVARELAbout { key = "SWtyp ", value = "PAC0301B           " } }
             };
             DeviceNode node = new DeviceNode { renvarelData = data, version = 1, deviceElements = new List<DeviceElement> { new DeviceElement { IndexValue = "1059", SubIndexValue = "0", ParameterValue = 9 } } };
@@ -93,7 +98,8 @@ namespace CalveRix.Tests
             int version = -1;
             Assert.Equal(0, IOProvider.LoadFileFromDisk(ref dcf, file, ref corrupted, ref back, ref version));
             Assert.Equal(1, version);
-            Assert.Equal(9f, back.RENVARELElements.Single().parameterValue);
+            Assert.Equal(new[] { 9f, 40000f }, back.RENVARELElements.ConvertAll(x => x.parameterValue));
+            Assert.Equal("300", back.RENVARELElements[1].menuId);
             Assert.Equal("SWtyp ", back.RENVARELAbouts[0].key);
         }
     }

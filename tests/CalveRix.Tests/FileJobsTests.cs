@@ -207,12 +207,19 @@ namespace CalveRix.Tests
             int version = -1;
             IOProvider.LoadFileFromDisk(ref ini, file, ref corrupted, ref renvarel, ref version);
             ini.Sections.RemoveSection("2002");
+            // A gap in the item numbers of the PDO submenu, whose rows follow 0x2A06 (0 here).
+            ini["1400sub5"]["DMCxyz ItemNo"] = "3";
             IOProvider.SaveFileToDisk(new DeviceNode { dcfData = ini, deviceElements = new List<DeviceElement>() }, file);
 
             DeviceNode node = TestEnv.Open(file);
             Assert.False(node.corrupted);
-            Assert.True(Ui.Get(() => Grid(node).Rows.Cast<DataGridViewRow>().First(r => r.Cells["AuthCode"].Value.ToString() == "-1").Cells["ParameterValue"].ReadOnly));
-            Close(node);
+            Assert.Equal(new[] { true, true }, Ui.Get(() => Grid(node).Rows.Cast<DataGridViewRow>().Where(r => r.Cells["AuthCode"].Value.ToString() == "-1").Select(r => r.Cells["ParameterValue"].ReadOnly).ToArray()));
+
+            // Changing 0x2A06 reloads the PDO rows of its submenu from the file data.
+            Ui.Run(() => Tree(node).SelectedNode = Tree(node).Nodes[1].Nodes[1]);
+            Edit(node, "0x2A06", "1");
+            Assert.Equal(100f, Convert.ToSingle(Ui.Get(() => Row(node, "0x1400").Cells["ParameterValue"].Value)));
+            CloseModified(node);
         }
 
         [Fact]
@@ -288,6 +295,38 @@ namespace CalveRix.Tests
         }
 
         [Fact]
+        public void ExportToExcelOfAClassicTableAndOfATableWhoseFirstMenuIsEmpty()
+        {
+            Parameters();
+            DeviceNode classic = TestEnv.Open(SavedRenvarel("files-excel.renvarel"));
+            string xlsx = TestEnv.TempFile("files-excel-classic.xlsx");
+            Ui.Post(() => EventHandlers.onExportClick?.Invoke(classic.idNode, EventArgs.Empty));
+            AnswerFileDialog(xlsx);
+            Assert.True(Ui.WaitFor(() => MessageLabel().Text.EndsWith(Properties.Resources.str00012)));
+            // Menu 2, the last of the classic dictionary, has its block.
+            Assert.Contains("\t1\tCAN node number\t7\t-", File.ReadAllText(xlsx));
+
+            // The parameters of menu 1 moved to menu 2: the empty block goes, menu 2 starts at column 1.
+            IniData ini = new IniData();
+            string error = "";
+            Assert.Equal(0, providers.ComProvider.FetchDevice("COM3", "5", ref ini, ref error));
+            foreach (SectionData section in ini.Sections.Where(x => x.Keys["DMCxyz MenuNo"] == "1"))
+            {
+                section.Keys["DMCxyz MenuNo"] = "2";
+                section.Keys["DMCxyz SubMenuNo"] = "1";
+            }
+            string file = TestEnv.TempFile("files-excel-nomenu1.dcf");
+            IOProvider.SaveFileToDisk(new DeviceNode { dcfData = ini, deviceElements = new List<DeviceElement>() }, file);
+            DeviceNode node = TestEnv.Open(file);
+            xlsx = TestEnv.TempFile("files-excel-nomenu1.xlsx");
+            Ui.Post(() => EventHandlers.onExportClick?.Invoke(node.idNode, EventArgs.Empty));
+            AnswerFileDialog(xlsx);
+            Assert.True(Ui.WaitFor(() => MessageLabel().Text.EndsWith(Properties.Resources.str00012)));
+            Assert.Contains("\n2 Communication\t2.1 CAN bus\t0x2000\t0x00\tMaximum speed\t", File.ReadAllText(xlsx));
+            Close(classic, node);
+        }
+
+        [Fact]
         public void ExportEdsCopiesTheObjectDictionary()
         {
             string eds = TestEnv.TempFile("files-export.eds");
@@ -352,6 +391,17 @@ namespace CalveRix.Tests
             Assert.True(Ui.Get(() => a.Left == 0 && a.Width == panel.Width && a.Height == b.Height && a.Top != b.Top));
             Ui.Run(() => EventHandlers.onBtnGridClick?.Invoke(null, EventArgs.Empty));
             Assert.True(Ui.Get(() => a.Size == b.Size && a.Location != b.Location));
+            // In a panel much wider than tall, the grid puts more views side by side than above each
+            // other, whatever other tables are open.
+            Ui.Run(() => App.Height -= 500);
+            Ui.Run(() => EventHandlers.onBtnGridClick?.Invoke(null, EventArgs.Empty));
+            bool wide = Ui.Get(() =>
+            {
+                Control[] views = panel.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
+                return panel.Width > 2 * panel.Height && views.Select(c => c.Left).Distinct().Count() > views.Select(c => c.Top).Distinct().Count();
+            });
+            Ui.Run(() => App.Height += 500);
+            Assert.True(wide);
 
             Ui.Run(() => a.Bounds = new Rectangle(100, 100, 300, 200));
             Settle();

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Forms;
 using CalveRix.Properties;
 using CalveRix.UserControls;
@@ -315,16 +317,107 @@ namespace CalveRix.Tests
         }
 
         [Fact]
+        public void PlayShowsAFourByteBitFieldAndTakesTheNegativeOffsetOfAnUnsignedVariable()
+        {
+            // Two objects added to the dictionary: a 32-bit bit field and an 8-bit temperature
+            // with offset -40. The file node 9 (free COB-IDs) maps them after 2102 in its RPDO1
+            // 0x205, so the simulated node 5 takes the temperature as its 2103.
+            ObjectDictionaryElement bits = new ObjectDictionaryElement { indexValue = "0x2105", subIndexValue = "0x00", parameterName = "Status bits", dataType = "0x0007", pdoMapping = 1, units = "bits", scaling = 1, offset = 0 };
+            ObjectDictionaryElement temperature = new ObjectDictionaryElement { indexValue = "0x2106", subIndexValue = "0x00", parameterName = "Temperature request", dataType = "0x0005", pdoMapping = 1, units = "C", scaling = 1, offset = -40 };
+            Ui.Run(() => Globals.objectDictionary.AddRange(new[] { bits, temperature }));
+            DeviceNode node = FileNode("livejobs-bits.dcf", "2A03", "0x9", "2A06", "0x2", "1600sub0", "0x3", "1600sub2", "0x21060008", "1600sub3", "0x21050020");
+            TestEnv.Section("btnAdvLiveData");
+            AdvLiveDataUsrControl section = App.AdvLiveDataUsrControl;
+            AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(section, node);
+            try
+            {
+                Drop(section, table.ReceiveControl, "0x2105");
+                Drop(section, table.ReceiveControl, "0x2106");
+                LiveDataDetails field = Row(table.ReceiveControl, "0x2105");
+                Ui.Run(() => field.TxtValue.Text = "10000000000000000000000000000001");
+                Ui.Run(() => Row(table.ReceiveControl, "0x2106").NudValue.Value = -15);
+                Click("tsBtnRec");
+                Click("tsBtnPlay");
+                Until(() => ObjectValue("5", "0x2103") == 25);
+                Until(() => field.LblValue.Text == "10000000000000000000000000000001");
+
+                ToolStripItem stopPlay = Tool("tsBtnStopPlay");
+                Ui.Post(() => stopPlay.PerformClick());
+                // Asked only when a node is operational.
+                if (Ui.Dialog(2000) != null)
+                    Ui.Answer(DialogResult.Yes);
+                Until(() => Globals.playInProgress == 0);
+                ToolStripItem stop = Tool("tsBtnStop");
+                Ui.Post(() => stop.PerformClick());
+                Ui.Answer(DialogResult.Cancel);
+                Until(() => Globals.readingStatus == 0 && Globals.recInProgress == 0);
+            }
+            finally
+            {
+                Ui.Run(() => section.RemoveTable(node.idNode));
+                Ui.Run(() => EventHandlers.onNodeCloseClick?.Invoke(node.idNode, EventArgs.Empty));
+                Ui.Run(() => Globals.objectDictionary.RemoveAll(x => x == bits || x == temperature));
+            }
+        }
+
+        [Fact]
+        public void PlayAndRecordingThatTheDongleRefusesToStartStopTheirLoops()
+        {
+            string busy = Path.Combine(Environment.GetEnvironmentVariable("DONGLE_SIM_DIR"), "busy");
+            DeviceNode node = Online("5");
+            TestEnv.Section("btnAdvLiveData");
+            AdvLiveDataUsrControl section = App.AdvLiveDataUsrControl;
+            AdvLiveDataTableUsrControl table = Table<AdvLiveDataTableUsrControl>(section, node);
+            Control transmit = Ui.Get(() => table.Controls.Find("pnlTransmit", true)[0]);
+            try
+            {
+                Drop(section, transmit, "0x2100");
+                Drop(section, table.ReceiveControl, "0x2102");
+                File.WriteAllText(busy, "");
+                Click("tsBtnPlay");
+                Until(() => Status() == Resources.str00117 && Globals.playInProgress == 0);
+                Click("tsBtnRec");
+                Until(() => Status() == Resources.str00072 && Globals.recInProgress == 0);
+                File.Delete(busy);
+
+                // Nothing sends the edited value once play is refused.
+                Ui.Run(() => Row(table.ReceiveControl, "0x2102").NudValue.Value = 3210);
+                System.Threading.Thread.Sleep(300);
+                Assert.NotEqual(3210u, ObjectValue("5", "0x2102"));
+
+                // Nothing reads the dongle once recording is refused, so the frames it records
+                // next (TPDO1 of the operational node 5 every 100 ms) are all still there.
+                Assert.Equal(0, providers.ComProvider.SetFilter("COM3", new string[0], 2));
+                Assert.Equal(0, providers.ComProvider.StartRecordingPDO("COM3"));
+                System.Threading.Thread.Sleep(350);
+                List<AdvLiveData> read = new List<AdvLiveData>();
+                providers.ComProvider.ReadDeviceAdvanced(ref read);
+                providers.ComProvider.StopLiveData("COM3", 2);
+                Assert.True(read.Count(x => x.cobId == "80000185") >= 3, read.Count + " frames");
+            }
+            finally
+            {
+                File.Delete(busy);
+                Click("tsBtnPreOperational");
+                Ui.Run(() => section.RemoveTable(node.idNode));
+            }
+        }
+
+        [Fact]
         public void OperationalAndPreOperationalSwitchEveryOnlineNode()
         {
             DeviceNode node5 = Online("5", false);
             DeviceNode node6 = Online("6", false);
             TestEnv.Section("btnAdvLiveData");
+            MyListNode row = Ui.Get(() => App.DevicesUsrControl.GetNodeList().Single(x => x.IdNode == node6.idNode));
+            Func<Color> icon = () => Ui.Get(() => ((Bitmap)((PictureBox)row.Controls.Find("picOperational", true)[0]).Image).GetPixel(8, 8));
             Click("tsBtnOperational");
             Assert.True(Operational(node5) && Operational(node6));
+            // The row icon comes from the node's status object, read back in its full "0x4128;0x5" reply.
+            Assert.Equal(Resources.operational.GetPixel(8, 8), icon());
             Click("tsBtnPreOperational");
             Assert.False(Operational(node5) || Operational(node6));
-            MyListNode row = Ui.Get(() => App.DevicesUsrControl.GetNodeList().Single(x => x.IdNode == node6.idNode));
+            Assert.Equal(Resources.preoperational.GetPixel(8, 8), icon());
             Assert.True(Ui.Get(() => row.Controls.Find("picOperational", true)[0].Visible));
         }
 
@@ -336,12 +429,47 @@ namespace CalveRix.Tests
             TextBox text = Ui.Get(() => (TextBox)App.NetworkTraceUsrControl.Controls.Find("txtTrace", true)[0]);
             Click("tsBtnRec");
             Until(() => text.Text.Contains(" -     0705 - 7F"));
+            // Rec right after Pause, before the paused reader looks at its flag: only the new
+            // reader, whose text starts after the pause, may fill the box.
+            string first = Ui.Get(() => text.Text.Split('\n')[0]);
+            ToolStripItem pause = Tool("tsBtnPause"), rec = Tool("tsBtnRec");
+            Ui.Run(() => { pause.PerformClick(); rec.PerformClick(); });
+            Until(() => !text.Text.StartsWith(first));
+            Assert.False(Ui.WaitFor(() => text.Text.StartsWith(first), 1500), "the paused reader still runs");
             Click("tsBtnPause");
             Assert.Equal(6, Globals.recInProgress);
             string file = TestEnv.TempFile("livejobs-network.trc");
             StopAndSave(file);
             Assert.Contains(";   CanNetworktrace", File.ReadAllText(file));
             Assert.Contains(" 1  Rx        0705 -  1    7F", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void NetworkTraceEndsItsReaderWhenTheDongleRefusesToRecord()
+        {
+            Online("5", false);
+            TestEnv.Section("btnNetworkTrace");
+            TextBox text = Ui.Get(() => (TextBox)App.NetworkTraceUsrControl.Controls.Find("txtTrace", true)[0]);
+            // The dongle records already and refuses a new start: a reader left running shows its frames.
+            string busy = Path.Combine(Environment.GetEnvironmentVariable("DONGLE_SIM_DIR"), "busy");
+            Assert.Equal(0, providers.ComProvider.StartRecordingPDO("COM3"));
+            File.WriteAllText(busy, "");
+            try
+            {
+                Click("tsBtnRec");
+                Until(() => Status() == Resources.str00072 && Globals.readingStatus == Globals.status.IDLE);
+                Thread.Sleep(300);
+                string shown = Ui.Get(() => text.Text);
+                // The dongle's heartbeats come every second: a reader still running shows them.
+                Thread.Sleep(1500);
+                Assert.Equal(shown, Ui.Get(() => text.Text));
+                Assert.False(Ui.Get(() => App.DevicesUsrControl.Controls.Find("lblRecording", true)[0].Visible));
+            }
+            finally
+            {
+                File.Delete(busy);
+                providers.ComProvider.StopLiveData("COM3", 2);
+            }
         }
 
         static string SdoLine(int row, int ms, string index, int value)
@@ -416,11 +544,20 @@ namespace CalveRix.Tests
                 + "     1)         0.000 1  Rx        0185 -  4    0A 00 FA 00\n"
                 + "     2)       100.000 1  Rx        0185 -  4    0B 00 06 FF\n");
             File.WriteAllText(Path.ChangeExtension(adv, ".sym"), "FormatVersion=5.0 // Do not edit!\nTitle=\"Untitled\"\n\n{ENUMS}\n\n\n{RECEIVE}\n\n[TxPDO_1Node5]\nID=0185h\nDLC=4\n"
-                + "Var=\"Life counter\" unsigned 0,16 /u:- /o:0 /f:1\nVar=\"Motor current\" signed 16,16 /u:A /o:0 /f:0.1\n");
-            OpenTrace(adv);
+                + "Var=\"Life counter\" unsigned 0,16 /u:- /o:0 /f:1\nVar=\"Motor current\" signed 16,16 /u:A /o:0.5 /f:0.1\n");
+            // Opened on a machine whose decimal mark is a comma: the offset 0.5 is still a half.
+            ToolStripItem open = Tool("tsBtnOpen");
+            Ui.Post(() =>
+            {
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try { open.PerformClick(); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+            });
+            FileDialog(adv);
             Until(() => Grid().Rows.Count == 2 && (string)Grid().Rows[1].Cells["CobId"].Value == "0x0185");
             Tick(1);
-            Assert.Equal(new[] { 25.0, -25.0 }, Globals.graphDataList.Where(x => x.parameterName == "Motor current").Select(x => x.numValue).ToArray());
+            Assert.Equal(new[] { 25.5, -24.5 }, Globals.graphDataList.Where(x => x.parameterName == "Motor current").Select(x => x.numValue).ToArray());
 
             string jpg = TestEnv.TempFile("livejobs-graph.jpg");
             ToolStripItem shot = Tool("tsBtnScreenShot");

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using CalveRix.Dialog;
 using CalveRix.providers;
@@ -154,6 +156,25 @@ namespace CalveRix.Tests
                 File.SetLastWriteTimeUtc(localAuth, localAuthTime);
                 if (sessionBytes != null) File.WriteAllBytes(session, sessionBytes); else File.Delete(session);
                 Globals.scanProtocol = protocol;
+            }
+        }
+
+        [Fact]
+        public void AnOffsetWithADecimalPointLoadsUnderADecimalCommaCulture()
+        {
+            string local = Dictionaries + "RENVAREL_ObjectDictionary.eds";
+            byte[] localBytes = File.ReadAllBytes(local);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                File.WriteAllText(local, File.ReadAllText(local).Replace(";RENVAREL SCALING=0.1\r\n;RENVAREL OFFSET=0\r", ";RENVAREL SCALING=0.1\r\n;RENVAREL OFFSET=0.5\r"));
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                UpdateAndLoadDictionaries(() => Assert.Equal(0.5f, Globals.objectDictionary.Single(x => x.indexValue == "0x2101").offset));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.WriteAllBytes(local, localBytes);
             }
         }
 

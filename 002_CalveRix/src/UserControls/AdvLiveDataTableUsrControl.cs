@@ -37,7 +37,9 @@ namespace CalveRix.UserControls
         public AdvLiveDataTableUsrControl(int idNode) : base(idNode)
         {
             InitializeComponent();
-            EventHandlers.onDetailsRemoved += (sender, e) => { RemoveDetails((LiveDataDetails)sender); };
+            EventHandler detailsRemoved = (sender, e) => { RemoveDetails((LiveDataDetails)sender); };
+            EventHandlers.onDetailsRemoved += detailsRemoved;
+            Disposed += (sender, e) => { EventHandlers.onDetailsRemoved -= detailsRemoved; };
             IdNode = idNode;
             SetAsResizable();
         }
@@ -77,10 +79,9 @@ namespace CalveRix.UserControls
                         switch (liveDataDetails.LblUnit.Text)
                         {
                             case "bits":
-                                // A bit field shows the truncated value in binary, padded to
-                                // ByteSize * 8 digits. For example, ByteSize 1 and value 5 give
-                                // "00000101".
-                                liveDataDetails.LblValue.Text = Convert.ToString((int)value, 2).PadLeft(liveDataDetails.ByteSize * 8, '0');
+                                // A bit field shows the raw value in binary, as ByteSize * 8
+                                // digits. For example, ByteSize 1 and value 5 give "00000101".
+                                liveDataDetails.LblValue.Text = UtilityFunctions.Right(Convert.ToString(decValue, 2).PadLeft(liveDataDetails.ByteSize * 8, '0'), liveDataDetails.ByteSize * 8);
                                 // Bit rows skip the numeric formatting below and move on to the
                                 // next row.
                                 continue;
@@ -89,9 +90,9 @@ namespace CalveRix.UserControls
 
                                 e = Globals.enumDictionary.Find(x => x.indexValue == liveDataDetails.LblIndex.Text);
                                 // The raw value, not the scaled one, selects the option. A raw
-                                // value past the end of the options list, or a missing dictionary
-                                // entry, shows "Unknown".
-                                if ((e != null) && (decValue < e.options.Count))
+                                // value outside the options list, or a missing dictionary entry,
+                                // shows "Unknown".
+                                if ((e != null) && (decValue >= 0) && (decValue < e.options.Count))
                                 {
                                     liveDataDetails.LblValue.Text = e.options[(int)decValue];
                                 }
@@ -124,19 +125,19 @@ namespace CalveRix.UserControls
         }
 
         /// <summary>
-        /// A row is unregistered from both the recording list and the generation list by its index,
-        /// then removed from its panel whether or not Contains found it.
+        /// A row is unregistered from both the recording list and the generation list by its index
+        /// and COB-ID, then removed from its panel whether or not Contains found it.
         /// </summary>
         public void RemoveDetails(LiveDataDetails liveDataDetails)
         {
             if (Contains(liveDataDetails))
             {
-                CobIdDataRec cobIdDataRec = comDataList.Find(x => x.indexValue == liveDataDetails.LblIndex.Text);
+                CobIdDataRec cobIdDataRec = comDataList.Find(x => x.indexValue == liveDataDetails.LblIndex.Text && x.cobId == liveDataDetails.CobId);
                 if (cobIdDataRec != null)
                 {
                     comDataList.Remove(cobIdDataRec);
                 }
-                CobIdDataPlay cobIdDataPlay = comDataListPlay.Find(x => x.indexValue == liveDataDetails.LblIndex.Text);
+                CobIdDataPlay cobIdDataPlay = comDataListPlay.Find(x => x.indexValue == liveDataDetails.LblIndex.Text && x.cobId == liveDataDetails.CobId);
                 if (cobIdDataPlay != null)
                 {
                     comDataListPlay.Remove(cobIdDataPlay);
@@ -347,7 +348,7 @@ namespace CalveRix.UserControls
         {
             decimal result = 0;
             // With no MinRaw the floor is -2147483000. A MinRaw always tightens the data-type
-            // bound and never widens it. Unsigned and unknown types start at 0.
+            // bound and never widens it. Unsigned types start at the offset, unknown types at 0.
             decimal minRaw = liveDataDetails.MinRaw is null ? -2147483000 : (decimal)((liveDataDetails.MinRaw * liveDataDetails.Scaling) + liveDataDetails.Offset);
             switch (liveDataDetails.DataType)
             {
@@ -361,6 +362,12 @@ namespace CalveRix.UserControls
 
                 case "s32":
                     result = (decimal)(-2147483000 * liveDataDetails.Scaling + liveDataDetails.Offset);
+                    break;
+
+                case "u8":
+                case "u16":
+                case "u32":
+                    result = (decimal)liveDataDetails.Offset;
                     break;
             }
             if (minRaw > result)

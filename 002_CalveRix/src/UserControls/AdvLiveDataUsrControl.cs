@@ -23,6 +23,7 @@ namespace CalveRix.UserControls
         private string[] operationalNodes = new string[128];
         private List<CobIdDataRec> cobIdList;
         private List<AdvLiveData>[] lastRead;
+        private readonly object lastReadLock = new object();
         private readonly List<RxPdoAdvLiveData> rxPdovalueList = new List<RxPdoAdvLiveData>();
         private readonly VariablesListUsrControl variablesListUsrControl;
         private static CancellationTokenSource tokenSourceRecord;
@@ -358,7 +359,8 @@ namespace CalveRix.UserControls
 
             tokenSourceRecord = new CancellationTokenSource();
             tokenRecord = tokenSourceRecord.Token;
-            Task.Run(() => RecordLiveData(), tokenRecord);
+            CancellationTokenSource tokenSource = tokenSourceRecord;
+            Task.Run(() => RecordLiveData(tokenSource), tokenRecord);
 
             Task task = Task.Run(() =>
             {
@@ -369,6 +371,8 @@ namespace CalveRix.UserControls
                         text = Resources.str00072,
                         errorLevel = 1
                     }, null);
+                    tokenSource.Cancel();
+                    BeginInvoke((Action)(() => timerRefresh.Stop()));
                     Globals.readingStatus = 0;
                     Globals.recInProgress = 0;
                     EventHandlers.onResetRec?.Invoke(null, e);
@@ -503,7 +507,7 @@ namespace CalveRix.UserControls
                                     {
                                         sUnits = " /u:" + mappingParam.Units;
                                         sDataType = (mappingParam.DataType.Substring(0, 1) == "u") ? "unsigned" : "signed";
-                                        sOffset = (mappingParam.Offset != null) ? " /o:" + mappingParam.Offset : "";
+                                        sOffset = (mappingParam.Offset != null) ? " /o:" + mappingParam.Offset.ToString().Replace(",", ".") : "";
                                         sScaling = (mappingParam.Scaling != null) ? " /f:" + mappingParam.Scaling.ToString().Replace(",", ".") : "";
                                     }
 
@@ -531,9 +535,9 @@ namespace CalveRix.UserControls
             ComProvider.StopLiveData(Globals.comPort.device, 1);
         }
 
-        private void RecordLiveData()
+        private void RecordLiveData(CancellationTokenSource tokenSource)
         {
-            while (!tokenRecord.IsCancellationRequested)
+            while (!tokenSource.IsCancellationRequested)
             {
                 List<AdvLiveData> advLiveDataList = new List<AdvLiveData>();
                 int status = ComProvider.ReadDeviceAdvanced(ref advLiveDataList);
@@ -570,15 +574,18 @@ namespace CalveRix.UserControls
                         if (cobIdData != null)
                         {
                             int idNode = cobIdData.idNode;
-                            int idx = lastRead[idNode].FindIndex(x => x.cobId == advLiveData.cobId);
-                            if (idx != -1)
+                            lock (lastReadLock)
                             {
-                                lastRead[idNode].RemoveAt(idx);
-                                lastRead[idNode].Add(advLiveData);
-                            }
-                            else
-                            {
-                                lastRead[idNode].Add(advLiveData);
+                                int idx = lastRead[idNode].FindIndex(x => x.cobId == advLiveData.cobId);
+                                if (idx != -1)
+                                {
+                                    lastRead[idNode].RemoveAt(idx);
+                                    lastRead[idNode].Add(advLiveData);
+                                }
+                                else
+                                {
+                                    lastRead[idNode].Add(advLiveData);
+                                }
                             }
                         }
                     }
@@ -593,7 +600,7 @@ namespace CalveRix.UserControls
 
                 Thread.Sleep(100); //reduces cpu time
             }
-            tokenSourceRecord.Dispose();
+            tokenSource.Dispose();
         }
 
         private void RefreshLiveData()
@@ -601,7 +608,10 @@ namespace CalveRix.UserControls
             foreach (AdvLiveDataTableUsrControl item in Panel2.Controls)
             {
                 List<AdvLiveData> tmpList = lastRead[item.IdNode];
-                item.RefreshValues(tmpList);
+                lock (lastReadLock)
+                {
+                    item.RefreshValues(tmpList);
+                }
                 devicesUsrControl.SetOperationalIcon(item.IdNode, operationalNodes[int.Parse(item.CanNode)] == "5");
             }
         }
@@ -647,8 +657,8 @@ namespace CalveRix.UserControls
                             {
                                 numValue = liveDataDetails.NudValue.Maximum;
                             }
-                            double fValue = (float)numValue / liveDataDetails.Scaling - liveDataDetails.Offset;
-                            hexString = UtilityFunctions.Right(((int)fValue).ToString("X").PadLeft(liveDataDetails.ByteSize * 2, '0'), (liveDataDetails.ByteSize * 2));
+                            long lValue = (long)(numValue / (decimal)liveDataDetails.Scaling - (decimal)liveDataDetails.Offset);
+                            hexString = UtilityFunctions.Right(lValue.ToString("X").PadLeft(liveDataDetails.ByteSize * 2, '0'), (liveDataDetails.ByteSize * 2));
                         }
 
                         AdvLiveData advLiveData = advLiveDatasList.Find(x => x.cobId == liveDataDetails.CobId);
@@ -722,7 +732,8 @@ namespace CalveRix.UserControls
 
             tokenSourcePlay = new CancellationTokenSource();
             tokenPlay = tokenSourcePlay.Token;
-            Task.Run(() => PlayLiveData(), tokenPlay);
+            CancellationTokenSource tokenSource = tokenSourcePlay;
+            Task.Run(() => PlayLiveData(tokenSource), tokenPlay);
 
             Task task = Task.Run(() =>
             {
@@ -733,6 +744,7 @@ namespace CalveRix.UserControls
                         text = Resources.str00117,
                         errorLevel = 1
                     }, null);
+                    tokenSource.Cancel();
                     if (Globals.recInProgress == 3)
                     {
                         Globals.readingStatus = 4;
@@ -802,10 +814,10 @@ namespace CalveRix.UserControls
             }
         }
 
-        private void PlayLiveData()
+        private void PlayLiveData(CancellationTokenSource tokenSource)
         {
             List<AdvLiveData> advLiveDataList = new List<AdvLiveData>();
-            while (!tokenPlay.IsCancellationRequested)
+            while (!tokenSource.IsCancellationRequested)
             {
                 long currentTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                 foreach (RxPdoAdvLiveData rxPdoValue in rxPdovalueList)
@@ -830,7 +842,7 @@ namespace CalveRix.UserControls
                 advLiveDataList.Clear();
                 Thread.Sleep(5);
             }
-            tokenSourcePlay.Dispose();
+            tokenSource.Dispose();
         }
 
         private void SetAllOperational(bool status)

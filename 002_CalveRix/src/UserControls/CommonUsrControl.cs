@@ -281,6 +281,7 @@ namespace CalveRix.UserControls
 
             gp.AddPolygon(points.ToArray());
             Region r = new Region(gp);
+            gp.Dispose();
 
             this.picResize.Region = r;
             // This stops the title panel or a subclass's controls from covering the grip.

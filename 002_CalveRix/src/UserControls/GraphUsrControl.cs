@@ -72,6 +72,8 @@ namespace CalveRix.UserControls
             formsPlot.Plot.YAxis.Ticks(false);
             splitContainer1.Panel2.Controls.Add(formsPlot);
             formsPlot.BringToFront();
+            // The selectors of the previous trace are released, not only taken off the panel.
+            foreach (var control in pnlTop.Controls.Cast<Control>().ToArray()) control.Dispose();
             pnlTop.Controls.Clear();
             rdbUnlockAll = new System.Windows.Forms.RadioButton()
             {
@@ -188,7 +190,7 @@ namespace CalveRix.UserControls
                                 // A minimum spacing of 1 keeps one tick per step so labels line up
                                 // with options.
                                 Func<double, string> labelFormatter = (position)
-                                  => (position > 0 && position < enumElement.options.Count()) ? enumElement.options[(int)position] : "";
+                                  => (position >= 0 && position < enumElement.options.Count()) ? enumElement.options[(int)position] : "";
                                 axis[numPlots].Ticks(true, false, true);
                                 axis[numPlots].MinimumTickSpacing(1);
                                 axis[numPlots].TickLabelFormat(labelFormatter);
@@ -198,7 +200,7 @@ namespace CalveRix.UserControls
                             pnlTop.Controls.Add(axisSelect[numPlots]);
                             axisSelect[numPlots].BringToFront();
                             // Filling stops once slot 26 has been used.
-                            if (numPlots < 26) numPlots++; else return;
+                            if (++numPlots > 26) return;
                         }
                         else EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00057, errorLevel = 2 }, null);
                     }
@@ -303,7 +305,7 @@ namespace CalveRix.UserControls
                             if (unitPos != 2) symGraph.units = linePosition.Substring(unitPos, linePosition.IndexOf(' ', unitPos) - unitPos);
 
                             var offsetPos = linePosition.IndexOf("/o:") + 3;
-                            if (offsetPos != 2) symGraph.offset = float.Parse(linePosition.Substring(offsetPos, linePosition.IndexOf(' ', offsetPos) - offsetPos));
+                            if (offsetPos != 2) symGraph.offset = float.Parse(linePosition.Substring(offsetPos, linePosition.IndexOf(' ', offsetPos) - offsetPos), CultureInfo.InvariantCulture);
                             else symGraph.offset = 0;
 
                             var scalePos = linePosition.IndexOf("/f:") + 3;
@@ -394,7 +396,7 @@ namespace CalveRix.UserControls
                         if (enumElement != null)
                         {
                             Func<double, string> labelFormatter = (position)
-                              => (position > 0 && position < enumElement.options.Count()) ? enumElement.options[(int)position] : "";
+                              => (position >= 0 && position < enumElement.options.Count()) ? enumElement.options[(int)position] : "";
                             axis[numPlots].Ticks(true, false, true);
                             axis[numPlots].MinimumTickSpacing(1);
                             axis[numPlots].TickLabelFormat(labelFormatter);
@@ -540,6 +542,7 @@ namespace CalveRix.UserControls
                 case 1: break;
                 default: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00079, errorLevel = 1 }, null); break;
             }
+            bmp.Dispose();
         }
     }
 }

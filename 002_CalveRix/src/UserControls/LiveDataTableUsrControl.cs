@@ -30,6 +30,7 @@ namespace CalveRix.UserControls
         }
         private readonly List<ComDataElement> comDataList = new List<ComDataElement>();
         private ComDataElement[] comDataArray;
+        private readonly EventHandler detailsRemoved;
         public ComDataElement[] ComDataArray
         {
             get { return comDataArray; }
@@ -41,10 +42,12 @@ namespace CalveRix.UserControls
         public LiveDataTableUsrControl(int idNode) : base(idNode)
         {
             InitializeComponent();
-            EventHandlers.onDetailsRemoved += new EventHandler((sender, e) =>
+            // The handler is kept so that Dispose can detach it from the shared event.
+            detailsRemoved = new EventHandler((sender, e) =>
             {
                 RemoveDetails((LiveDataDetails)sender);
             });
+            EventHandlers.onDetailsRemoved += detailsRemoved;
             SetAsResizable();
         }
         /// <summary>
@@ -95,8 +98,8 @@ namespace CalveRix.UserControls
                                 if (foundEnum != null)
                                 {
                                     // The raw value, not the scaled one, picks the enum option. A
-                                    // value outside the option list throws.
-                                    liveDataDetails.LblValue.Text = foundEnum.options[(int)livedata.value];
+                                    // value outside the option list shows "Unknown".
+                                    liveDataDetails.LblValue.Text = livedata.value >= 0 && livedata.value < foundEnum.options.Count ? foundEnum.options[(int)livedata.value] : "Unknown";
                                 }
                                 break;
                             default:
@@ -245,6 +248,8 @@ namespace CalveRix.UserControls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                EventHandlers.onDetailsRemoved -= detailsRemoved;
             if (disposing && components != null)
             {
                 components.Dispose();

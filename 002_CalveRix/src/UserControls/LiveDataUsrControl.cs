@@ -30,6 +30,8 @@ namespace CalveRix.UserControls
 
         private Task bufferTask;
         private int rowIndex;
+        // Each start numbers its tasks, which also end once a later start moves the number on.
+        private int recordRun;
 
         public LiveDataUsrControl(DevicesUsrControl devicesUsrControl) : base(devicesUsrControl)
         {
@@ -218,17 +220,23 @@ namespace CalveRix.UserControls
             }
             stopWatch.Start();
 
-            // The formatting task keeps draining the queue after stopMe is set and ends only once
-            // the queue is empty.
+            // Tasks of a pause just before may not have seen stopMe yet. They end on the new
+            // number, and the new formatting task starts after the old one has ended.
+            var run = ++recordRun;
+            var previousBufferTask = bufferTask;
+
+            // The formatting task keeps draining the queue after stopMe is set and ends once the
+            // queue is empty, or at a later start, which formats what is left.
             bufferTask = Task.Run(() =>
             {
-                BufferLiveData();
+                SpinWait.SpinUntil(() => previousBufferTask?.IsCompleted ?? true);
+                BufferLiveData(run);
             });
 
-            // Polling blocks a pool thread until stopMe is set by Stop or Pause.
+            // Polling blocks a pool thread until stopMe is set by Stop or Pause, or a later start.
             await Task.Run(() =>
             {
-                RecordLiveData(devicesUsrControl.GetPollingTime());
+                RecordLiveData(devicesUsrControl.GetPollingTime(), run);
             });
         }
 
@@ -305,9 +313,9 @@ namespace CalveRix.UserControls
         /// Each table is read in turn with a pause of interval milliseconds after every read, so
         /// one full cycle takes about the number of tables times interval.
         /// </summary>
-        void RecordLiveData(int interval)
+        void RecordLiveData(int interval, int run)
         {
-            while (!stopMe)
+            while (!stopMe && run == recordRun)
             {
                 foreach (LiveDataTableUsrControl usrControlLiveData in Panel2.Controls)
                 {
@@ -334,9 +342,9 @@ namespace CalveRix.UserControls
         /// Turns each queued reading into one line of a CAN trace, formatted as an SDO response
         /// frame.
         /// </summary>
-        void BufferLiveData()
+        void BufferLiveData(int run)
         {
-            while (!(stopMe && concurrentQueue.IsEmpty))
+            while (run == recordRun && !(stopMe && concurrentQueue.IsEmpty))
             {
                 if (concurrentQueue.TryDequeue(out LiveData dati))
                 {

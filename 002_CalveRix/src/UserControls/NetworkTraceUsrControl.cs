@@ -19,6 +19,9 @@ namespace CalveRix.UserControls
         private readonly DevicesUsrControl devicesUsrControl;
         private bool isActiveSection = false;
         private bool stopMe = false;
+        // Each start numbers its reader, which also ends once a later start moves the number on.
+        private int recordRun = 0;
+        private Task recordTask;
         public NetworkTraceUsrControl(DevicesUsrControl devicesUsrControl)
         {
             InitializeComponent();
@@ -87,15 +90,25 @@ namespace CalveRix.UserControls
             // would exit at once.
             stopMe = false;
 
-            Task.Run(() => RecordLiveData());
+            // A reader paused just before may not have seen stopMe yet. It ends on the new number,
+            // and the new reader starts after it, so only one reads and appends at a time.
+            var run = ++recordRun;
+            var previousTask = recordTask;
+            recordTask = Task.Run(() =>
+            {
+                SpinWait.SpinUntil(() => previousTask?.IsCompleted ?? true);
+                RecordLiveData(run);
+            });
 
             _ = Task.Run(() =>
             {
                 if (providers.ComProvider.StartRecordingPDO(Globals.comPort.device) != 0)
                 {
+                    stopMe = true;
                     EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00072, errorLevel = Message.ErrorLevel.ERROR }, null);
                     Globals.readingStatus = Globals.status.IDLE;
                     Globals.recInProgress = Globals.recStatus.NO_REC;
+                    devicesUsrControl.SetRecordingPanel();
                     EventHandlers.onResetRec?.Invoke(null, e);
                     return;
                 }
@@ -158,12 +171,12 @@ namespace CalveRix.UserControls
             ComProvider.StopLiveData(Globals.comPort.device, 2);
         }
 
-        private void RecordLiveData()
+        private void RecordLiveData(int run)
         {
             List<AdvLiveData> retPDO;
             string lineTrace = "";
 
-            while (!stopMe)
+            while (!stopMe && run == recordRun)
             {
                 retPDO = new List<AdvLiveData>();
 

@@ -25,13 +25,15 @@ namespace CalveRix.UserControls
             InitializeComponent();
 
             // All panels share this event. The sender carries the node id, so only the panel for
-            // that node refreshes.
-            EventHandlers.onGridUpdateModified += (object sender, EventArgs e) =>
+            // that node refreshes. A disposed panel takes its handler off the event.
+            EventHandler gridUpdateModified = (object sender, EventArgs e) =>
                                                   {
                                                       // only rows selected on treeview have visible = true
                                                       // in that case showing is redundant as showing is building the row again.
                                                       if ((int) sender == idNode) UpdateGridModifiedValues();
                                                   };
+            EventHandlers.onGridUpdateModified += gridUpdateModified;
+            Disposed += (object sender, EventArgs e) => EventHandlers.onGridUpdateModified -= gridUpdateModified;
 
             SetAsResizable();
             ShowResetColors();
@@ -1048,6 +1050,7 @@ namespace CalveRix.UserControls
 
             // looking for PdoMappingRow in grid view
             // when found, loops through grid view looking objects in the same submenu with indexvalue different from pdomappingrow
+            // (placeholder rows have no object and are skipped)
             // when found, sets value to corresponding row and updates in memory param values
 
             DeviceElement pdoMappingRow = CurrentDeviceNode.deviceElements.Find(x => x.IndexValue == "0x2A06");
@@ -1055,7 +1058,8 @@ namespace CalveRix.UserControls
             foreach (DataGridViewRow row in dgvParams.Rows)
                 if ((int) row.Cells["IdMenu"].Value == pdoMappingRow.IdMenu &&
                     (int) row.Cells["IdSubMenu"].Value == pdoMappingRow.IdSubMenu &&
-                    row.Cells["IndexValue"].Value.ToString() != pdoMappingRow.IndexValue)
+                    row.Cells["IndexValue"].Value.ToString() != pdoMappingRow.IndexValue &&
+                    row.Cells["AuthCode"].Value.ToString() != "-1")
                 {
                     // Build the INI section name from the row. Example: index "0x1800" with
                     // subindex "0x05" gives "1800sub5", with one leading zero dropped from the
@@ -1180,13 +1184,15 @@ namespace CalveRix.UserControls
         {
             DeviceElement pdoMappingRow = CurrentDeviceNode.deviceElements.Find(x => x.IndexValue == "0x2A06");
             // A 0x2A06 value above 0 makes the other rows of its submenu read-only and discards
-            // their pending changes. PDO values are then edited from the PDO grid.
+            // their pending changes. PDO values are then edited from the PDO grid. Placeholder
+            // rows keep the lock LockParams gave them.
             bool pdoFree = pdoMappingRow.ParameterValue > 0;
 
             foreach (DataGridViewRow row in dgvParams.Rows)
                 if ((int) row.Cells["IdMenu"].Value == pdoMappingRow.IdMenu &&
                     (int) row.Cells["IdSubMenu"].Value == pdoMappingRow.IdSubMenu &&
-                    row.Cells["IndexValue"].Value.ToString() != pdoMappingRow.IndexValue)
+                    row.Cells["IndexValue"].Value.ToString() != pdoMappingRow.IndexValue &&
+                    row.Cells["AuthCode"].Value.ToString() != "-1")
                 {
                     row.Cells["ParameterValue"].ReadOnly = pdoFree;
 

@@ -97,7 +97,10 @@ namespace CalveRix.providers
                 DateTime lastwrite = File.GetLastWriteTime(folderPath.FullName + @"RENVARELAuth.cfg");
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(downloadUrl + "RENVARELAuth.cfg");
                 httpWebRequest.Method = "HEAD";
-                if (((HttpWebResponse)httpWebRequest.GetResponse()).LastModified > lastwrite) {
+                HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
+                DateTime lastModified = response.LastModified;
+                response.Close();
+                if (lastModified > lastwrite) {
                     MyWebClient wc = new MyWebClient();
                     wc.Encoding = Encoding.UTF8;
                     string authfile = wc.DownloadString(downloadUrl + "RENVARELAuth.cfg");
@@ -364,7 +367,7 @@ namespace CalveRix.providers
                                     element.highLimit = UtilityFunctions.GetDecimalValue(key.Value);
                                     break;
                                 case "DMCxyz OFFSET":
-                                    element.offset = float.Parse(key.Value);
+                                    element.offset = float.Parse(key.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "DMCxyz MAPFILTER":
                                     string alignedFilter = key.Value.PadRight(10, '0');
@@ -375,7 +378,7 @@ namespace CalveRix.providers
                         Globals.objectDictionary.Add(element);
                     }
                     //Insert RENVAREL Header for later usage
-                    else if (section.SectionName != "[MandatoryObjects]" && section.SectionName != "[[OptionalObjects]]" && section.SectionName != "[[ManufacturerObjects]]")
+                    else if (section.SectionName != "MandatoryObjects" && section.SectionName != "OptionalObjects" && section.SectionName != "ManufacturerObjects")
                         Globals.objectDictionaryHeaders.Sections.Add(section);
                 }
                 fileVersion = dictionary["FileInfo"]["EDSVersion"];

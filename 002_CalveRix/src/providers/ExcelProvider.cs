@@ -33,6 +33,7 @@ namespace CalveRix.providers
         public static void CloseXls()
         {
             workBook.Close(0);
+            workBook = null;
             excelApp.Quit();
         }
 
@@ -98,9 +99,9 @@ namespace CalveRix.providers
             {
                 if (workSheet.Cells[2, i * 8 - 7].Value2 == null)
                 {
-                    // Only 7 columns are deleted, keeping the spacer. Later blocks then begin one
-                    // column earlier than the s * 8 + 1 positions used below.
-                    workSheet.Range[workSheet.Cells[1, i * 8 - 7], workSheet.Cells[1, i * 8 - 1]].Cells.EntireColumn.Delete();
+                    // All 8 columns are deleted, spacer included, so later blocks keep the s * 8 + 1
+                    // positions used below.
+                    workSheet.Range[workSheet.Cells[1, i * 8 - 7], workSheet.Cells[1, i * 8]].Cells.EntireColumn.Delete();
                 }
             }
             for (int s = 0; s < subMenuIndex; s++)
@@ -109,8 +110,9 @@ namespace CalveRix.providers
                 if (workSheet.Cells[2, s * 8 + 1].Value2 != null)
                 {
                     // End(xlDown) stops at the last contiguous non-empty cell. A gap in the menu
-                    // column cuts the sort range short.
-                    secondRow = workSheet.Cells[2, (s * 8 + 1)].End(Excel.XlDirection.xlDown).Row;
+                    // column cuts the sort range short. From a lone cell it would run on to the
+                    // sheet's last row, so a block of one row ends at row 2.
+                    secondRow = workSheet.Cells[3, s * 8 + 1].Value2 == null ? 2 : workSheet.Cells[2, (s * 8 + 1)].End(Excel.XlDirection.xlDown).Row;
 
                     // Sort fields persist on the sheet, so they are cleared before each block.
                     // Otherwise keys from the previous block would be added to this sort.
@@ -199,8 +201,8 @@ namespace CalveRix.providers
                 workSheet.Cells[4, i * 4 + 1] = "Transmission Type";
                 workSheet.Cells[4, i * 4 + 2] = deviceNode.pdoElement[i].transmissionType == 0 ? "On Sinch" : "Asynchronous";
                 workSheet.Cells[5, i * 4 + 1] = "Frame Type";
-                workSheet.Cells[5, i * 4 + 2] = deviceNode.pdoElement[i].frameType == 0 ? "11 bit CAN-ID" : "20 bit CAN-ID";
-                workSheet.Cells[6, i * 4 + 1] = "Frame Type";
+                workSheet.Cells[5, i * 4 + 2] = deviceNode.pdoElement[i].frameType == 0 ? "11 bit CAN-ID" : "29 bit CAN-ID";
+                workSheet.Cells[6, i * 4 + 1] = "COB-ID";
                 workSheet.Cells[6, i * 4 + 2] = "0x" + deviceNode.pdoElement[i].id.ToString("X2");
                 workSheet.Cells[8, i * 4 + 1] = "Index";
                 workSheet.Cells[8, i * 4 + 2] = "Parameter Name";
@@ -228,8 +230,8 @@ namespace CalveRix.providers
                 workSheet.Cells[22, i * 4 + 1] = "Transmission Type";
                 workSheet.Cells[22, i * 4 + 2] = deviceNode.pdoElement[i + 8].transmissionType == 0 ? "On Sinch" : "Asynchronous";
                 workSheet.Cells[23, i * 4 + 1] = "Frame Type";
-                workSheet.Cells[23, i * 4 + 2] = deviceNode.pdoElement[i + 8].frameType == 0 ? "11 bit CAN-ID" : "20 bit CAN-ID";
-                workSheet.Cells[24, i * 4 + 1] = "Frame Type";
+                workSheet.Cells[23, i * 4 + 2] = deviceNode.pdoElement[i + 8].frameType == 0 ? "11 bit CAN-ID" : "29 bit CAN-ID";
+                workSheet.Cells[24, i * 4 + 1] = "COB-ID";
                 workSheet.Cells[24, i * 4 + 2] = "0x" + deviceNode.pdoElement[i + 8].id.ToString("X2");
                 workSheet.Cells[26, i * 4 + 1] = "Index";
                 workSheet.Cells[26, i * 4 + 2] = "Parameter Name";

@@ -8,7 +8,8 @@ namespace CalveRix.providers
 {
     /// <summary>
     /// Single-instance guard. A named mutex detects a running copy. A named auto-reset event and
-    /// the shared map "Arguments" pass a second copy's first argument to that copy.
+    /// the shared map "Arguments" pass a second copy's first argument to that copy; second copies
+    /// take the mutex to write the map one at a time.
     /// </summary>
     internal static class OnlyOneProvider
     {
@@ -34,6 +35,16 @@ namespace CalveRix.providers
 
                     int YourCurrentProcessID = Process.GetCurrentProcess().Id;
 
+                    // The running copy never takes the mutex. A copy killed while holding it leaves it
+                    // abandoned, which hands it to the next copy.
+                    try
+                    {
+                        mutex.WaitOne();
+                    }
+                    catch (AbandonedMutexException)
+                    {
+                    }
+
                     using (MemoryMappedFile mmfHandle = MemoryMappedFile.CreateOrOpen("Arguments", 4096))
                     using (MemoryMappedViewAccessor accessorDataWriter = mmfHandle.CreateViewAccessor())
                     {
@@ -46,8 +57,8 @@ namespace CalveRix.providers
                         accessorDataWriter.WriteArray(8, StringInArray, 0, StringInArray.Length);
 
                         _eventWaitHandle.Set();
-                        // The sending copy blocks here until the running copy reads the map and
-                        // kills it.
+                        // The sending copy blocks here, holding the mutex, until the running copy
+                        // reads the map and kills it.
                         Thread.Sleep(Timeout.Infinite);
                     }
                 }
@@ -111,6 +122,7 @@ namespace CalveRix.providers
                 }
                 catch (ArgumentException)
                 {
+                    current.Dispose();
                     return;
                 }
 
@@ -120,6 +132,8 @@ namespace CalveRix.providers
                 {
                     Proc.Kill();
                 }
+                Proc.Dispose();
+                current.Dispose();
             }
         }
     }
