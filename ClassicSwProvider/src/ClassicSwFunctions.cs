@@ -149,7 +149,7 @@ namespace ClassicSwProvider
                     string s = "";
                     // Each about record is a fixed 25 characters, one per byte: a 6-character key,
                     // then a 19-character value. Trailing padding stays in the value.
-                    for (int j = 0; j < 24 + 1; j++)
+                    for (int j = 0; j < 25; j++)
                     {
                         s = s + ((char)Convert.ToInt32(fileString.Substring(offset, 2), 16)).ToString();
                         offset = offset + 2;
@@ -304,11 +304,11 @@ namespace ClassicSwProvider
 
         public static void Renvarel2Dcf(List<RENVARELConvert> inputList, bool IsCANOpenCompatible, ref List<RENVARELConvert> outputList)
         { 
-            // proccesedIndex1000 counts every menu 12 item of index 1000, including skipped ones.
-            // proccesedIndex1018 counts only the items that are emitted, so output subindexes stay
+            // processedIndex1000 counts every menu 12 item of index 1000, including skipped ones.
+            // emittedIndex1000 counts only the items that are emitted, so output subindexes stay
             // contiguous after a skip.
-            int proccesedIndex1000 = 1;
-            int proccesedIndex1018 = 1;
+            int processedIndex1000 = 1;
+            int emittedIndex1000 = 1;
 
             // Several macros depend on these other input values. They are looked up once, before
             // the loop, and each macro runs only when the entry it needs was found.
@@ -327,15 +327,15 @@ namespace ClassicSwProvider
                     { 
                         // For IPM the 12th item of this group is dropped, and for PMS the 10th.
                         // The later items then move down one subindex.
-                        if (proccesedIndex1000 == 12 && convert2Process.controller == "IPM")
+                        if (processedIndex1000 == 12 && convert2Process.controller == "IPM")
                         {
-                            proccesedIndex1000++;
+                            processedIndex1000++;
                             continue;
                         }
 
-                        if (proccesedIndex1000 == 10 && convert2Process.controller == "PMS")
+                        if (processedIndex1000 == 10 && convert2Process.controller == "PMS")
                         {
-                            proccesedIndex1000++;
+                            processedIndex1000++;
                             continue;
                         }
 
@@ -362,14 +362,14 @@ namespace ClassicSwProvider
                         RENVARELConvert c = new RENVARELConvert
                         {
                             index = indexValue,
-                            subIndex = "0x" + proccesedIndex1018.ToString("x2"),
+                            subIndex = "0x" + emittedIndex1000.ToString("x2"),
                             value = convert2Process.value,
                             format = convert2Process.format
                         };
 
                         outputList.Add(c);
-                        proccesedIndex1018++;
-                        proccesedIndex1000++;
+                        emittedIndex1000++;
+                        processedIndex1000++;
                     }
                 }
                 else
@@ -466,7 +466,7 @@ namespace ClassicSwProvider
                                 case Constants.NODE_NUMBER:
                                     // The +48 applies only when CANopen-compatible and 1111 is
                                     // present and not 4.
-                                    if (IsCANOpenCompatible && id1111 != null && id1111.value != (float)4)
+                                    if (IsCANOpenCompatible && id1111 != null && id1111.value != 4)
                                     {
                                         c.value = convert2Process.value + 48;
                                     } else
