@@ -5,7 +5,7 @@
 
 PORT ?= 8765
 ROOT := $(CURDIR)
-OUT := $(ROOT)/002_CalveRix/bin/Debug/net48
+OUT := $(ROOT)/CalveRix/bin/Debug/net48
 NATIVE := $(ROOT)/build/native
 WWW := $(ROOT)/build/www
 export DONGLE_SIM_DIR ?= $(ROOT)/stubs/dongle/bus
@@ -28,7 +28,7 @@ native:
 
 www:
 	rm -rf $(WWW) && mkdir -p $(WWW)
-	cp -r 002_CalveRix/dictionaries/. stubs/download/. $(WWW)/
+	cp -r CalveRix/dictionaries/. stubs/download/. $(WWW)/
 
 test: build
 	$(SERVE); xvfb-run -a dotnet test tests/CalveRix.Tests --no-build; rc=$$?; $(STOP); exit $$rc
