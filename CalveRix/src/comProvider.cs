@@ -215,7 +215,7 @@ namespace CalveRix {
             {
 
                 // The buffer holds twice the largest settings size so a full settings dump fits.
-                StringBuilder iniString = new System.Text.StringBuilder((int)DictionaryProvider.SettingsMaxSize * 2);
+                StringBuilder iniString = new System.Text.StringBuilder(DictionaryProvider.SettingsMaxSize * 2);
                 StringBuilder errMsg = new System.Text.StringBuilder(5000);
 
                 if (ComProvider.FetchSettings("//./" + portName, iniString, errMsg, Byte.Parse(canNode), 0x04) == 0)
@@ -321,7 +321,7 @@ namespace CalveRix {
             public static int FetchDeviceClassic(string portName, string canNode, ref RENVARELData renvarelData, ref string errorDescription)
             {
 
-                StringBuilder iniString = new System.Text.StringBuilder((int)DictionaryProvider.SettingsMaxSize * 2);
+                StringBuilder iniString = new System.Text.StringBuilder(DictionaryProvider.SettingsMaxSize * 2);
                 StringBuilder errMsg = new System.Text.StringBuilder(5000);
 
                 if (OldRENVARELFetchSettings("//./" + portName, iniString, errMsg, Byte.Parse(canNode), _classicProtocol) == 0)
