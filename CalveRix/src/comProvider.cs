@@ -157,11 +157,11 @@ namespace CalveRix {
             {
 
 
-                StringBuilder sb = new System.Text.StringBuilder(5000);
+                StringBuilder nodeList = new System.Text.StringBuilder(5000);
                 StringBuilder errorMsg = new System.Text.StringBuilder(5000);
                 StringBuilder classicProtocol = new System.Text.StringBuilder(10);
 
-                int res = ScanNode("//./" + portName, sb, errorMsg, protocol, classicProtocol);
+                int res = ScanNode("//./" + portName, nodeList, errorMsg, protocol, classicProtocol);
                 switch (res)
                 {
                     case 0:
@@ -182,7 +182,7 @@ namespace CalveRix {
                         // because a missing separator makes IndexOf return -1 and Substring throw.
                         int startIndex = 0;
                         int endIndex;
-                        string buffer = sb.ToString();
+                        string buffer = nodeList.ToString();
                         // Slashes in device names are changed to dashes.
                         buffer = buffer.Replace("/", "-");
                         while (startIndex < buffer.Length)
@@ -362,15 +362,15 @@ namespace CalveRix {
                                     // ++ in the initializer makes menuNo one-based (4) before the
                                     // subindex test runs, so the value 12 there means section
                                     // Menu11.
-                                    byte indexValue = byte.Parse(section.SectionName.Substring(4, indexOfItem - 4));
+                                    byte menuNumber = byte.Parse(section.SectionName.Substring(4, indexOfItem - 4));
                                     RENVARELElement renvarelElement = new RENVARELElement()
                                     {
-                                        menuNo = ++indexValue,
+                                        menuNo = ++menuNumber,
                                         menuId = menuID,
                                         nOfItems = nOfItems,
                                         itemNumber = Int32.Parse(section.SectionName.Substring(indexOfItem + 4)),
                                         indexValue = section.Keys["itemID"],
-                                        subindexValue = (indexValue == 12) ? (sub12 = ++sub12).ToString() : ("0"),
+                                        subindexValue = (menuNumber == 12) ? (sub12 = ++sub12).ToString() : ("0"),
                                         parameterFormat = Convert.ToInt32(section.Keys["format"], 16),
                                         parameterValue = Int32.Parse(section.Keys["value"]),
                                         minValue = Int32.Parse(section.Keys["minValue"]),
@@ -460,9 +460,9 @@ namespace CalveRix {
 
                 // The auth level set by IsConnected is passed as text. The native side sizes the
                 // array from arraySize.
-                int function = WriteSettings("//./" + portName, Byte.Parse(canNode), errMsg, errString, comData, arraySize, Globals.authLevel.ToString());
+                int result = WriteSettings("//./" + portName, Byte.Parse(canNode), errMsg, errString, comData, arraySize, Globals.authLevel.ToString());
 
-                switch (function)
+                switch (result)
                 {
                     // Both stream codes carry per-parameter errors in errString, which are decoded
                     // and reported as -22.
@@ -498,16 +498,16 @@ namespace CalveRix {
                     comIndex++;
                 }
 
-                int function = OldRENVARELWriteSettings("//./" + portName, Byte.Parse(canNode), errMsg, errString, comData, arraySize, Globals.authLevel.ToString(), _classicProtocol);
+                int result = OldRENVARELWriteSettings("//./" + portName, Byte.Parse(canNode), errMsg, errString, comData, arraySize, Globals.authLevel.ToString(), _classicProtocol);
 
 
                 // On the classic path only code 18 is decoded; every other nonzero code becomes
                 // -6.
-                if (function == 0)
+                if (result == 0)
                 {
                     return 0; //RENVAREL_NO_ERROR
                 }
-                else if (function == 18)
+                else if (result == 18)
                 {
                     errDataList = DecodeErrorString(errString);
                     return -22;
