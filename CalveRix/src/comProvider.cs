@@ -237,8 +237,7 @@ namespace CalveRix {
                     parser.Configuration.AllowDuplicateKeys = true;
                     try
                     {
-                        IniData renvarelData = new IniData();
-                        renvarelData = parser.Parse(sIniFile);
+                        IniData renvarelData = parser.Parse(sIniFile);
                         IniData newIniFile = new IniData();
 
                         foreach (SectionData section in renvarelData.Sections)
