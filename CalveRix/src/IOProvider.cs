@@ -201,10 +201,10 @@ namespace CalveRix
                 {
                     // Only elements already present in renvarelData are updated. Device elements
                     // with no match are not added.
-                    var renvarelELement = deviceNode.renvarelData.RENVARELElements.Find(x => x.indexValue == deviceElement.IndexValue && x.subindexValue == deviceElement.SubIndexValue);
-                    if (renvarelELement != null)
+                    var renvarelElement = deviceNode.renvarelData.RENVARELElements.Find(x => x.indexValue == deviceElement.IndexValue && x.subindexValue == deviceElement.SubIndexValue);
+                    if (renvarelElement != null)
                     {
-                        renvarelELement.parameterValue = deviceElement.ParameterValue;
+                        renvarelElement.parameterValue = deviceElement.ParameterValue;
                     }
                 }
                 
@@ -236,21 +236,21 @@ namespace CalveRix
             }
             else
             {
-                foreach (var dcd in deviceNode.deviceElements)
+                foreach (var deviceElement in deviceNode.deviceElements)
                 {
                     // The first two characters are assumed to be a prefix. "0x2000" becomes
                     // section "2000". An IndexValue shorter than two characters throws.
-                    var sectionName = dcd.IndexValue.Substring(2);
+                    var sectionName = deviceElement.IndexValue.Substring(2);
                     // The last two digits, with leading zeros cut, form the suffix. "0x01" gives
                     // "2000sub1". "0x00" gives an empty suffix, so the element maps to the plain
                     // index section. "0x10" gives "sub10".
-                    var subIndexSuffix = dcd.SubIndexValue.Substring(dcd.SubIndexValue.Length - 2).TrimStart('0');
+                    var subIndexSuffix = deviceElement.SubIndexValue.Substring(deviceElement.SubIndexValue.Length - 2).TrimStart('0');
                     if (subIndexSuffix != String.Empty)
                         sectionName += "sub" + subIndexSuffix;
                     // The value is scaled, rounded to an int and written as uppercase hex. For
                     // example, 1.5 with a factor of 100 gives 150, written as "0x96". Values
                     // beyond the int range do not fit this cast.
-                    var varValueString = "0x" + ((int)Math.Round(dcd.ParameterValue * UtilityFunctions.GetScalingFactor(dcd.ParameterFormat))).ToString("X");
+                    var varValueString = "0x" + ((int)Math.Round(deviceElement.ParameterValue * UtilityFunctions.GetScalingFactor(deviceElement.ParameterFormat))).ToString("X");
                     deviceNode.dcfData[sectionName]["ParameterValue"] = varValueString;
                     if (deviceNode.dcfData[sectionName].ContainsKey("DMCxyz SCALING"))
                     {
@@ -334,7 +334,7 @@ namespace CalveRix
 
             // The object dictionary is copied from the shared application data folder. If it is
             // missing, File.Copy throws and -1 is returned.
-            DirectoryInfo tmp = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
+            DirectoryInfo dictionariesPath = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                 "\\RENVAREL GmbH\\RENVAREL Configurator\\dictionaries\\");
 
             SaveFileDialog saveFileDialog = new SaveFileDialog
@@ -351,7 +351,7 @@ namespace CalveRix
             try
             {
                 // An existing target file is overwritten.
-                File.Copy(tmp.FullName + "RENVAREL_ObjectDictionary.eds", saveFileDialog.FileName, true);
+                File.Copy(dictionariesPath.FullName + "RENVAREL_ObjectDictionary.eds", saveFileDialog.FileName, true);
             }
             catch
             {
