@@ -59,15 +59,15 @@ namespace CalveRix.providers
                 webreply = webreply.Replace("\n", "").Replace("\r", "");
 
                 string[] versionarr = webreply.Split('_');
-                string[] localversoin = "1.1.4".Split('.');
+                string[] localVersion = "1.1.4".Split('.');
                 execName = "RENVAREL_ConfiguratorV" + webreply + ".msi";
                 
                 //Is higher version available?
-                if (int.Parse(versionarr[0]) > int.Parse(localversoin[0]))
+                if (int.Parse(versionarr[0]) > int.Parse(localVersion[0]))
                     return true;
-                else if (int.Parse(versionarr[0]) == int.Parse(localversoin[0]) && int.Parse(versionarr[1]) > int.Parse(localversoin[1]))
+                else if (int.Parse(versionarr[0]) == int.Parse(localVersion[0]) && int.Parse(versionarr[1]) > int.Parse(localVersion[1]))
                     return true;
-                else if (int.Parse(versionarr[0]) == int.Parse(localversoin[0]) && int.Parse(versionarr[1]) == int.Parse(localversoin[1]) && int.Parse(versionarr[2]) > int.Parse(localversoin[2]))
+                else if (int.Parse(versionarr[0]) == int.Parse(localVersion[0]) && int.Parse(versionarr[1]) == int.Parse(localVersion[1]) && int.Parse(versionarr[2]) > int.Parse(localVersion[2]))
                     return true;
                 else
                     return false;
@@ -321,12 +321,12 @@ namespace CalveRix.providers
 
         private static int LoadObjectDictionary(ref string fileVersion) {
             try {
-                string temparr = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_ObjectDictionary.eds", Encoding.UTF7);
-                SettingsMaxSize = temparr.Length;
-                temparr = temparr.Replace(";RENVAREL", "DMCxyz"); //Inihandler doesn't register RENVAREL's keys, when comments are active..?
+                string localDictionary = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_ObjectDictionary.eds", Encoding.UTF7);
+                SettingsMaxSize = localDictionary.Length;
+                localDictionary = localDictionary.Replace(";RENVAREL", "DMCxyz"); //Inihandler doesn't register RENVAREL's keys, when comments are active..?
                 IniDataParser ip = new IniDataParser();
                 ip.Configuration.AllowDuplicateKeys = true;
-                IniData dictionary = ip.Parse(temparr);
+                IniData dictionary = ip.Parse(localDictionary);
 
                 foreach (SectionData section in dictionary.Sections) {
                     if (UtilityFunctions.HexToUInt(UtilityFunctions.GetIndex(section.SectionName)) != 0) {
@@ -413,12 +413,12 @@ namespace CalveRix.providers
 
         private static int LoadEnumDictionary(ref string fileVersion) {
             try {
-                string temparr = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_EnumDictionary.prn", Encoding.UTF7);
-                temparr = temparr.Replace(";RENVAREL COMMENT", ";COMMENT"); //Inihandler doesn't register RENVAREL's keys, when comments are active..?
-                temparr = temparr.Replace(";RENVAREL", ""); //Inihandler doesn't register RENVAREL's keys, when comments are active..?
+                string localDictionary = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_EnumDictionary.prn", Encoding.UTF7);
+                localDictionary = localDictionary.Replace(";RENVAREL COMMENT", ";COMMENT"); //Inihandler doesn't register RENVAREL's keys, when comments are active..?
+                localDictionary = localDictionary.Replace(";RENVAREL", ""); //Inihandler doesn't register RENVAREL's keys, when comments are active..?
                 IniDataParser ip = new IniDataParser();
                 ip.Configuration.AllowDuplicateKeys = true;
-                IniData dictionary = ip.Parse(temparr);
+                IniData dictionary = ip.Parse(localDictionary);
             
                 foreach (SectionData section in dictionary.Sections) {
                     if (section.SectionName != "FileInfo") {
@@ -462,13 +462,13 @@ namespace CalveRix.providers
 
                 string[] splitarr = { "[$$]" };
                 string[] splitarrdesc = { "[$]" };
-                string[] body2 = body.Split(splitarr, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < body2.Length; i++) {
-                    string[] body3 = body2[i].Split(splitarrdesc, StringSplitOptions.None);
+                string[] entries = body.Split(splitarr, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < entries.Length; i++) {
+                    string[] entryFields = entries[i].Split(splitarrdesc, StringSplitOptions.None);
                     ParamDictionaryElement element = new ParamDictionaryElement {
-                        indexValue = UtilityFunctions.GetIndex(body3[0]),
-                        subIndexValue = UtilityFunctions.GetSubindex(body3[0]),
-                        description = body3[1].Trim()
+                        indexValue = UtilityFunctions.GetIndex(entryFields[0]),
+                        subIndexValue = UtilityFunctions.GetSubindex(entryFields[0]),
+                        description = entryFields[1].Trim()
                     };
                     Globals.descDictionary.Add(element);
                 }
@@ -487,10 +487,10 @@ namespace CalveRix.providers
 
         private static int LoadDataDictionary(ref string fileVersion) {
             try {
-                string temparr = File.ReadAllText(dictionariesPath.FullName + @"DataDictionary.prn", Encoding.UTF7);
+                string localDictionary = File.ReadAllText(dictionariesPath.FullName + @"DataDictionary.prn", Encoding.UTF7);
                 IniDataParser ip = new IniDataParser();
                 ip.Configuration.AllowDuplicateKeys = true;
-                IniData dictionary = ip.Parse(temparr);
+                IniData dictionary = ip.Parse(localDictionary);
 
                 foreach (KeyData key in dictionary["Menus"]) {
                     ClassicMenuDictionaryElement element = new ClassicMenuDictionaryElement {
@@ -519,12 +519,12 @@ namespace CalveRix.providers
 
         private static int LoadConvertRules(ref string convertVersion) {
             try {
-                string temparr = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_ConvertRules.prn", Encoding.UTF8);
-                ClassicSwFunctions.LoadRules(temparr);
+                string localDictionary = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_ConvertRules.prn", Encoding.UTF8);
+                ClassicSwFunctions.LoadRules(localDictionary);
 
-                int index = temparr.IndexOf("Version =") + 9;
-                int end = temparr.IndexOf("\n", index) - 1;
-                convertVersion = temparr.Substring(index, end - index);
+                int index = localDictionary.IndexOf("Version =") + 9;
+                int end = localDictionary.IndexOf("\n", index) - 1;
+                convertVersion = localDictionary.Substring(index, end - index);
                 return 0;
             }
             catch {
@@ -534,10 +534,10 @@ namespace CalveRix.providers
 
         private static int LoadMiscellaneous(ref string fileVersion) {
             try {
-                string temparr = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_Miscellaneous.prn", Encoding.UTF7);
+                string localDictionary = File.ReadAllText(dictionariesPath.FullName + @"RENVAREL_Miscellaneous.prn", Encoding.UTF7);
                 IniDataParser ip = new IniDataParser();
                 ip.Configuration.AllowDuplicateKeys = true;
-                IniData dictionary = ip.Parse(temparr);
+                IniData dictionary = ip.Parse(localDictionary);
                 foreach (SectionData section in dictionary.Sections) {
                     if (section.SectionName == "FlashList") {
                         foreach (KeyData key in section.Keys) {
