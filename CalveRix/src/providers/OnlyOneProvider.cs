@@ -102,8 +102,7 @@ namespace CalveRix.providers
                 accessorDataReader.ReadArray(8, readArray, 0, readLength);
 
 
-                string s = new string(readArray);
-                Argument = s;
+                Argument = new string(readArray);
 
 
                 // MainContext must be set before any second copy signals. Send blocks until the
