@@ -125,7 +125,7 @@ namespace CalveRix {
             // Version 0 nodes are read with the DCF fetch and any other version with the classic
             // fetch.
             EventHandlers.onDownloadClick += async (sender, e) => {
-                if (GlobalFunctions.GetNode((int)sender).version == 0) {
+                if (GlobalFunctions.GetNode((int)sender).version == VERSION_0) {
                     await ReadDeviceAsync((int)sender);
                 } else {
                     await ReadDeviceClassicAsync((int)sender);
@@ -485,7 +485,7 @@ namespace CalveRix {
                             corrupted = false,
                             modifiedParam = false,
                             modifiedPdo = false,
-                            downloadStatus = 0,
+                            downloadStatus = EDS_FILE_NOT_DOWNLOADED,
                             version = version,
                             nodeType = NODE_ONLINE
                         });
