@@ -733,11 +733,11 @@ namespace CalveRix {
             DeviceNode deviceNode = GlobalFunctions.GetNode(idNode);
             // The save dialog filter follows the file version: DCF for version 0, RENVAREL
             // otherwise.
-            int version = (deviceNode.version == VERSION_0) ? (int)OpenFileDialogEx.FilterIndices.DCF_FILTER :
+            int filterIndex = (deviceNode.version == VERSION_0) ? (int)OpenFileDialogEx.FilterIndices.DCF_FILTER :
                 (int)OpenFileDialogEx.FilterIndices.RENVAREL_FILTER;
 
             // Set the name of the file
-            if (IOProvider.SetSaveFileName(ref newFileName, version) == FUNC_HALTED) {
+            if (IOProvider.SetSaveFileName(ref newFileName, filterIndex) == FUNC_HALTED) {
                 return;
             }
 
