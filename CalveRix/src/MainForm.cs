@@ -213,10 +213,10 @@ namespace CalveRix
         /// </summary>
         private void KillAnyZombie()
         {
-            var p = System.Diagnostics.Process.GetCurrentProcess();
-            foreach (System.Diagnostics.Process toKill in System.Diagnostics.Process.GetProcessesByName(p.ProcessName))
+            var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
+            foreach (System.Diagnostics.Process toKill in System.Diagnostics.Process.GetProcessesByName(currentProcess.ProcessName))
             {
-                if (toKill.Id != p.Id)
+                if (toKill.Id != currentProcess.Id)
                     toKill.Kill();
             }
         }
@@ -421,8 +421,8 @@ namespace CalveRix
         {
             if (InvokeRequired)
             {
-                SetLblAuthLevelCallback method_name = new SetLblAuthLevelCallback(SetLblAuthLevel);
-                Invoke(method_name, new object[] { value });
+                SetLblAuthLevelCallback callback = new SetLblAuthLevelCallback(SetLblAuthLevel);
+                Invoke(callback, new object[] { value });
                 return;     // Thread the updating of this label
             }
 
