@@ -100,37 +100,37 @@ namespace CalveRix
             switch (status)
             {
                 case 2:     //update of version file made. Inform user download was successful
-                    ShowMessage(new Message() { text = Resources.str00018, errorLevel = 0 });
+                    ShowMessage(new Message() { text = Resources.str00018, errorLevel = Message.ErrorLevel.OK });
                     break;
                 case -4:    //update of version file not made. Inform user that download was not possible. Version file could not be found or older that stored dictionaries
                     ShowMessage(new Message() { text = Resources.str00017, errorLevel = 2 });
                     break;
                 case -13:   //update attempt failed. Inform user
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
                 case -14:   //update attempt failed. Inform user
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
                 case -15:   //update attempt failed. Inform user
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
                 case -16:   //update attempt failed. Inform user
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
                 case -20:   //Update cloud file from local. Inform user that the files where not modified.
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
                 case -21:   //Parameter dictionary file not found in the specified location. Inform user that the files where not modified.
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
                 case -23:   //Some error occurred while moving the new dictionaries files over the current. Inform user about probably corrupted files.
-                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00122, errorLevel = Message.ErrorLevel.ERROR });
                     error = true;
                     break;
 
@@ -157,7 +157,7 @@ namespace CalveRix
                 }
                 else
                 {
-                    ShowMessage(new Message() { text = Resources.str00125, errorLevel = 1 });
+                    ShowMessage(new Message() { text = Resources.str00125, errorLevel = Message.ErrorLevel.ERROR });
                 }
             }
 
@@ -180,7 +180,7 @@ namespace CalveRix
                 }
 
                 // If someone tries to close the program while device is in recording, pop up message
-                if (!e.Cancel && !askedReading && Globals.readingStatus == 4)
+                if (!e.Cancel && !askedReading && Globals.readingStatus == Globals.status.READING)
                 {
                     askedReading = true;
                     if (MessageBox.Show(Resources.str00042, Resources.str00010, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
