@@ -46,10 +46,9 @@ namespace CalveRix
         {
             // The counter only grows, so ids stay unique after RemoveNode or RemoveOnlineNodes and
             // a removed id is never handed out again.
-            int maxNode = GlobalFunctions.maxNode;
             deviceNode.idNode = maxNode;
             Globals.globalDeviceList.Add(deviceNode);
-            GlobalFunctions.maxNode++;
+            maxNode++;
         }
 
         /// <summary>
