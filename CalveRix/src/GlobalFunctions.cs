@@ -118,14 +118,14 @@ namespace CalveRix
             // Masking with 0x1FFFFFFF keeps the 29-bit identifier and drops the disabled and
             // frame-type flag bits, so a stored id matches whatever flags the COB ID string
             // carries.
-            uint hex = (UtilityFunctions.HexToUInt(cobId) & 0x1FFFFFFF);  //clear 3 highest bits
+            uint maskedCobId = (UtilityFunctions.HexToUInt(cobId) & 0x1FFFFFFF);  //clear 3 highest bits
 
             // A missing idNode gives null from GetNode and throws here rather than returning -1.
             var pdoElement = GetNode(idNode).pdoElement;
 
             foreach (var pdoPom in pdoElement)
             {
-                if (pdoPom.id == hex)
+                if (pdoPom.id == maskedCobId)
                 {
                     // Returns the first PDO whose id matches; later duplicates are never found.
                     return pdoElement.IndexOf(pdoPom);
