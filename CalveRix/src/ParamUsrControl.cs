@@ -58,9 +58,8 @@ namespace CalveRix
                 // The shared device panel is moved under this section's Panel1 every time it
                 // becomes the parent. A control can have only one parent, so this takes it away
                 // from the previous section.
-                Control control = (Control) devicesUsrControl;
                 devicesUsrControl.SetDevicePanels(1);// Display panel 1
-                Panel1.Controls.Add(control);
+                Panel1.Controls.Add(devicesUsrControl);
                 foreach (DeviceNode deviceNode in Globals.globalDeviceList)
                 {
                     devicesUsrControl.SetNodeIcons(deviceNode.idNode, deviceNode.downloadStatus);
@@ -328,7 +327,7 @@ namespace CalveRix
                 CalveRix.Dialog.NodeSelectDialog NodeSelectDialog = new CalveRix.Dialog.NodeSelectDialog() { StartPosition = FormStartPosition.CenterScreen };
                 NodeSelectDialog.ShowDialog(this);
                 if (NodeSelectDialog.SelectedNode == -1) return 1;
-                destIdNode = (int)NodeSelectDialog.SelectedNode;
+                destIdNode = NodeSelectDialog.SelectedNode;
             }
 
             DeviceNode destNode = GlobalFunctions.GetNode(destIdNode);
@@ -451,7 +450,7 @@ namespace CalveRix
                 CalveRix.Dialog.NodeSelectDialog NodeSelectDialog = new CalveRix.Dialog.NodeSelectDialog() { StartPosition = FormStartPosition.CenterScreen };
                 NodeSelectDialog.ShowDialog(this);
                 if (NodeSelectDialog.SelectedNode == -1) return 1;
-                destIdNode = (int) NodeSelectDialog.SelectedNode;
+                destIdNode = NodeSelectDialog.SelectedNode;
             }
             
             DeviceNode destNode = GlobalFunctions.GetNode(destIdNode);
