@@ -676,10 +676,10 @@ namespace CalveRix
         {
             DeviceNode deviceNode = GlobalFunctions.GetNode(idNode);
             // This assumes an element with index "0x2A06" exists, otherwise the call below throws.
-            DeviceElement manufacturerID = deviceNode.deviceElements.Find(x => x.IndexValue == "0x2A06");
+            DeviceElement pdoIdType = deviceNode.deviceElements.Find(x => x.IndexValue == "0x2A06");
             foreach (CalveRix.UserControls.ParamTableUsrControl paramTableUsrControl in Panel2.Controls)
             {
-                if (paramTableUsrControl.IdNode == idNode) paramTableUsrControl.SetPdoMappingCell(manufacturerID.ParameterValue);
+                if (paramTableUsrControl.IdNode == idNode) paramTableUsrControl.SetPdoMappingCell(pdoIdType.ParameterValue);
             }
         }
         
