@@ -24,12 +24,12 @@ namespace CalveRix
             EventHandlers.onCompareClick += CompareNodes;
             EventHandlers.onMenuSelected += SynchNavigation;
             EventHandlers.onSaveClick += (object sender, EventArgs e) => { if (isActiveSection) { SaveToDisk((int)sender); } };
-            EventHandlers.onUploadClick += async (object sender, EventArgs e) => { if (isActiveSection && Globals.readingStatus == 0) { await WriteDeviceParamsAsync((int)sender); } };
-            EventHandlers.onWriteSectionClick += async (object sender, EventArgs e) => { if (isActiveSection && Globals.readingStatus == 0) { await WriteSectionDeviceAsync((int)sender); } };
+            EventHandlers.onUploadClick += async (object sender, EventArgs e) => { if (isActiveSection && Globals.readingStatus == Globals.status.IDLE) { await WriteDeviceParamsAsync((int)sender); } };
+            EventHandlers.onWriteSectionClick += async (object sender, EventArgs e) => { if (isActiveSection && Globals.readingStatus == Globals.status.IDLE) { await WriteSectionDeviceAsync((int)sender); } };
             EventHandlers.onParamPdoModified += (object sender, EventArgs e) => { UpdateOnPdoModified((int)sender); };
             EventHandlers.onFreeMappingEnabled += (object sender, EventArgs e) => { UpdateOnFreeMappingEnabled((int)sender); };
             EventHandlers.onSaveToFileClick += (object sender, EventArgs e) => { if (isActiveSection) { ExportToFile((int)sender); } };
-            EventHandlers.onConvertClick += async (object sender, EventArgs e) => { if (isActiveSection && Globals.readingStatus == 0) { await ConvertAndWriteDcmAsync((int)sender); } };
+            EventHandlers.onConvertClick += async (object sender, EventArgs e) => { if (isActiveSection && Globals.readingStatus == Globals.status.IDLE) { await ConvertAndWriteDcmAsync((int)sender); } };
             EventHandlers.onWriteErrorClick += (object sender, EventArgs e) => { if (isActiveSection) { ShowWriteErrors((int)sender); } };
             EventHandlers.onFreeMappingChanged += (object sender, EventArgs e) => { ReloadPdoParams((int)sender); };
             EventHandlers.onPDOSaved += (object sender, EventArgs e) => { UpdateOnPdoSaved((int)sender); };
@@ -65,7 +65,7 @@ namespace CalveRix
                     devicesUsrControl.SetNodeIcons(deviceNode.idNode, deviceNode.downloadStatus);
                     // File tables (nodeType 0) show the save icon for pending changes, and devices
                     // show the upload icon.
-                    if (deviceNode.nodeType == 0) devicesUsrControl.SetSaveIconVisible(deviceNode.idNode, deviceNode.modifiedParam);
+                    if (deviceNode.nodeType == DeviceNode.ENodeType.ntOffline) devicesUsrControl.SetSaveIconVisible(deviceNode.idNode, deviceNode.modifiedParam);
                     else devicesUsrControl.SetUploadIconVisible(deviceNode.idNode, deviceNode.modifiedParam);
                     devicesUsrControl.SetWriteErrorIconVisible(deviceNode.idNode, deviceNode.dcfErrDatalist != null && deviceNode.dcfErrDatalist.Count > 0);
                 }
@@ -138,7 +138,7 @@ namespace CalveRix
             {
                 // Only modified file tables are saved. A cancelled save dialog skips that file; the
                 // first failure stops the loop, so later files stay unsaved.
-                if (deviceNode.nodeType == 0 && deviceNode.modifiedParam)
+                if (deviceNode.nodeType == DeviceNode.ENodeType.ntOffline && deviceNode.modifiedParam)
                 {
                     int iRes = SaveToDisk(deviceNode.idNode);
                     if (iRes == 1) continue;
@@ -247,7 +247,7 @@ namespace CalveRix
                 {
                     // The status is reset before returning, because otherwise the busy state from
                     // above would block every later write.
-                    Globals.readingStatus = 0;
+                    Globals.readingStatus = Globals.status.IDLE;
                     return 1;
                 }
                 
@@ -267,7 +267,7 @@ namespace CalveRix
                 }
             }
 
-            Globals.readingStatus = 0;
+            Globals.readingStatus = Globals.status.IDLE;
 
             // -22 is reported with the write errors; any other nonzero result (-6, or -1 when the
             // classic nodes could not be stopped) as an unexpected error.
@@ -322,7 +322,7 @@ namespace CalveRix
             int destIdNode = idNode;
             // A file table (nodeType 0) has no device of its own, so the user has to pick the
             // destination node.
-            if (node.nodeType == 0)
+            if (node.nodeType == DeviceNode.ENodeType.ntOffline)
             {
                 CalveRix.Dialog.NodeSelectDialog NodeSelectDialog = new CalveRix.Dialog.NodeSelectDialog() { StartPosition = FormStartPosition.CenterScreen };
                 NodeSelectDialog.ShowDialog(this);
@@ -354,13 +354,13 @@ namespace CalveRix
                 devicesUsrControl.OpenLoadingBar(3, (int) ((0.25 + 0.061 * comDataList.Count) * 10));
                 await Task.Run(() => result = CalveRix.providers.ComProvider.WriteDevice(Globals.comPort.device, destNode.canNode, comDataList, ref errDataList));
                 devicesUsrControl.CloseLoadingBar();
-                Globals.readingStatus = 0;
+                Globals.readingStatus = Globals.status.IDLE;
             }
             else
             {
                 if (MessageBox.Show(Properties.Resources.str00091, Properties.Resources.str00092, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                 {
-                    Globals.readingStatus = 0;
+                    Globals.readingStatus = Globals.status.IDLE;
                     return 1;
                 }
 
@@ -379,7 +379,7 @@ namespace CalveRix
                     await Task.Run(() => result = CalveRix.providers.ComProvider.WriteDeviceClassic(Globals.comPort.device, destNode.canNode, dcmComDataList, ref errDataList));
                     devicesUsrControl.CloseLoadingBar();
                 }
-                Globals.readingStatus = 0;
+                Globals.readingStatus = Globals.status.IDLE;
             }
 
             // -22 means the write finished with errors on some entries. The table is still
@@ -443,7 +443,7 @@ namespace CalveRix
             int destIdNode = idNode;
             // When the source is a file, the user confirms first and then picks a destination
             // device.
-            if (node.nodeType == 0)
+            if (node.nodeType == DeviceNode.ENodeType.ntOffline)
             {
                 if (MessageBox.Show(Properties.Resources.str00088, Properties.Resources.str00087, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
                     return 1;
@@ -498,9 +498,9 @@ namespace CalveRix
             bool isSwUpload = false;
             // The fourth about entry is read here without checking that the list has that many
             // entries.
-            int index = node.aboutElement[3].Value.IndexOf('-');
+            int index = node.aboutElement[(int)GlobalFunctions.rowAbout.Firmware].Value.IndexOf('-');
             
-            if (index != -1) isSwUpload = node.aboutElement[3].Value.Substring(index + 1,2) == "00";
+            if (index != -1) isSwUpload = node.aboutElement[(int)GlobalFunctions.rowAbout.Firmware].Value.Substring(index + 1,2) == "00";
         
             ClassicSwProvider.ClassicSwFunctions.Renvarel2Dcf(allParameters, isSwUpload, ref resultParameters);
 
@@ -539,7 +539,7 @@ namespace CalveRix
             await Task.Run(() => result = CalveRix.providers.ComProvider.WriteDevice(Globals.comPort.device, destNode.canNode, comDataList, ref errDataList));
             devicesUsrControl.CloseLoadingBar();
             
-            Globals.readingStatus = 0;
+            Globals.readingStatus = Globals.status.IDLE;
 
             if (result != 0 && result != -22)
             {
