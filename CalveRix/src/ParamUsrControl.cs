@@ -116,7 +116,7 @@ namespace CalveRix
             CalveRix.UserControls.ParamTableUsrControl selectedParamTableUsrControl = (CalveRix.UserControls.ParamTableUsrControl) GetDetailsControl(idNode);
             if (selectedParamTableUsrControl.SaveDCF() != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00004 + " " + deviceNode.fileName, errorLevel = 1}, null); 
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00004 + " " + deviceNode.fileName, errorLevel = Message.ErrorLevel.ERROR}, null); 
                 return -1;
             }
 
@@ -125,7 +125,7 @@ namespace CalveRix
             devicesUsrControl.SetSaveIconVisible(idNode, false);
             devicesUsrControl.SetDescription(idNode, System.IO.Path.GetFileName(deviceNode.fileName));
             deviceNode.modifiedParam = false;
-            EventHandlers.onShowMessage?.Invoke(new Message() { text = deviceNode.fileName + " " + Properties.Resources.str00040 + " " + Properties.Resources.str00003, errorLevel = 0 }, null); 
+            EventHandlers.onShowMessage?.Invoke(new Message() { text = deviceNode.fileName + " " + Properties.Resources.str00040 + " " + Properties.Resources.str00003, errorLevel = Message.ErrorLevel.OK }, null); 
 
             return 0;
         }
@@ -144,15 +144,15 @@ namespace CalveRix
                     if (iRes == 1) continue;
                     if (iRes != 0)
                     {
-                        EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00004 + " " + deviceNode.fileName, errorLevel = 1 }, null); 
+                        EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00004 + " " + deviceNode.fileName, errorLevel = Message.ErrorLevel.ERROR }, null); 
                         return;
                     }
                     else saveOk = true;
                 }
             }
             // A separate message is shown when nothing needed saving.
-            if (saveOk) EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00008, errorLevel = 0 }, null); 
-            else EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00037, errorLevel = 0 }, null); 
+            if (saveOk) EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00008, errorLevel = Message.ErrorLevel.OK }, null); 
+            else EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00037, errorLevel = Message.ErrorLevel.OK }, null); 
 
         }
         
@@ -163,13 +163,13 @@ namespace CalveRix
             switch (selectedParamTableUsrControl.ExportToDisk())
             {
                 case 0:
-                    EventHandlers.onShowMessage?.Invoke(new Message() { text = selectedParamTableUsrControl.LblTitle.Text + " " + Properties.Resources.str00012, errorLevel = 0 }, null);
+                    EventHandlers.onShowMessage?.Invoke(new Message() { text = selectedParamTableUsrControl.LblTitle.Text + " " + Properties.Resources.str00012, errorLevel = Message.ErrorLevel.OK }, null);
                     break;
                 // A result of 1 is a cancel and shows no message.
                 case 1:
                     break;
                 default:
-                    EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = 1 }, null);
+                    EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = Message.ErrorLevel.ERROR }, null);
                     break;
             }
         }
@@ -193,12 +193,12 @@ namespace CalveRix
                 switch (iRes)
                 {
                     case 0:
-                        EventHandlers.onShowMessage?.Invoke(new Message() { text = selectedParamTableUsrControl.LblTitle.Text + " " + Properties.Resources.str00012, errorLevel = 0 }, null);
+                        EventHandlers.onShowMessage?.Invoke(new Message() { text = selectedParamTableUsrControl.LblTitle.Text + " " + Properties.Resources.str00012, errorLevel = Message.ErrorLevel.OK }, null);
                         break;
                     case 1:
                         break;
                     default:
-                        EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = 1 }, null);
+                        EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = Message.ErrorLevel.ERROR }, null);
                         break;
                 }
             }
@@ -206,7 +206,7 @@ namespace CalveRix
             {
                 devicesUsrControl.CloseLoadingBar();
                 if (providers.ExcelProvider.WorkBook != null) providers.ExcelProvider.CloseXls();
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00011 + " " + selectedParamTableUsrControl.LblTitle.Text, errorLevel = Message.ErrorLevel.ERROR }, null);
             }
 
         }
@@ -273,18 +273,18 @@ namespace CalveRix
             // classic nodes could not be stopped) as an unexpected error.
             if (result == -22)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + node.canNode + " " + node.fileName + Properties.Resources.str00049, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + node.canNode + " " + node.fileName + Properties.Resources.str00049, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
             else if (result != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00094 + " " + node.canNode + " " + node.fileName, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00094 + " " + node.canNode + " " + node.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
             
             devicesUsrControl.SetUploadIconVisible(idNode, false);
             node.modifiedParam = false;
-            EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00035 + " " + node.canNode + " - " + node.fileName, errorLevel = 0 }, null);
+            EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00035 + " " + node.canNode + " - " + node.fileName, errorLevel = Message.ErrorLevel.OK }, null);
             return 0;
         }
 
@@ -387,7 +387,7 @@ namespace CalveRix
             // aborts here.
             if (result != 0 && result != -22)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00095 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00095 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
             
@@ -421,11 +421,11 @@ namespace CalveRix
             {
                 destNode.dcfErrDatalist = errDataList;
                 EventHandlers.onWriteErrors?.Invoke(destIdNode, null);
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + destNode.canNode + " - " + destNode.fileName + Properties.Resources.str00049, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + destNode.canNode + " - " + destNode.fileName + Properties.Resources.str00049, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
 
-            EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00035 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = 0 }, null);
+            EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00035 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = Message.ErrorLevel.OK }, null);
             return 0;
         }
 
@@ -467,7 +467,7 @@ namespace CalveRix
             AboutElement aboutElement = node.aboutElement.Find(x => x.Key == "SWtyp " || x.Key == "SW type");
             if (aboutElement == null)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00082, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00082, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
 
@@ -543,7 +543,7 @@ namespace CalveRix
 
             if (result != 0 && result != -22)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00095 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00095 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
             
@@ -562,11 +562,11 @@ namespace CalveRix
             {
                 destNode.dcfErrDatalist = errDataList;
                 EventHandlers.onWriteErrors?.Invoke(destIdNode, null);
-                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + destNode.canNode + " - " + destNode.fileName + Properties.Resources.str00084, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00034 + " " + destNode.canNode + " - " + destNode.fileName + Properties.Resources.str00084, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
 
-            EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00083 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = 0 }, null);
+            EventHandlers.onShowMessage?.Invoke(new Message() { text = Properties.Resources.str00083 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = Message.ErrorLevel.OK }, null);
             return 0;
         }
         
