@@ -168,22 +168,22 @@ namespace CalveRix.UserControls
             // characters makes Substring throw.
             if (dcfMenuDefinition.Substring(0, 15) != "DMCxyz MainMenu") return -1;
 
-            int tmp = dcfMenuDefinition.IndexOf("SubMenu");
-            int tmp1 = dcfMenuDefinition.IndexOf("ID");
+            int subMenuPos = dcfMenuDefinition.IndexOf("SubMenu");
+            int idPos = dcfMenuDefinition.IndexOf("ID");
 
-            if (tmp == -1 && tmp1 != -1)
+            if (subMenuPos == -1 && idPos != -1)
             {
-                menuNo = int.Parse(dcfMenuDefinition.Substring(15, tmp1 - 15));
+                menuNo = int.Parse(dcfMenuDefinition.Substring(15, idPos - 15));
                 subMenuNo = -1;
                 return 0;
             }
 
-            if (tmp != -1 && tmp1 != -1)
+            if (subMenuPos != -1 && idPos != -1)
             {
-                menuNo = int.Parse(dcfMenuDefinition.Substring(15, tmp - 15));
+                menuNo = int.Parse(dcfMenuDefinition.Substring(15, subMenuPos - 15));
                 // The 7 skips the word "SubMenu". Example: "DMCxyz MainMenu3SubMenu2ID" gives menu
                 // 3, submenu 2.
-                subMenuNo = int.Parse(dcfMenuDefinition.Substring(tmp + 7, tmp1 - tmp - 7));
+                subMenuNo = int.Parse(dcfMenuDefinition.Substring(subMenuPos + 7, idPos - subMenuPos - 7));
                 return 1;
             }
 
@@ -496,7 +496,7 @@ namespace CalveRix.UserControls
             dgvParams.Columns["AuthCode"].Visible = false;
 
             // to fill rowNumceolumn
-            List<DeviceElement> list1 = CurrentDeviceNode.deviceElements.OrderBy(m => m.IdMenu)
+            List<DeviceElement> sortedElements = CurrentDeviceNode.deviceElements.OrderBy(m => m.IdMenu)
                                                                         .ThenBy(s => s.IdSubMenu)
                                                                         .ThenBy(i => i.ItemNumber)
                                                                         .ToList();
@@ -507,22 +507,22 @@ namespace CalveRix.UserControls
 
             // rowno holds the item number of the last row added for the current group. When the
             // group changes, the previous group is padded up to its ItemCount.
-            foreach (DeviceElement element in list1)
+            foreach (DeviceElement element in sortedElements)
             {
                 if (element.IdMenu != idMenu || element.IdSubMenu != idSubmenu)
                 {
-                    MyTreeNode ppp = treeParamsTable.Find(x => x.IdMenu == idMenu && x.IdSubMenu == idSubmenu);
+                    MyTreeNode previousGroupNode = treeParamsTable.Find(x => x.IdMenu == idMenu && x.IdSubMenu == idSubmenu);
 
-                    if (ppp != null && ppp.ItemCount > rowno + 1)
+                    if (previousGroupNode != null && previousGroupNode.ItemCount > rowno + 1)
                     {
-                        while (ppp.ItemCount > rowno + 1)
+                        while (previousGroupNode.ItemCount > rowno + 1)
                         {
                             //empty row
-                            int s = dgvParams.Rows.Add("", Properties.Resources.str00081, "", "", "", "", idMenu,
+                            int rowIndex = dgvParams.Rows.Add("", Properties.Resources.str00081, "", "", "", "", idMenu,
                                                        idSubmenu, "-1");
-                            dgvParams.Rows[s].Cells[2].ReadOnly = true;
+                            dgvParams.Rows[rowIndex].Cells[2].ReadOnly = true;
 
-                            dgvParams.Rows[s].Cells[1].Style.Font =
+                            dgvParams.Rows[rowIndex].Cells[1].Style.Font =
                                 new Font("Verdana", 8.25f, FontStyle.Italic);
 
                             rowno++;
@@ -536,25 +536,25 @@ namespace CalveRix.UserControls
                        element.ItemNumber > rowno + 1)
                 {
                     //empty row
-                    int s = dgvParams.Rows.Add("", Properties.Resources.str00080, "", "", "", "", element.IdMenu,
+                    int rowIndex = dgvParams.Rows.Add("", Properties.Resources.str00080, "", "", "", "", element.IdMenu,
                                                element.IdSubMenu, "-1");
-                    dgvParams.Rows[s].Cells[2].ReadOnly = true;
+                    dgvParams.Rows[rowIndex].Cells[2].ReadOnly = true;
 
-                    dgvParams.Rows[s].Cells[1].Style.Font = new Font("Verdana", 8.25f, FontStyle.Italic);
+                    dgvParams.Rows[rowIndex].Cells[1].Style.Font = new Font("Verdana", 8.25f, FontStyle.Italic);
                     rowno++;
                 }
 
                 if (element.ParameterName == null)
                 {
-                    int s = dgvParams.Rows.Add("", Properties.Resources.str00080, "", "", "", "", element.IdMenu,
+                    int rowIndex = dgvParams.Rows.Add("", Properties.Resources.str00080, "", "", "", "", element.IdMenu,
                                                element.IdSubMenu, "-1");
-                    dgvParams.Rows[s].Cells[2].ReadOnly = true;
+                    dgvParams.Rows[rowIndex].Cells[2].ReadOnly = true;
 
-                    dgvParams.Rows[s].Cells[1].Style.Font = new Font("Verdana", 8.25f, FontStyle.Italic);
+                    dgvParams.Rows[rowIndex].Cells[1].Style.Font = new Font("Verdana", 8.25f, FontStyle.Italic);
                 }
                 else
                 {
-                    int s = dgvParams.Rows.Add("", element.ParameterName, element.ParameterValue, element.Units,
+                    int rowIndex = dgvParams.Rows.Add("", element.ParameterName, element.ParameterValue, element.Units,
                                                element.IndexValue, element.SubIndexValue, element.IdMenu,
                                                element.IdSubMenu, element.AuthCode);
 
@@ -569,9 +569,9 @@ namespace CalveRix.UserControls
                         if ((element.ParameterFormat & 0x20) == 0x20) format = "2";
                         if ((element.ParameterFormat & 0x4) == 0x4) format = "2";
 
-                        dgvParams.Rows[s].Cells["ParameterValue"].Style.Format = "N" + format;
+                        dgvParams.Rows[rowIndex].Cells["ParameterValue"].Style.Format = "N" + format;
                     }
-                    else dgvParams.Rows[s].Cells["ParameterValue"].Style.Format = "N0";
+                    else dgvParams.Rows[rowIndex].Cells["ParameterValue"].Style.Format = "N0";
 
                     EnumDictionaryElement enumDicEl = Globals.enumDictionary.Find(x => x.indexValue == element.IndexValue && x.subIndexValue == element.SubIndexValue);
 
@@ -579,21 +579,21 @@ namespace CalveRix.UserControls
                     // parameter value, and the text cell's value is cleared first.
                     if (enumDicEl != null)
                     {
-                        dgvParams.Rows[s].Cells[2].Value = null;
+                        dgvParams.Rows[rowIndex].Cells[2].Value = null;
 
-                        DGVComboOptions dgv = new DGVComboOptions(enumDicEl.options);
+                        DGVComboOptions comboOptions = new DGVComboOptions(enumDicEl.options);
                         DataGridViewComboBoxCell combobox = new DGVComboBoxCell
                         {
-                            DataSource = dgv.GetOptions(),
+                            DataSource = comboOptions.GetOptions(),
                             DisplayMember = "Name",
                             ValueMember = "Value",
                             FlatStyle = FlatStyle.Flat,
                             Value = element.ParameterValue
                         };
 
-                        dgvParams.Rows[s].Cells[2] = combobox;
+                        dgvParams.Rows[rowIndex].Cells[2] = combobox;
                         // Mono's cell setter inserts instead of replacing; drop the displaced text cell.
-                        if (dgvParams.Rows[s].Cells.Count > dgvParams.Columns.Count) dgvParams.Rows[s].Cells.RemoveAt(3);
+                        if (dgvParams.Rows[rowIndex].Cells.Count > dgvParams.Columns.Count) dgvParams.Rows[rowIndex].Cells.RemoveAt(3);
                     }
                 }
 
@@ -730,14 +730,14 @@ namespace CalveRix.UserControls
 
                     comDataList.Add(comDataElement);
 
-                    ComDataElement comDataElement1 = new ComDataElement
+                    ComDataElement modifiedParamElement = new ComDataElement
                     {
                         index = element.IndexValue,
                         subIndex = element.SubIndexValue,
                         value = element.ParameterValue.ToString()
                     };
 
-                    modifiedParamList.Add(comDataElement1);
+                    modifiedParamList.Add(modifiedParamElement);
                 }
             }
 
@@ -824,14 +824,14 @@ namespace CalveRix.UserControls
 
                     comDataList.Add(comDataElement);
 
-                    ComDataElement comDataElement1 = new ComDataElement
+                    ComDataElement modifiedParamElement = new ComDataElement
                     {
                         index = element.IndexValue,
                         subIndex = element.SubIndexValue,
                         value = element.ParameterValue.ToString()
                     };
 
-                    modifiedParamList.Add(comDataElement1);
+                    modifiedParamList.Add(modifiedParamElement);
                 }
             }
 
@@ -914,10 +914,10 @@ namespace CalveRix.UserControls
                         return;
                     }
 
-                    foreach (TreeNode treeNode1 in treeNode.Nodes)
-                        if (treeNode1.Text.Contains(targetNode))
+                    foreach (TreeNode subMenuNode in treeNode.Nodes)
+                        if (subMenuNode.Text.Contains(targetNode))
                         {
-                            treeParams.SelectedNode = treeNode1;
+                            treeParams.SelectedNode = subMenuNode;
                             return;
                         }
                 }
@@ -1243,12 +1243,12 @@ namespace CalveRix.UserControls
         {
             if (e.Node == null) return;
 
-            bool treeFocused = (e.State & TreeNodeStates.Selected) == TreeNodeStates.Selected;
+            bool nodeSelected = (e.State & TreeNodeStates.Selected) == TreeNodeStates.Selected;
             // With HideSelection off, the selected node is painted highlighted while the tree
             // lacks focus, so the current menu stays visible.
-            bool drawDefault = !e.Node.TreeView.Focused;
+            bool treeUnfocused = !e.Node.TreeView.Focused;
 
-            if (treeFocused && drawDefault)
+            if (nodeSelected && treeUnfocused)
             {
                 Font nodeFont = e.Node.NodeFont ?? e.Node.TreeView.Font;
 
