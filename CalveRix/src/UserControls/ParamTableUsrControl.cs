@@ -228,7 +228,7 @@ namespace CalveRix.UserControls
                     treeParamsTable.Add(MyTreeNode);
 
                     (treeParams.Nodes.Cast<MyTreeNode>().Where(x => x.MenuCode == lastMenuId)
-                               .FirstOrDefault()).ItemCount = int.Parse(renvarelElement.nOfItems.ToString());
+                               .FirstOrDefault()).ItemCount = renvarelElement.nOfItems;
                 }
             }
 
@@ -719,7 +719,7 @@ namespace CalveRix.UserControls
                     // factor, rounded to an int and sent as hex. Example: 12.5 with a factor of 10
                     // gives 125, sent as "0x7D".
                     string strValue = "0x" + ((int)Math.Round((element.ParameterValue *
-                                (float)UtilityFunctions.GetScalingFactor(element.ParameterFormat)))).ToString("X");
+                                UtilityFunctions.GetScalingFactor(element.ParameterFormat)))).ToString("X");
 
                     ComDataElement comDataElement = new ComDataElement
                     {
@@ -811,7 +811,7 @@ namespace CalveRix.UserControls
                     // The newer format sends the raw scaled value as a decimal string, not hex.
                     // Example: 12.5 with a factor of 10 gives "125".
                     string strValue = ((int)Math.Round((element.ParameterValue *
-                                                   (float)UtilityFunctions.GetScalingFactor(element.ParameterFormat))))
+                                                   UtilityFunctions.GetScalingFactor(element.ParameterFormat))))
                         .ToString();
 
                     RenvarelComDataElement comDataElement = new RenvarelComDataElement
