@@ -693,7 +693,7 @@ namespace CalveRix.UserControls
                 EventHandlers.onShowMessage?.Invoke(new Message
                 {
                     text = Properties.Resources.str00004 + " " + fileName,
-                    errorLevel = 1
+                    errorLevel = Message.ErrorLevel.ERROR
                 }, null);
 
                 return -1;
