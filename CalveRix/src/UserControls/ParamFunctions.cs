@@ -71,10 +71,10 @@ namespace CalveRix.UserControls
                     deviceElement.Modified = false;
                     deviceElement.ParameterValue = float.Parse(comData.value);
                 }
-                RENVARELElement deviceDcfElement = deviceNode.renvarelData.RENVARELElements.Find(x => x.indexValue == comData.index);
-                if (deviceDcfElement != null)
+                RENVARELElement renvarelElement = deviceNode.renvarelData.RENVARELElements.Find(x => x.indexValue == comData.index);
+                if (renvarelElement != null)
                 {
-                    deviceDcfElement.parameterValue = float.Parse(comData.value);
+                    renvarelElement.parameterValue = float.Parse(comData.value);
                 }
             }
         }
@@ -150,15 +150,14 @@ namespace CalveRix.UserControls
                 if (objectDictionaryElement != null && ((selectedSection == 0 && (deviceElement.IdMenu == 4 || deviceElement.IdMenu == 5 || 
                     deviceElement.IdMenu == 6 || deviceElement.IdMenu == 12)) || (selectedSection == 1 && deviceElement.IdMenu != 4 && deviceElement.IdMenu != 5 && deviceElement.IdMenu != 6 && deviceElement.IdMenu != 12) || selectedSection == 2))
                 {
-                    // Despite the name, this is the scaled value as decimal text with no hex
-                    // formatting.
-                    string hexValue = ((int)System.Math.Round(deviceElement.ParameterValue * UtilityFunctions.GetScalingFactor(deviceElement.ParameterFormat))).ToString();
+                    // The scaled value as decimal text, with no hex formatting.
+                    string decimalValue = ((int)System.Math.Round(deviceElement.ParameterValue * UtilityFunctions.GetScalingFactor(deviceElement.ParameterFormat))).ToString();
                     RenvarelComDataElement renvarelComDataElement = new RenvarelComDataElement
                     {
                         menuNo = (deviceElement.IdMenu - 1).ToString(),
                         itemID = deviceElement.IndexValue,
                         itemNo = deviceElement.ItemNumber.ToString(),
-                        value = hexValue
+                        value = decimalValue
                     };
                     comDataList.Add(renvarelComDataElement);
 
