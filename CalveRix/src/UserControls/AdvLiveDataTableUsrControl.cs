@@ -53,11 +53,10 @@ namespace CalveRix.UserControls
             {
                 if (subList != null)
                 {
-                    AdvLiveData advLiveData = new AdvLiveData();
                     // Rows match incoming frames on the full CobId string that AddMappingParam
                     // built, including its high prefix bits, not on the short message id shown in
                     // LblMsgId.
-                    advLiveData = subList.Find(x => x.cobId == liveDataDetails.CobId);
+                    AdvLiveData advLiveData = subList.Find(x => x.cobId == liveDataDetails.CobId);
                     if (advLiveData != null)
                     {
                         string strValue = string.Empty;
@@ -86,15 +85,13 @@ namespace CalveRix.UserControls
                                 // next row.
                                 continue;
                             case "enum":
-                                EnumDictionaryElement e;
-
-                                e = Globals.enumDictionary.Find(x => x.indexValue == liveDataDetails.LblIndex.Text);
+                                EnumDictionaryElement enumDictionaryElement = Globals.enumDictionary.Find(x => x.indexValue == liveDataDetails.LblIndex.Text);
                                 // The raw value, not the scaled one, selects the option. A raw
                                 // value outside the options list, or a missing dictionary entry,
                                 // shows "Unknown".
-                                if ((e != null) && (decValue >= 0) && (decValue < e.options.Count))
+                                if ((enumDictionaryElement != null) && (decValue >= 0) && (decValue < enumDictionaryElement.options.Count))
                                 {
-                                    liveDataDetails.LblValue.Text = e.options[(int)decValue];
+                                    liveDataDetails.LblValue.Text = enumDictionaryElement.options[(int)decValue];
                                 }
                                 else
                                 {
