@@ -156,7 +156,7 @@ namespace CalveRix.UserControls
                 // The value is masked to 29 bits so that extended-frame flag bits in the saved id
                 // don't stop the lookup.
                 decimal id = Convert.ToInt32(index[0], 16) & 0x1FFFFFFF;
-                PdoElement pdo = CurrentDeviceNode.pdoElement.Find(x => (decimal)x.id == id);
+                PdoElement pdo = CurrentDeviceNode.pdoElement.Find(x => x.id == id);
                 if (pdo != null)
                 {
                     // The short id is cut from a different offset depending on frameType. Frame
@@ -231,16 +231,15 @@ namespace CalveRix.UserControls
         {
             Control ctl;
 
-            int num;
-            num = GlobalFunctions.GetPdoFromCobId(IdNode, mappingParam.CobId);
-            if (num == -1)
+            int pdoNumber = GlobalFunctions.GetPdoFromCobId(IdNode, mappingParam.CobId);
+            if (pdoNumber == -1)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00118, errorLevel = 1 }, null);
                 return;
             }
             // PDO numbers below 8 go to the receive panel and the rest to the transmit panel,
             // whichever panel the item was dropped on.
-            if (num < 8)
+            if (pdoNumber < 8)
             {
                 ctl = pnlReceive;
             }
@@ -268,9 +267,9 @@ namespace CalveRix.UserControls
             newLiveDataDetails.LblMsgId.Text = mappingParam.CobId;
             // Missing scaling defaults to 1, and a missing offset defaults to 0 below, so raw
             // values pass through unchanged.
-            newLiveDataDetails.Scaling = mappingParam.Scaling == null ? (float)1 : (float)mappingParam.Scaling;
+            newLiveDataDetails.Scaling = mappingParam.Scaling == null ? 1 : (float)mappingParam.Scaling;
             newLiveDataDetails.DataType = mappingParam.DataType;
-            newLiveDataDetails.Offset = mappingParam.Offset == null ? (float)0 : (float)mappingParam.Offset;
+            newLiveDataDetails.Offset = mappingParam.Offset == null ? 0 : (float)mappingParam.Offset;
             newLiveDataDetails.ByteSize = mappingParam.ByteSize;
             newLiveDataDetails.BytePos = mappingParam.BytePos;
             newLiveDataDetails.Generate = mappingParam.Generate;
@@ -290,18 +289,16 @@ namespace CalveRix.UserControls
             }
             SetMask(ref newLiveDataDetails);
             ctl.Controls.Add(newLiveDataDetails);
-            string msgId;
-            msgId = newLiveDataDetails.CobId;
             // A generated variable goes only into the play list and is not recorded. Excluded
             // indexes fall back to recording.
             if ((mappingParam.Generate) && !Constants.EXCLUDE_FROM_GENERATION.Contains(newLiveDataDetails.LblIndex.Text))
             {
-                comDataListPlay.Add(new CobIdDataPlay(IdNode, msgId, newLiveDataDetails.ByteSize, newLiveDataDetails.BytePos, newLiveDataDetails.Scaling,
+                comDataListPlay.Add(new CobIdDataPlay(IdNode, newLiveDataDetails.CobId, newLiveDataDetails.ByteSize, newLiveDataDetails.BytePos, newLiveDataDetails.Scaling,
                                                         newLiveDataDetails.DataType, newLiveDataDetails.Offset, "0", newLiveDataDetails.LblIndex.Text));
             }
             else
             {
-                comDataList.Add(new CobIdDataRec(IdNode, msgId, mappingParam.IndexValue));
+                comDataList.Add(new CobIdDataRec(IdNode, newLiveDataDetails.CobId, mappingParam.IndexValue));
             }
         }
 
