@@ -24,7 +24,7 @@ namespace CalveRix.UserControls
         private List<CobIdDataRec> cobIdList;
         private List<AdvLiveData>[] lastRead;
         private readonly object lastReadLock = new object();
-        private readonly List<RxPdoAdvLiveData> rxPdovalueList = new List<RxPdoAdvLiveData>();
+        private readonly List<RxPdoAdvLiveData> rxPdoValueList = new List<RxPdoAdvLiveData>();
         private readonly VariablesListUsrControl variablesListUsrControl;
         private static CancellationTokenSource tokenSourceRecord;
         private CancellationToken tokenRecord;
@@ -162,27 +162,27 @@ namespace CalveRix.UserControls
                 return;
             }
 
-            AdvLiveDataTableUsrControl advLiveDataUsrControl = (AdvLiveDataTableUsrControl)GetDetailsControl(idNode);
-            if (advLiveDataUsrControl != null)
+            AdvLiveDataTableUsrControl advLiveDataTableUsrControl = (AdvLiveDataTableUsrControl)GetDetailsControl(idNode);
+            if (advLiveDataTableUsrControl != null)
             {
-                advLiveDataUsrControl.Visible = true;
+                advLiveDataTableUsrControl.Visible = true;
             }
             else
             {
-                advLiveDataUsrControl = new AdvLiveDataTableUsrControl(idNode)
+                advLiveDataTableUsrControl = new AdvLiveDataTableUsrControl(idNode)
                 {
                     Top = idNode * 30,
                     Left = idNode * 30
                 };
-                if (advLiveDataUsrControl.Top + advLiveDataUsrControl.Height > Panel2.Height)
+                if (advLiveDataTableUsrControl.Top + advLiveDataTableUsrControl.Height > Panel2.Height)
                 {
-                    advLiveDataUsrControl.Top = 0;
+                    advLiveDataTableUsrControl.Top = 0;
                 }
-                if (advLiveDataUsrControl.Left + advLiveDataUsrControl.Width > Panel2.Width)
+                if (advLiveDataTableUsrControl.Left + advLiveDataTableUsrControl.Width > Panel2.Width)
                 {
-                    advLiveDataUsrControl.Left = 0;
+                    advLiveDataTableUsrControl.Left = 0;
                 }
-                Panel2.Controls.Add(advLiveDataUsrControl);
+                Panel2.Controls.Add(advLiveDataTableUsrControl);
             }
             SelectNode(idNode);
         }
@@ -208,17 +208,17 @@ namespace CalveRix.UserControls
                         return;
                     }
 
-                    bool status = false;
+                    bool anyEnabled = false;
                     List<PdoElement> pdoList = new List<PdoElement>();
                     foreach (PdoElement item2 in node.pdoElement)
                     {
                         if (item2.enabled)
                         {
-                            status = true;
+                            anyEnabled = true;
                             pdoList.Add(item2);
                         }
                     }
-                    if (!status)
+                    if (!anyEnabled)
                     {
                         EventHandlers.onShowMessage?.Invoke(new Message
                         {
@@ -240,16 +240,16 @@ namespace CalveRix.UserControls
 
         public void RefreshVariablesSettings()
         {
-            foreach (AdvLiveDataTableUsrControl advLiveDataUsrControl in Panel2.Controls)
+            foreach (AdvLiveDataTableUsrControl advLiveDataTableUsrControl in Panel2.Controls)
             {
-                DeviceNode deviceNode = GlobalFunctions.GetNode(advLiveDataUsrControl.IdNode);
-                for (int j = advLiveDataUsrControl.ReceiveControl.Controls.Count - 1; j >= 0; j--)
+                DeviceNode deviceNode = GlobalFunctions.GetNode(advLiveDataTableUsrControl.IdNode);
+                for (int j = advLiveDataTableUsrControl.ReceiveControl.Controls.Count - 1; j >= 0; j--)
                 {
-                    LiveDataDetails liveDataDetails = (LiveDataDetails)advLiveDataUsrControl.ReceiveControl.Controls[j];
-                    int idx = GlobalFunctions.GetPdoFromCobId(advLiveDataUsrControl.IdNode, liveDataDetails.LblMsgId.Text.Substring(2));
+                    LiveDataDetails liveDataDetails = (LiveDataDetails)advLiveDataTableUsrControl.ReceiveControl.Controls[j];
+                    int idx = GlobalFunctions.GetPdoFromCobId(advLiveDataTableUsrControl.IdNode, liveDataDetails.LblMsgId.Text.Substring(2));
                     if (idx == -1 || !deviceNode.pdoElement[idx].enabled || deviceNode.pdoElement[idx].generate != liveDataDetails.Generate)
                     {
-                        advLiveDataUsrControl.RemoveDetails(liveDataDetails);
+                        advLiveDataTableUsrControl.RemoveDetails(liveDataDetails);
                     }
                     if (idx != -1)
                     {
@@ -264,7 +264,7 @@ namespace CalveRix.UserControls
                         }
                         if (!found)
                         {
-                            advLiveDataUsrControl.RemoveDetails(liveDataDetails);
+                            advLiveDataTableUsrControl.RemoveDetails(liveDataDetails);
                         }
                     }
                 }
@@ -383,7 +383,7 @@ namespace CalveRix.UserControls
 
         private void StopRecord(object sender, EventArgs e)
         {
-            bool status = false;
+            bool askAgain = false;
 
             timerRefresh.Stop();
             if (!tokenSourceRecord.IsCancellationRequested)
@@ -406,24 +406,24 @@ namespace CalveRix.UserControls
                     if (answer == 0)
                     {
                         EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00055, errorLevel = 0 }, null);
-                        status = false;
+                        askAgain = false;
                     }
                     else if (answer == 1)
                     {
-                        status = true;
+                        askAgain = true;
                     }
                     else
                     {
                         EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00004, errorLevel = 1 }, null);
-                        status = true;
+                        askAgain = true;
                     }
                 }
                 else
                 {
-                    status = false;
+                    askAgain = false;
                 }
             }
-            while (status);
+            while (askAgain);
 
             liveDataRec.Clear();
             rowIndex = 1;
@@ -491,9 +491,9 @@ namespace CalveRix.UserControls
                                             if (!enumsHistory.Contains(mappingParam.IndexValue))
                                             {
                                                 enums += "enum " + enumName + "(";
-                                                foreach (string options in enumDictionaryElement.options)
+                                                foreach (string option in enumDictionaryElement.options)
                                                 {
-                                                    string[] list = options.Split(':');
+                                                    string[] list = option.Split(':');
                                                     enums += list[ 0 ] + "=\"" + list[ 1 ].Trim() + "\", ";
                                                 }
                                                 enums = enums.Remove(enums.Length - 2) + ")\n";
@@ -632,7 +632,7 @@ namespace CalveRix.UserControls
 
             //variables playing
             List<AdvLiveData> advLiveDatasList = new List<AdvLiveData>();
-            rxPdovalueList.Clear();
+            rxPdoValueList.Clear();
             foreach (AdvLiveDataTableUsrControl item in Panel2.Controls)
             {
                 foreach (LiveDataDetails liveDataDetails in item.ReceiveControl.Controls)
@@ -720,7 +720,7 @@ namespace CalveRix.UserControls
                             timeSpan = 0,
                             rolloverBytePos = rolloverBytePos,
                         };
-                        rxPdovalueList.Add(rxpdoValue);
+                        rxPdoValueList.Add(rxpdoValue);
                     }
                 }
             }
@@ -765,16 +765,16 @@ namespace CalveRix.UserControls
             if (Globals.playInProgress == 1)
             {
                 //check if operational
-                bool status = false;
+                bool anyOperational = false;
                 foreach (string item in operationalNodes)
                 {
                     if (item == "5")
                     {
-                        status = true;
+                        anyOperational = true;
                     }
                 }
 
-                if (status)
+                if (anyOperational)
                 {
                     MessageBoxButtons messageBoxButtons = (((ToolStripButton)sender).Name == "tsBtnStop") ? MessageBoxButtons.YesNo : MessageBoxButtons.YesNoCancel;
                     DialogResult dialogResult = MessageBox.Show(Resources.str00119, Resources.str00120, messageBoxButtons, MessageBoxIcon.Asterisk);
@@ -820,7 +820,7 @@ namespace CalveRix.UserControls
             while (!tokenSource.IsCancellationRequested)
             {
                 long currentTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
-                foreach (RxPdoAdvLiveData rxPdoValue in rxPdovalueList)
+                foreach (RxPdoAdvLiveData rxPdoValue in rxPdoValueList)
                 {
                     long elapsedTime = currentTime - rxPdoValue.timeSpan;
                     if (elapsedTime >= rxPdoValue.timer)
@@ -845,7 +845,7 @@ namespace CalveRix.UserControls
             tokenSource.Dispose();
         }
 
-        private void SetAllOperational(bool status)
+        private void SetAllOperational(bool operational)
         {
             List<string> canNodeList = new List<string>();
             foreach (DeviceNode deviceNode in Globals.globalDeviceList)
@@ -855,7 +855,7 @@ namespace CalveRix.UserControls
                     canNodeList.Add(int.Parse(deviceNode.canNode).ToString("X").PadLeft(2, '0'));
                 }
             }
-            int resStatus = ComProvider.SetOperational(canNodeList, status);
+            int resStatus = ComProvider.SetOperational(canNodeList, operational);
             if (resStatus == 0 && Globals.readingStatus != 4 && Globals.readingStatus != 8)
             {
                 SetOperationalIcons();
@@ -886,7 +886,7 @@ namespace CalveRix.UserControls
                 hexString = UtilityFunctions.Right(lValue.ToString("X").PadLeft(liveDataDetails.ByteSize * 2, '0'), (liveDataDetails.ByteSize * 2));
             }
 
-            RxPdoAdvLiveData rxpdoValue = rxPdovalueList.Find(x => x.advLiveData.cobId == liveDataDetails.CobId);
+            RxPdoAdvLiveData rxpdoValue = rxPdoValueList.Find(x => x.advLiveData.cobId == liveDataDetails.CobId);
             if (rxpdoValue != null)
             {
                 for (int i = 0; i < liveDataDetails.ByteSize; i++)
@@ -969,16 +969,16 @@ namespace CalveRix.UserControls
             EventHandlers.onClearMessage?.Invoke(null, null);
             if (Globals.readingStatus != 4)
             {
-                bool status = false;
+                bool anyPdo = false;
                 foreach (DeviceNode deviceNode in Globals.globalDeviceList)
                 {
                     if (deviceNode.pdoElement.Count != 0)
                     {
-                        status = true;
+                        anyPdo = true;
                         break;
                     }
                 }
-                if (!status)
+                if (!anyPdo)
                 {
                     EventHandlers.onShowMessage?.Invoke(new Message
                     {
@@ -1029,10 +1029,10 @@ namespace CalveRix.UserControls
                             {
                                 AddTable(deviceNode.idNode);
                             }
-                            AdvLiveDataTableUsrControl advLiveDataUsrControl = Panel2.Controls.OfType<AdvLiveDataTableUsrControl>().Where(x => x.CanNode == i.ToString()).FirstOrDefault();
-                            if (advLiveDataUsrControl != null)
+                            AdvLiveDataTableUsrControl advLiveDataTableUsrControl = Panel2.Controls.OfType<AdvLiveDataTableUsrControl>().Where(x => x.CanNode == i.ToString()).FirstOrDefault();
+                            if (advLiveDataTableUsrControl != null)
                             {
-                                if (advLiveDataUsrControl.AddVariables(pdoLists[i]) != 0)
+                                if (advLiveDataTableUsrControl.AddVariables(pdoLists[i]) != 0)
                                 {
                                     EventHandlers.onShowMessage?.Invoke(new Message
                                     {
