@@ -329,8 +329,7 @@ namespace CalveRix.UserControls
                     msgFilters.Add("8000" + (1792 + int.Parse(deviceNode.canNode)).ToString("X4"));
                 }
             }
-            string[] filters = new string[msgFilters.Count()];
-            filters = msgFilters.ToArray();
+            string[] filters = msgFilters.ToArray();
             string[] rxCobIdFilter = new string[cobIdArray.Length + filters.Length];
             filters.CopyTo(rxCobIdFilter, 0);
             cobIdArray.CopyTo(rxCobIdFilter, filters.Length);
@@ -362,7 +361,7 @@ namespace CalveRix.UserControls
             CancellationTokenSource tokenSource = tokenSourceRecord;
             Task.Run(() => RecordLiveData(tokenSource), tokenRecord);
 
-            Task task = Task.Run(() =>
+            Task.Run(() =>
             {
                 if (ComProvider.StartRecordingPDO(Globals.comPort.device) != 0)
                 {
@@ -677,14 +676,13 @@ namespace CalveRix.UserControls
                                 values = new string[8] { "00", "00", "00", "00", "00", "00", "00", "00" },
                                 nOfBytes = dlc,
                             };
-                            AdvLiveData mAdvLiveData = advLiveDataNew;
                             for (int j = 0; j < liveDataDetails.ByteSize; j++)
                             {
-                                mAdvLiveData.values[liveDataDetails.BytePos + j] = hexString.Substring((liveDataDetails.ByteSize - 1 - j) * 2, 2);
+                                advLiveDataNew.values[liveDataDetails.BytePos + j] = hexString.Substring((liveDataDetails.ByteSize - 1 - j) * 2, 2);
                             }
-                            uint frameType = (mAdvLiveData.cobId.Length > 3) ? 0xA0000000 : 0x80000000;
-                            mAdvLiveData.cobId = (UtilityFunctions.HexToUInt(mAdvLiveData.cobId) | frameType).ToString("X8");
-                            advLiveDatasList.Add(mAdvLiveData);
+                            uint frameType = (advLiveDataNew.cobId.Length > 3) ? 0xA0000000 : 0x80000000;
+                            advLiveDataNew.cobId = (UtilityFunctions.HexToUInt(advLiveDataNew.cobId) | frameType).ToString("X8");
+                            advLiveDatasList.Add(advLiveDataNew);
                         }
                         else
                         {
@@ -735,7 +733,7 @@ namespace CalveRix.UserControls
             CancellationTokenSource tokenSource = tokenSourcePlay;
             Task.Run(() => PlayLiveData(tokenSource), tokenPlay);
 
-            Task task = Task.Run(() =>
+            Task.Run(() =>
             {
                 if (ComProvider.StartSendingPDO(Globals.comPort.device) != 0)
                 {
