@@ -44,14 +44,14 @@ namespace CalveRix.UserControls
             //Events
             EventHandlers.onDescriptionDoubleClick += (sender, e) =>
             {
-                if (isActiveSection && Globals.readingStatus == 0)
+                if (isActiveSection && Globals.readingStatus == Globals.status.IDLE)
                 {
                     AddTable((int)sender);
                 }
             };
             EventHandlers.onBtnRecClick += (sender, e) =>
             {
-                if (isActiveSection && (Globals.readingStatus == 0 ||
+                if (isActiveSection && (Globals.readingStatus == Globals.status.IDLE ||
                     Globals.readingStatus == 8))
                 {
                     StartRecord(sender, e);
@@ -87,8 +87,8 @@ namespace CalveRix.UserControls
             };
             EventHandlers.onBtnPlayClick += (sender, e) =>
             {
-                if (isActiveSection && (Globals.readingStatus == 0 ||
-                    Globals.readingStatus == 4))
+                if (isActiveSection && (Globals.readingStatus == Globals.status.IDLE ||
+                    Globals.readingStatus == Globals.status.READING))
                 {
                     StartPlay(sender, e);
                 }
@@ -334,7 +334,7 @@ namespace CalveRix.UserControls
             filters.CopyTo(rxCobIdFilter, 0);
             cobIdArray.CopyTo(rxCobIdFilter, filters.Length);
 
-            Globals.readingStatus = 4;
+            Globals.readingStatus = Globals.status.READING;
             Globals.recInProgress = 3;
             EventHandlers.onRecStarted?.Invoke(sender, e);
             SetAllOperational(true);
@@ -345,8 +345,8 @@ namespace CalveRix.UserControls
                     text = Resources.str00073,
                     errorLevel = 1
                 }, null);
-                Globals.readingStatus = 0;
-                Globals.recInProgress = 0;
+                Globals.readingStatus = Globals.status.IDLE;
+                Globals.recInProgress = Globals.recStatus.NO_REC;
                 EventHandlers.onResetRec?.Invoke(null, e);
                 return;
             }
@@ -372,8 +372,8 @@ namespace CalveRix.UserControls
                     }, null);
                     tokenSource.Cancel();
                     BeginInvoke((Action)(() => timerRefresh.Stop()));
-                    Globals.readingStatus = 0;
-                    Globals.recInProgress = 0;
+                    Globals.readingStatus = Globals.status.IDLE;
+                    Globals.recInProgress = Globals.recStatus.NO_REC;
                     EventHandlers.onResetRec?.Invoke(null, e);
                     return;
                 }
@@ -390,8 +390,8 @@ namespace CalveRix.UserControls
                 tokenSourceRecord.Cancel();
             }
 
-            Globals.readingStatus = 0;
-            Globals.recInProgress = 0;
+            Globals.readingStatus = Globals.status.IDLE;
+            Globals.recInProgress = Globals.recStatus.NO_REC;
             devicesUsrControl.SetRecordingPanel();
             ComProvider.StopLiveData(Globals.comPort.device, 1);
             SetOperationalIcons();
@@ -528,7 +528,7 @@ namespace CalveRix.UserControls
         {
             timerRefresh.Stop();
             tokenSourceRecord.Cancel();
-            Globals.readingStatus = 0;
+            Globals.readingStatus = Globals.status.IDLE;
             Globals.recInProgress = 4;
             devicesUsrControl.SetRecordingPanel();
             ComProvider.StopLiveData(Globals.comPort.device, 1);
@@ -745,11 +745,11 @@ namespace CalveRix.UserControls
                     tokenSource.Cancel();
                     if (Globals.recInProgress == 3)
                     {
-                        Globals.readingStatus = 4;
+                        Globals.readingStatus = Globals.status.READING;
                     }
                     else
                     {
-                        Globals.readingStatus = 0;
+                        Globals.readingStatus = Globals.status.IDLE;
                     }
                     Globals.playInProgress = 0;
                     EventHandlers.onResetPlay?.Invoke(null, e);
@@ -801,11 +801,11 @@ namespace CalveRix.UserControls
                 ComProvider.StopSendingPDO(Globals.comPort.device);
                 if (Globals.recInProgress == 3)
                 {
-                    Globals.readingStatus = 4;
+                    Globals.readingStatus = Globals.status.READING;
                 }
                 else
                 {
-                    Globals.readingStatus = 0;
+                    Globals.readingStatus = Globals.status.IDLE;
                 }
                 Globals.playInProgress = 0;
                 devicesUsrControl.SetPlayingPanel();
@@ -854,7 +854,7 @@ namespace CalveRix.UserControls
                 }
             }
             int resStatus = ComProvider.SetOperational(canNodeList, operational);
-            if (resStatus == 0 && Globals.readingStatus != 4 && Globals.readingStatus != 8)
+            if (resStatus == 0 && Globals.readingStatus != Globals.status.READING && Globals.readingStatus != 8)
             {
                 SetOperationalIcons();
             }
@@ -919,7 +919,7 @@ namespace CalveRix.UserControls
 
         private void SaveLiveDataTemplate()
         {
-            if (Globals.readingStatus != 4)
+            if (Globals.readingStatus != Globals.status.READING)
             {
                 string content = "";
                 foreach (AdvLiveDataTableUsrControl item in Panel2.Controls)
@@ -965,7 +965,7 @@ namespace CalveRix.UserControls
         private void OpenLiveDataTemplate()
         {
             EventHandlers.onClearMessage?.Invoke(null, null);
-            if (Globals.readingStatus != 4)
+            if (Globals.readingStatus != Globals.status.READING)
             {
                 bool anyPdo = false;
                 foreach (DeviceNode deviceNode in Globals.globalDeviceList)
