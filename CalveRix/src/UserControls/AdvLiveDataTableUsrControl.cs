@@ -218,7 +218,7 @@ namespace CalveRix.UserControls
         {
             EventHandlers.onClearMessage?.Invoke(null, null);
             // New variables can't be added while a reading is in progress.
-            if (Globals.readingStatus != 0)
+            if (Globals.readingStatus != Globals.status.IDLE)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00052, errorLevel = 2 }, null);
                 return;
