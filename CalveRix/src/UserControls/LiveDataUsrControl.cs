@@ -242,7 +242,7 @@ namespace CalveRix.UserControls
 
         void StopRecord()
         {
-            var recordingCompleted = false;
+            var retry = false;
 
             stopMe = true;
             timerRefresh.Stop();
@@ -272,23 +272,23 @@ namespace CalveRix.UserControls
                         case 0:
                             EventHandlers.onShowMessage?.Invoke(new Message
                             { text = Properties.Resources.str00055, errorLevel = 0 }, null);
-                            recordingCompleted = false;
+                            retry = false;
                             break;
                         case 1:
-                            recordingCompleted = true;
+                            retry = true;
                             break;
                         default:
                             EventHandlers.onShowMessage?.Invoke(new Message
                             { text = Properties.Resources.str00004, errorLevel = 1 }, null);
-                            recordingCompleted = true;
+                            retry = true;
                             break;
                     }
                 }
                 else
                 {
-                    recordingCompleted = false;
+                    retry = false;
                 }
-            } while (recordingCompleted);
+            } while (retry);
             // A new queue is created after the save so nothing from this recording leaks into the
             // next one.
             concurrentQueue = new ConcurrentQueue<LiveData>();
@@ -357,7 +357,7 @@ namespace CalveRix.UserControls
                         System.Globalization.CultureInfo.InvariantCulture).PadLeft(14);
                     // 1408 is 0x580, the same SDO response base used in the receive filter.
                     var fromTo = (1408 + int.Parse(dati.canNode)).ToString("X4").PadLeft(8);
-                    var type = "";
+                    var dataBytes = "";
                     var value = dati.hexValue.PadLeft(8, '0');
 
                     // The first data byte is the SDO upload command and depends on the value size:
@@ -366,34 +366,34 @@ namespace CalveRix.UserControls
                     {
                         case "0x02":
                         case "0x05":
-                            type += "4f ";
+                            dataBytes += "4f ";
                             break;
                         case "0x03":
                         case "0x06":
-                            type += "4b ";
+                            dataBytes += "4b ";
                             break;
                         case "0x04":
                         case "0x07":
-                            type += "43 ";
+                            dataBytes += "43 ";
                             break;
                         default:
-                            type += "40 ";
+                            dataBytes += "40 ";
                             break;
                     }
 
                     // The object index is written low byte first, so an index held as "0x6041"
                     // becomes "41 60", followed by subindex 00.
-                    type += dati.index.Substring(4, 2) + " ";
-                    type += dati.index.Substring(2, 2) + " ";
-                    type += "00 ";
+                    dataBytes += dati.index.Substring(4, 2) + " ";
+                    dataBytes += dati.index.Substring(2, 2) + " ";
+                    dataBytes += "00 ";
                     // The value is padded to eight hex digits and written little-endian, so
                     // "12345678" becomes "78 56 34 12".
-                    type += value.Substring(6, 2) + " ";
-                    type += value.Substring(4, 2) + " ";
-                    type += value.Substring(2, 2) + " ";
-                    type += value.Substring(0, 2);
+                    dataBytes += value.Substring(6, 2) + " ";
+                    dataBytes += value.Substring(4, 2) + " ";
+                    dataBytes += value.Substring(2, 2) + " ";
+                    dataBytes += value.Substring(0, 2);
 
-                    liveDataRec.Append(number + time + " 1  Rx    " + fromTo + " -  8    " + type + "\n");
+                    liveDataRec.Append(number + time + " 1  Rx    " + fromTo + " -  8    " + dataBytes + "\n");
 
                     rowIndex++;
                 }
