@@ -188,8 +188,7 @@ namespace CalveRix.UserControls
                     listFilter.Add((0x580 + int.Parse(usrControlLiveData.CanNode)).ToString("X4"));
                 }
             }
-            string[] filter = new string[listFilter.Count()];
-            filter = listFilter.ToArray();
+            string[] filter = listFilter.ToArray();
             var result = CalveRix.providers.ComProvider.SetFilter(Globals.comPort.device, filter, 0);
             // Any nonzero result from SetFilter aborts the start before any state changes, so the
             // buttons can be reset cleanly.
@@ -477,7 +476,7 @@ namespace CalveRix.UserControls
                     if (nodi[nodo] == null)
                         nodi[nodo] = new List<string>();
 
-                    nodi[nodo].Add(data[1].ToString());
+                    nodi[nodo].Add(data[1]);
                 }
 
                 for (var i = 0; i < 255; i++)
