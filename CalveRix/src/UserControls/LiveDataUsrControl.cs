@@ -42,13 +42,13 @@ namespace CalveRix.UserControls
             EventHandlers.onDescriptionDoubleClick += (sender, e) =>
             {
                 // Tables can be opened only while no reading is running (readingStatus 0).
-                if (isActiveSection && Globals.readingStatus == 0)
+                if (isActiveSection && Globals.readingStatus == Globals.status.IDLE)
                     AddTable((int)sender);
             };
 
             EventHandlers.onBtnRecClick += async (sender, e) =>
             {
-                if (isActiveSection && Globals.readingStatus == 0)
+                if (isActiveSection && Globals.readingStatus == Globals.status.IDLE)
                     await StartRecordAsync(sender, e);
             };
 
@@ -96,7 +96,7 @@ namespace CalveRix.UserControls
 
                 foreach (var d in Globals.globalDeviceList)
                 {
-                    devicesUsrControl.SetNodeIcons(d.idNode, 4);
+                    devicesUsrControl.SetNodeIcons(d.idNode, (int)Globals.deviceNodeAction.ACTION_RECORD);
                     devicesUsrControl.SetUploadIconVisible(d.idNode, false);
                 }
                 if (Globals.globalDeviceList.Find(x => x.idNode == activeNode) != null)
@@ -171,7 +171,7 @@ namespace CalveRix.UserControls
             if (size > 25)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message
-                { text = Properties.Resources.str00058 + " " + (25).ToString() + " " + Properties.Resources.str00059, errorLevel = 1 }, null);
+                { text = Properties.Resources.str00058 + " " + (25).ToString() + " " + Properties.Resources.str00059, errorLevel = Message.ErrorLevel.ERROR }, null);
                 // A rejected resume passes "pause" so the reset handler can tell a paused
                 // recording from a stopped one.
                 EventHandlers.onResetRec?.Invoke(Globals.recInProgress == 2 ? "pause" : null, e);
@@ -194,13 +194,13 @@ namespace CalveRix.UserControls
             // buttons can be reset cleanly.
             if (result != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00073, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00073, errorLevel = Message.ErrorLevel.ERROR }, null);
                 EventHandlers.onResetRec?.Invoke(null, e);
                 return;
             }
             Globals.recInProgress = 1;
             devicesUsrControl.SetRecordingPanel();
-            Globals.readingStatus = 4;
+            Globals.readingStatus = Globals.status.READING;
             // The refresh timer runs on the UI thread and only redraws the last values read;
             // polling runs separately.
             timerRefresh.Interval = 100;
@@ -249,8 +249,8 @@ namespace CalveRix.UserControls
             resetStartTime = true;
             stopWatch.Stop();
 
-            Globals.readingStatus = 0;
-            Globals.recInProgress = 0;
+            Globals.readingStatus = Globals.status.IDLE;
+            Globals.recInProgress = Globals.recStatus.NO_REC;
 
             devicesUsrControl.SetRecordingPanel();
             CalveRix.providers.ComProvider.StopLiveData(Globals.comPort.device, 0);
@@ -270,7 +270,7 @@ namespace CalveRix.UserControls
                     {
                         case 0:
                             EventHandlers.onShowMessage?.Invoke(new Message
-                            { text = Properties.Resources.str00055, errorLevel = 0 }, null);
+                            { text = Properties.Resources.str00055, errorLevel = Message.ErrorLevel.OK }, null);
                             retry = false;
                             break;
                         case 1:
@@ -278,7 +278,7 @@ namespace CalveRix.UserControls
                             break;
                         default:
                             EventHandlers.onShowMessage?.Invoke(new Message
-                            { text = Properties.Resources.str00004, errorLevel = 1 }, null);
+                            { text = Properties.Resources.str00004, errorLevel = Message.ErrorLevel.ERROR }, null);
                             retry = true;
                             break;
                     }
@@ -302,7 +302,7 @@ namespace CalveRix.UserControls
             stopMe = true;
             timerRefresh.Stop();
             resetStartTime = false;
-            Globals.readingStatus = 0;
+            Globals.readingStatus = Globals.status.IDLE;
             Globals.recInProgress = 2;
             devicesUsrControl.SetRecordingPanel();
             CalveRix.providers.ComProvider.StopLiveData(Globals.comPort.device, 0);
@@ -413,7 +413,7 @@ namespace CalveRix.UserControls
         /// </summary>
         void SaveLiveDataTemplate()
         {
-            if (Globals.readingStatus == 4)
+            if (Globals.readingStatus == Globals.status.READING)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00067, errorLevel = 2 }, null);
                 return;
@@ -434,13 +434,13 @@ namespace CalveRix.UserControls
             {
                 case 0:
                     EventHandlers.onShowMessage?.Invoke(new Message
-                    { text = Properties.Resources.str00099, errorLevel = 0 }, null);
+                    { text = Properties.Resources.str00099, errorLevel = Message.ErrorLevel.OK }, null);
                     break;
                 case 1:
                     break;
                 default:
                     EventHandlers.onShowMessage?.Invoke(new Message
-                    { text = Properties.Resources.str00100, errorLevel = 1 }, null);
+                    { text = Properties.Resources.str00100, errorLevel = Message.ErrorLevel.ERROR }, null);
                     break;
             }
 
@@ -460,7 +460,7 @@ namespace CalveRix.UserControls
             if (result != 0)
             {
                 EventHandlers.onShowMessage?.Invoke(new Message
-                { text = Properties.Resources.str00005, errorLevel = 1 }, null);
+                { text = Properties.Resources.str00005, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return;
             }
 
@@ -499,7 +499,7 @@ namespace CalveRix.UserControls
             catch
             {
                 EventHandlers.onShowMessage?.Invoke(new Message
-                { text = Properties.Resources.str00005, errorLevel = 1 }, null);
+                { text = Properties.Resources.str00005, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return;
             }
         }
