@@ -354,8 +354,8 @@ namespace CalveRix.UserControls
                     // decimal point, so 1.5 ms becomes "1.500", right-aligned to 14 characters.
                     var time = Math.Round((decimal)dati.timeSpan.TotalMilliseconds, 3).ToString("0.000",
                         System.Globalization.CultureInfo.InvariantCulture).PadLeft(14);
-                    // 1408 is 0x580, the same SDO response base used in the receive filter.
-                    var fromTo = (1408 + int.Parse(dati.canNode)).ToString("X4").PadLeft(8);
+                    // 0x580 is the same SDO response base used in the receive filter.
+                    var fromTo = (0x580 + int.Parse(dati.canNode)).ToString("X4").PadLeft(8);
                     var dataBytes = "";
                     var value = dati.hexValue.PadLeft(8, '0');
 
