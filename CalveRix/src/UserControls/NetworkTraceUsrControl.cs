@@ -199,7 +199,7 @@ namespace CalveRix.UserControls
                             // their low 29 bits, shown as 8 hex digits. Otherwise the first four
                             // characters are dropped and the rest is space-padded to 8.
                             if (data.cobId.Substring(0, 1) != "8")
-                                nodeId = (Convert.ToInt32(data.cobId, 16) & 536870911).ToString("X").PadLeft(8, '0');
+                                nodeId = (Convert.ToInt32(data.cobId, 16) & 0x1FFFFFFF).ToString("X").PadLeft(8, '0');
                             else
                                 nodeId = data.cobId.Substring(4).PadLeft(8);
 
