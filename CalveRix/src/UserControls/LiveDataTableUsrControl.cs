@@ -60,9 +60,9 @@ namespace CalveRix.UserControls
             comDataArray = null;
             comDataArray = new ComDataElement[paramCount];
             int elementIndex = 0;
-            foreach (var modifiedParam in comDataList)
+            foreach (var comDataElement in comDataList)
             {
-                comDataArray[elementIndex] = modifiedParam;
+                comDataArray[elementIndex] = comDataElement;
                 elementIndex++;
             }
             return paramCount;
@@ -203,7 +203,7 @@ namespace CalveRix.UserControls
             if(mappingParam.AccessType == "wo")
             {
                 EventHandlers.onShowMessage?.Invoke(
-                    new Message { text = CalveRix.Properties.Resources.str00050, errorLevel = 1 },
+                    new Message { text = CalveRix.Properties.Resources.str00050, errorLevel = Message.ErrorLevel.ERROR },
                     null
                 );
                 return;
@@ -214,7 +214,7 @@ namespace CalveRix.UserControls
                 if(livedata.LblIndex.Text == mappingParam.IndexValue)
                 {
                     EventHandlers.onShowMessage?.Invoke(
-                        new Message{ text=CalveRix.Properties.Resources.str00051,errorLevel=1 }, 
+                        new Message{ text=CalveRix.Properties.Resources.str00051,errorLevel=Message.ErrorLevel.ERROR }, 
                         null
                     );
                     return;
