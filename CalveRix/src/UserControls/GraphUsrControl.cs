@@ -228,8 +228,8 @@ namespace CalveRix.UserControls
             {
                 // If a section header is absent, IndexOf gives -1 and Substring throws. The catch
                 // below then reports the symbol file as unreadable.
-                var enustartIndex = symFile.IndexOf("{ENUMS}");
-                var enumLines = symFile.Substring(enustartIndex).Split('\n', '\r');
+                var enumStartIndex = symFile.IndexOf("{ENUMS}");
+                var enumLines = symFile.Substring(enumStartIndex).Split('\n', '\r');
                 foreach (var line in enumLines)
                 {
                     var enumName = "";
