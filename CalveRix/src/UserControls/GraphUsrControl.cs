@@ -53,7 +53,7 @@ namespace CalveRix.UserControls
             if (returnValue == 1) return;
             if (returnValue != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00005, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00005, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return;
             }
             dgvObjects.Rows.Clear();
@@ -208,7 +208,7 @@ namespace CalveRix.UserControls
             }
             catch
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00005, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00005, errorLevel = Message.ErrorLevel.ERROR }, null);
             }
         }
 
@@ -414,7 +414,7 @@ namespace CalveRix.UserControls
             }
             catch
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00075, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00075, errorLevel = Message.ErrorLevel.ERROR }, null);
             }
         }
 
@@ -469,7 +469,7 @@ namespace CalveRix.UserControls
                     plots[int.Parse(dgvObjects.Rows[e.RowIndex].Cells[0].Value.ToString())].IsVisible = false;
                     axis[int.Parse(dgvObjects.Rows[e.RowIndex].Cells[0].Value.ToString())].IsVisible = false;
                     axisSelect[int.Parse(dgvObjects.Rows[e.RowIndex].Cells[0].Value.ToString())].Visible = false;
-                    if (ex.Message != "xs must contain at least one element") EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00102, errorLevel = 1 }, null);
+                    if (ex.Message != "xs must contain at least one element") EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00102, errorLevel = Message.ErrorLevel.ERROR }, null);
                 }
             }
         }
@@ -479,7 +479,7 @@ namespace CalveRix.UserControls
             EventHandlers.onClearMessage?.Invoke(null, null);
             if (!DateTime.TryParse(lblTime.Text, out var timeZero))
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00077, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00077, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return;
             }
             var text = new StringBuilder();
@@ -523,9 +523,9 @@ namespace CalveRix.UserControls
             }
             switch (IOProvider.SaveCSVFile(text.ToString()))
             {
-                case 0: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00076, errorLevel = 0 }, null); break;
+                case 0: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00076, errorLevel = Message.ErrorLevel.OK }, null); break;
                 case 1: break;
-                default: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00077, errorLevel = 1 }, null); break;
+                default: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00077, errorLevel = Message.ErrorLevel.ERROR }, null); break;
             }
         }
 
@@ -538,9 +538,9 @@ namespace CalveRix.UserControls
             splitContainer1.Panel2.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
             switch (IOProvider.SaveJPGFile(bmp))
             {
-                case 0: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00078, errorLevel = 0 }, null); break;
+                case 0: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00078, errorLevel = Message.ErrorLevel.OK }, null); break;
                 case 1: break;
-                default: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00079, errorLevel = 1 }, null); break;
+                default: EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00079, errorLevel = Message.ErrorLevel.ERROR }, null); break;
             }
             bmp.Dispose();
         }
