@@ -276,7 +276,7 @@ namespace CalveRix.UserControls
                 // -1 means no node was chosen, so nothing is written.
                 if (dialog.SelectedNode == -1)
                     return 1;
-                destIdNode = (int)dialog.SelectedNode;
+                destIdNode = dialog.SelectedNode;
             }
             else
             {
