@@ -41,18 +41,18 @@ namespace CalveRix.UserControls
                 comDataList.Add(comData);
             }
 
-            ComDataElement comData2 = new ComDataElement();
-            comData2.index = "0x2A06";
-            comData2.subIndex = "0x00";
-            comData2.value = "0x" + idTypeSelected.ToString("X2");
-            comDataList.Add(comData2);
+            ComDataElement idTypeData = new ComDataElement();
+            idTypeData.index = "0x2A06";
+            idTypeData.subIndex = "0x00";
+            idTypeData.value = "0x" + idTypeSelected.ToString("X2");
+            comDataList.Add(idTypeData);
 
             if (isBms) {
-                ComDataElement comData3 = new ComDataElement();
-                comData3.index = "0x2803";
-                comData3.subIndex = "0x00";
-                comData3.value = "0x" + baudrateOfDeviceNode.ToString("X2");
-                comDataList.Add(comData3);
+                ComDataElement baudrateData = new ComDataElement();
+                baudrateData.index = "0x2803";
+                baudrateData.subIndex = "0x00";
+                baudrateData.value = "0x" + baudrateOfDeviceNode.ToString("X2");
+                comDataList.Add(baudrateData);
             }
 
             // una volta riempito tutto passo ai pdo
@@ -204,9 +204,9 @@ namespace CalveRix.UserControls
             foreach (ErrDataType errData in errDataList)
             {
                 // Each error removes only the first entry with the same index and subindex.
-                ComDataElement temp = comDataList.Find(x => (x.index == errData.index) &&
+                ComDataElement failedData = comDataList.Find(x => (x.index == errData.index) &&
                    (x.subIndex == errData.subindex));
-                comDataList.Remove(temp);
+                comDataList.Remove(failedData);
             }
             // aggiorno con il valore del dcfData con quello scelto con i pdo
             foreach (var comData in comDataList)
