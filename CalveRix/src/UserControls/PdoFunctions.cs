@@ -230,9 +230,8 @@ namespace CalveRix.UserControls
                 if (subindexTemp == string.Empty) { subindexTemp = "0"; }
                 if (subindexTemp != "0" || !node.dcfData.Sections.ContainsSection(key))
                     key += ("sub" + subindexTemp);
-                string newValue = (comData.value);
                 // aggiorno il dizionario
-                node.dcfData[key]["ParameterValue"] = newValue;
+                node.dcfData[key]["ParameterValue"] = comData.value;
             }
         }
 
