@@ -27,17 +27,17 @@ namespace CalveRix.UserControls
             };
             EventHandlers.onUploadClick += async (sender, e) =>
             {
-                if (isActiveSection && Globals.readingStatus == 0)
+                if (isActiveSection && Globals.readingStatus == Globals.status.IDLE)
                     await WriteDeviceParamsAsync((int)sender);
             };
             EventHandlers.onWritePdoClick += async (sender, e) =>
             {
-                if (isActiveSection && Globals.readingStatus == 0)
+                if (isActiveSection && Globals.readingStatus == Globals.status.IDLE)
                     await WriteSectionDeviceAsync((int)sender, false);
             };
             EventHandlers.onWriteBmsClick += async (sender, e) =>
             {
-                if (isActiveSection && Globals.readingStatus == 0)
+                if (isActiveSection && Globals.readingStatus == Globals.status.IDLE)
                     await WriteSectionDeviceAsync((int)sender, true);
             };
             EventHandlers.onSaveClick += (sender, e) =>
@@ -85,7 +85,7 @@ namespace CalveRix.UserControls
                 foreach (var item in Globals.globalDeviceList)
                 {
                     devicesUsrControl.SetNodeIcons(item.idNode, item.downloadStatus);
-                    if (item.nodeType == 0)
+                    if (item.nodeType == DeviceNode.ENodeType.ntOffline)
                     {
                         // The save icon is shown only for version 0 nodes with unsaved PDO or
                         // parameter changes.
@@ -156,7 +156,7 @@ namespace CalveRix.UserControls
             var pdoDetailsUsrControl = (PdoDetailsUsrControl)GetDetailsControl(idNode);
             if (pdoDetailsUsrControl.SaveDCF() != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00004 + " " + node.fileName, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00004 + " " + node.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
             pdoDetailsUsrControl.LblTitle.Text = System.IO.Path.GetFileName(node.fileName);
@@ -164,7 +164,7 @@ namespace CalveRix.UserControls
             devicesUsrControl.SetDescription(idNode, System.IO.Path.GetFileName(node.fileName));
             node.modifiedPdo = false;
             EventHandlers.onPDOSaved?.Invoke(idNode, null);
-            EventHandlers.onShowMessage?.Invoke(new Message { text = node.fileName + " " + Properties.Resources.str00041 + " " + Properties.Resources.str00003, errorLevel = 0 }, null);
+            EventHandlers.onShowMessage?.Invoke(new Message { text = node.fileName + " " + Properties.Resources.str00041 + " " + Properties.Resources.str00003, errorLevel = Message.ErrorLevel.OK }, null);
             return 0;
         }
 
@@ -176,11 +176,11 @@ namespace CalveRix.UserControls
             {
                 // Only nodeType 0 nodes with modifiedPdo set are saved. The first failure stops
                 // the loop, and files saved before it stay saved.
-                if (node.nodeType == 0 && node.modifiedPdo)
+                if (node.nodeType == DeviceNode.ENodeType.ntOffline && node.modifiedPdo)
                 {
                     if (SaveFile(node.idNode) != 0)
                     {
-                        EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00004 + " " + node.fileName, errorLevel = 1 }, null);
+                        EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00004 + " " + node.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                         return;
                     }
                     else
@@ -189,9 +189,9 @@ namespace CalveRix.UserControls
             }
             // When nothing needed saving, a different message is shown.
             if (savedOK)
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00008, errorLevel = 0 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00008, errorLevel = Message.ErrorLevel.OK }, null);
             else
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00037, errorLevel = 0 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00037, errorLevel = Message.ErrorLevel.OK }, null);
         }
 
         private async Task<int> WriteDeviceParamsAsync(int idNode)
@@ -216,10 +216,10 @@ namespace CalveRix.UserControls
             // modified PDO and one for the mapping.
             int result = await Task.Run(() => pdoDetailsUsrControl.WriteDeviceParamsAsync());
             devicesUsrControl.CloseLoadingBar();
-            Globals.readingStatus = 0;
+            Globals.readingStatus = Globals.status.IDLE;
             if (result != 0)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00034 + " " + node.canNode + " - " + node.fileName, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00034 + " " + node.canNode + " - " + node.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
             devicesUsrControl.SetUploadIconVisible(idNode, false);
@@ -240,7 +240,7 @@ namespace CalveRix.UserControls
                 }
             }
             EventHandlers.onGridUpdateModified?.Invoke(node.idNode, null);
-            EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00035 + " " + node.canNode + " - " + node.fileName, errorLevel = 0 }, null);
+            EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00035 + " " + node.canNode + " - " + node.fileName, errorLevel = Message.ErrorLevel.OK }, null);
             return 0;
         }
 
@@ -266,7 +266,7 @@ namespace CalveRix.UserControls
             }
             int destIdNode = idNode;
             // Show dialog to selet target RTU node
-            if (node.nodeType == 0)
+            if (node.nodeType == DeviceNode.ENodeType.ntOffline)
             {
                 var dialog = new NodeSelectDialog
                 {
@@ -296,8 +296,8 @@ namespace CalveRix.UserControls
             // Only the -24 return code aborts here; any other return value proceeds to the write.
             if (PdoFunctions.BuildWritingList(node.pdoElement, node, isBms, out comDataList) == -24)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00133, errorLevel = 1 }, null);
-                Globals.readingStatus = 0;
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00133, errorLevel = Message.ErrorLevel.ERROR }, null);
+                Globals.readingStatus = Globals.status.IDLE;
                 return -1;
             }
             List<ErrDataType> errDataList = new List<ErrDataType>();
@@ -312,12 +312,12 @@ namespace CalveRix.UserControls
             if (destNode.downloadStatus == 1)
                 PdoFunctions.UpdateInifile(destNode.idNode, comDataList, errDataList);
             devicesUsrControl.CloseLoadingBar();
-            Globals.readingStatus = 0;
+            Globals.readingStatus = Globals.status.IDLE;
             if (result != 0)
             {
                 destNode.pdoErrDatalist = errDataList;
                 EventHandlers.onWriteErrors?.Invoke(destIdNode, null);
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00034 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00034 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return -1;
             }
 
@@ -338,7 +338,7 @@ namespace CalveRix.UserControls
                     pdoDetailsUsrControl.SelectTreeNode(0);
             }
 
-            EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00048 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = 0 }, null);
+            EventHandlers.onShowMessage?.Invoke(new Message { text = Properties.Resources.str00048 + " " + destNode.canNode + " - " + destNode.fileName, errorLevel = Message.ErrorLevel.OK }, null);
 
 
             return 0;
