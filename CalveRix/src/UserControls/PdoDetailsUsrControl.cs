@@ -259,7 +259,7 @@ namespace CalveRix.UserControls
 
             if (pdo.pdoMappingParams.Sum(x => x.ByteSize) + param.ByteSize > MAX_PDO_BYTES)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = "PDO mapping cannot exceed " + MAX_PDO_BYTES + " bytes", errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = "PDO mapping cannot exceed " + MAX_PDO_BYTES + " bytes", errorLevel = Message.ErrorLevel.ERROR }, null);
                 return;
             }
 
