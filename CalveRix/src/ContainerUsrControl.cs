@@ -128,7 +128,7 @@ namespace CalveRix
                         // Integer division: 805 px over 3 views gives 268 each, leaving 1 px
                         // unused at the right. With no visible views this line is never reached,
                         // so the divisor is never zero.
-                        item.Width = splitterPanel.Width / (int)numVisible;
+                        item.Width = splitterPanel.Width / numVisible;
                         item.Height = splitterPanel.Height;
                         item.Left = i * item.Width;
                         item.Top = 0;
@@ -161,7 +161,7 @@ namespace CalveRix
                     var item = itemPanel as CommonUsrControl;
                     if (item.IdNode == itemList.IdNode && item.Visible)
                     {
-                        item.Height = splitterPanel.Height / (int)numVisible;
+                        item.Height = splitterPanel.Height / numVisible;
                         item.Width = splitterPanel.Width;
                         item.Top = i * item.Height;
                         item.Left = 0;
