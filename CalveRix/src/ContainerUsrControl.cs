@@ -195,20 +195,20 @@ namespace CalveRix
                 int bestCol = 0;
 
                 int j = 1;
-                int col;
+                int rows;
                 int bestRow = 0;
                 do
                 {
-                    // col holds the row count, ceil(numVisible / j) for j columns. For 5 views in
+                    // rows holds the row count, ceil(numVisible / j) for j columns. For 5 views in
                     // 800x400 (ratio 2): j=1 gives 1x5 (0.2), j=3 gives 3 columns by 2 rows (1.5),
                     // and j=4 gives 4 by 2 (2.0), which wins. Every count up to numVisible is tried.
-                    col = (numVisible + j - 1) / j;
-                    float aspectRatio = (float)j / (float)col;
+                    rows = (numVisible + j - 1) / j;
+                    float aspectRatio = (float)j / (float)rows;
 
                     if (Math.Abs(aspectRatio - refAspectRatio) < Math.Abs(bestAspectRatio - refAspectRatio))
                     {
                         bestCol = j;
-                        bestRow = col;
+                        bestRow = rows;
                         bestAspectRatio = aspectRatio;
                     }
 
