@@ -15,12 +15,12 @@ namespace CalveRix
             // 1 skips it.
             EventHandlers.onFlashClick += (object sender, EventArgs e) =>
             {
-                FlashDeviceAsync((int)sender, 0);
+                FlashDevice((int)sender, 0);
             };
 
             EventHandlers.onHardFlashClick += (object sender, EventArgs e) =>
             {
-                FlashDeviceAsync((int)sender, 1);
+                FlashDevice((int)sender, 1);
             };
 
         }
@@ -51,9 +51,9 @@ namespace CalveRix
 
 
         /// <summary>
-        /// Runs on the UI thread and blocks while the modal flash dialog is open, despite the name.
+        /// Runs on the UI thread and blocks while the modal flash dialog is open.
         /// </summary>
-        public void FlashDeviceAsync(int idNode, int flashType)
+        public void FlashDevice(int idNode, int flashType)
         {
             string sFileName = "";
             string errInResult = "";
@@ -89,19 +89,19 @@ namespace CalveRix
                 String currVersion;
                 // A device with version 0 reports its release in the Version row; any other value
                 // uses the Firmware row.
-                int boardVer = nodeToSend.version == 0 ? (int)GlobalFunctions.rowAbout.Version : (int)GlobalFunctions.rowAbout.Firmware;
+                int versionRow = nodeToSend.version == 0 ? (int)GlobalFunctions.rowAbout.Version : (int)GlobalFunctions.rowAbout.Firmware;
 
                 // If characters 3 to 6 of the about value parse as a number, the version label is
                 // 8 characters long, otherwise 7. The about value must have at least 8 characters
                 // here, or Substring throws.
                 int v;
-                if (Int32.TryParse(nodeToSend.aboutElement[boardVer].Value.Substring(3, 4), out v))
+                if (Int32.TryParse(nodeToSend.aboutElement[versionRow].Value.Substring(3, 4), out v))
                 {
-                    currVersion = nodeToSend.aboutElement[boardVer].Value.Substring(0, 8);
+                    currVersion = nodeToSend.aboutElement[versionRow].Value.Substring(0, 8);
                 }
                 else
                 {
-                    currVersion = nodeToSend.aboutElement[boardVer].Value.Substring(0, 7);
+                    currVersion = nodeToSend.aboutElement[versionRow].Value.Substring(0, 7);
                 }
 
                 // A mismatch is only a warning; the user can still go on and flash the selected
