@@ -85,7 +85,7 @@ namespace CalveRix
             // Offline nodes are searched first, so if an id appears in both lists the offline node
             // is returned. Returns null when nothing matches. The cast throws if either panel
             // holds a control other than MyListNode.
-            return (from MyListNode x in pnlOffline.Controls.Cast<MyListNode>().Concat(pnlOnline.Controls.Cast<MyListNode>())
+            return (from x in pnlOffline.Controls.Cast<MyListNode>().Concat(pnlOnline.Controls.Cast<MyListNode>())
                     where x.IdNode == idNode
                     select x).FirstOrDefault();
         }
