@@ -126,7 +126,7 @@ namespace CalveRix
 
             // A user abort is not reported as an error; any other non-ok result shows the dialog's
             // error text.
-            if ((form.Result != SEnums.eRc.ok) && (form.Result != SEnums.eRc.abordted))
+            if ((form.Result != SEnums.eRc.ok) && (form.Result != SEnums.eRc.aborted))
             {
                 EventHandlers.onShowMessage?.Invoke(
                     new Message()

@@ -11,7 +11,7 @@ namespace CalveRix
         public static class eRc
         {
             public const int ok = 0;
-            public const int abordted = 1;
+            public const int aborted = 1;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace CalveRix.Dialog
     /// <summary>
     /// Flashes a firmware image into a node. When shown it puts the node into boot loading mode
     /// and programs the file on a background task, then closes with Result set to SEnums.eRc.ok,
-    /// SEnums.eRc.abordted (cancelled before programming started) or the failing provider code
+    /// SEnums.eRc.aborted (cancelled before programming started) or the failing provider code
     /// with ErrorMsg. The caller disconnects the dongle afterwards.
     /// </summary>
     public class FlashDialog : Form
@@ -33,7 +33,7 @@ namespace CalveRix.Dialog
         private bool programming;
         private bool running;
 
-        public int Result { get; private set; } = SEnums.eRc.abordted;
+        public int Result { get; private set; } = SEnums.eRc.aborted;
         public string ErrorMsg { get; private set; } = "";
         /// <summary>Hard flash (FlashUsrControl's flash type 1): the boot loader catches a node without a running firmware.</summary>
         public bool HardFlash { get; set; }
@@ -88,7 +88,7 @@ namespace CalveRix.Dialog
                 {
                     if (cancelRequested)
                     {
-                        Result = SEnums.eRc.abordted;
+                        Result = SEnums.eRc.aborted;
                         ErrorMsg = "";
                         return;
                     }
