@@ -132,7 +132,7 @@ namespace CalveRix
                     new Message()
                     {
                         text = Properties.Resources.str00095 + " " + nodeToSend.canNode + " - " + form.ErrorMsg,
-                        errorLevel = 1
+                        errorLevel = Message.ErrorLevel.ERROR
                     },
                     null
                 );

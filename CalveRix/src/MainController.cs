@@ -174,7 +174,7 @@ namespace CalveRix {
                 menuUsrControl.SetRecordButtons(true, false, false);
                 menuUsrControl.SetPlayButtons(true, false);
                 EventHandlers.onBtnStopPlayClick?.Invoke(tsBtnStop, null);
-                if (Globals.recInProgress != 0) {
+                if (Globals.recInProgress != Globals.recStatus.NO_REC) {
                     EventHandlers.onBtnStopClick?.Invoke(tsBtnStop, null);
                 }
                 // We clear the devices tables

@@ -234,7 +234,7 @@ namespace CalveRix.UserControls
             int pdoNumber = GlobalFunctions.GetPdoFromCobId(IdNode, mappingParam.CobId);
             if (pdoNumber == -1)
             {
-                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00118, errorLevel = 1 }, null);
+                EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00118, errorLevel = Message.ErrorLevel.ERROR }, null);
                 return;
             }
             // PDO numbers below 8 go to the receive panel and the rest to the transmit panel,
@@ -253,7 +253,7 @@ namespace CalveRix.UserControls
             {
                 if (liveDataDetails.LblIndex.Text == mappingParam.IndexValue)
                 {
-                    EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00051, errorLevel = 1 }, null);
+                    EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00051, errorLevel = Message.ErrorLevel.ERROR }, null);
                     return;
                 }
             }

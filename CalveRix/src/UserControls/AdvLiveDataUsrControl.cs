@@ -141,7 +141,7 @@ namespace CalveRix.UserControls
                 Panel1.Controls.Add(devicesUsrControl);
                 foreach (DeviceNode deviceNode in Globals.globalDeviceList)
                 {
-                    devicesUsrControl.SetNodeIcons(deviceNode.idNode, 4);
+                    devicesUsrControl.SetNodeIcons(deviceNode.idNode, (int)Globals.deviceNodeAction.ACTION_RECORD);
                     devicesUsrControl.SetUploadIconVisible(deviceNode.idNode, false);
                 }
 
@@ -315,7 +315,7 @@ namespace CalveRix.UserControls
                 EventHandlers.onShowMessage?.Invoke(new Message
                 {
                     text = Resources.str00058 + " " + 28 + " " + Resources.str00059,
-                    errorLevel = 1
+                    errorLevel = Message.ErrorLevel.ERROR
                 }, null);
                 EventHandlers.onResetRec?.Invoke(Globals.recInProgress == 4 ? "pause" : null, e);
                 return;
@@ -343,7 +343,7 @@ namespace CalveRix.UserControls
                 EventHandlers.onShowMessage?.Invoke(new Message
                 {
                     text = Resources.str00073,
-                    errorLevel = 1
+                    errorLevel = Message.ErrorLevel.ERROR
                 }, null);
                 Globals.readingStatus = Globals.status.IDLE;
                 Globals.recInProgress = Globals.recStatus.NO_REC;
@@ -368,7 +368,7 @@ namespace CalveRix.UserControls
                     EventHandlers.onShowMessage?.Invoke(new Message
                     {
                         text = Resources.str00072,
-                        errorLevel = 1
+                        errorLevel = Message.ErrorLevel.ERROR
                     }, null);
                     tokenSource.Cancel();
                     BeginInvoke((Action)(() => timerRefresh.Stop()));
@@ -404,7 +404,7 @@ namespace CalveRix.UserControls
                     int answer = IOProvider.SaveTraceFile(liveDataRec.ToString(), Convert.ToDateTime(startTime.ToString()), sym, 4);
                     if (answer == 0)
                     {
-                        EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00055, errorLevel = 0 }, null);
+                        EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00055, errorLevel = Message.ErrorLevel.OK }, null);
                         askAgain = false;
                     }
                     else if (answer == 1)
@@ -413,7 +413,7 @@ namespace CalveRix.UserControls
                     }
                     else
                     {
-                        EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00004, errorLevel = 1 }, null);
+                        EventHandlers.onShowMessage?.Invoke(new Message { text = Resources.str00004, errorLevel = Message.ErrorLevel.ERROR }, null);
                         askAgain = true;
                     }
                 }
@@ -740,7 +740,7 @@ namespace CalveRix.UserControls
                     EventHandlers.onShowMessage?.Invoke(new Message
                     {
                         text = Resources.str00117,
-                        errorLevel = 1
+                        errorLevel = Message.ErrorLevel.ERROR
                     }, null);
                     tokenSource.Cancel();
                     if (Globals.recInProgress == 3)
@@ -902,7 +902,7 @@ namespace CalveRix.UserControls
             int i = 0;
             foreach (DeviceNode deviceNode in Globals.globalDeviceList)
             {
-                filter[i] = "0x8000" + (1408 + int.Parse(deviceNode.canNode)).ToString("X4");
+                filter[i] = "0x8000" + (0x580 + int.Parse(deviceNode.canNode)).ToString("X4");
                 i++;
             }
 
@@ -941,7 +941,7 @@ namespace CalveRix.UserControls
                         EventHandlers.onShowMessage?.Invoke(new Message
                         {
                             text = Resources.str00099,
-                            errorLevel = 0
+                            errorLevel = Message.ErrorLevel.OK
                         }, null);
                         return;
                     case 1:
@@ -950,7 +950,7 @@ namespace CalveRix.UserControls
                         EventHandlers.onShowMessage?.Invoke(new Message
                         {
                             text = Resources.str00100,
-                            errorLevel = 1
+                            errorLevel = Message.ErrorLevel.ERROR
                         }, null);
                         return;
                 }
@@ -997,7 +997,7 @@ namespace CalveRix.UserControls
                     EventHandlers.onShowMessage?.Invoke(new Message
                     {
                         text = Resources.str00005,
-                        errorLevel = 1
+                        errorLevel = Message.ErrorLevel.ERROR
                     }, null);
                     return;
                 }
@@ -1047,7 +1047,7 @@ namespace CalveRix.UserControls
                     EventHandlers.onShowMessage?.Invoke(new Message
                     {
                         text = Resources.str00005,
-                        errorLevel = 1
+                        errorLevel = Message.ErrorLevel.ERROR
                     }, null);
                 }
             }

@@ -356,7 +356,7 @@ namespace CalveRix.UserControls
 
             lblRecording.Text = Globals.recInProgress % 2 == 0 ? "Recording paused" : "Recording";
             pnlRecording.BackColor = Globals.recInProgress % 2 == 0 ? System.Drawing.Color.DarkOrange : System.Drawing.Color.Red;
-            ShowRow(pnlRecording, Globals.recInProgress != 0);
+            ShowRow(pnlRecording, Globals.recInProgress != Globals.recStatus.NO_REC);
         }
 
         public void SetPlayingPanel()
