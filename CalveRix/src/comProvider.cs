@@ -369,7 +369,7 @@ namespace CalveRix {
                                         nOfItems = nOfItems,
                                         itemNumber = Int32.Parse(section.SectionName.Substring(indexOfItem + 4)),
                                         indexValue = section.Keys["itemID"],
-                                        subindexValue = (menuNumber == 12) ? (sub12 = ++sub12).ToString() : ("0"),
+                                        subindexValue = (menuNumber == 12) ? (++sub12).ToString() : ("0"),
                                         parameterFormat = Convert.ToInt32(section.Keys["format"], 16),
                                         parameterValue = Int32.Parse(section.Keys["value"]),
                                         minValue = Int32.Parse(section.Keys["minValue"]),

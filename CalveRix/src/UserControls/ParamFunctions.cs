@@ -133,7 +133,7 @@ namespace CalveRix.UserControls
             // update methods never see them.
             if (selectedSection == 2)
             {
-                List<ComDataElement> pdoComDataElements = new List<ComDataElement>();
+                List<ComDataElement> pdoComDataElements;
                 PdoFunctions.BuildWritingList(deviceNode.pdoElement, deviceNode, false, out pdoComDataElements);
                 comDataList.AddRange(pdoComDataElements);
             }

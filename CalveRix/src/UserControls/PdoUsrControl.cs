@@ -292,7 +292,7 @@ namespace CalveRix.UserControls
             // later exit path sets it back to 0.
             Globals.readingStatus = 3;
             // Write the file we'll send
-            List<ComDataElement> comDataList = new List<ComDataElement>();
+            List<ComDataElement> comDataList;
             // Only the -24 return code aborts here; any other return value proceeds to the write.
             if (PdoFunctions.BuildWritingList(node.pdoElement, node, isBms, out comDataList) == -24)
             {

@@ -46,9 +46,9 @@ namespace CalveRix.providers
             // Counts the dictionary entries whose code, left-padded to five characters, has "00"
             // in its last two places. That count sets the size of the per-menu row counters and
             // how many menu column blocks are checked and sorted below.
-            int subMenuIndex = Globals.menuDictionary.FindAll(x => x.menuCode.PadLeft(5).Substring(3, 2) == "00").Count;//index of subsheets
+            int menuCount = Globals.menuDictionary.FindAll(x => x.menuCode.PadLeft(5).Substring(3, 2) == "00").Count;//number of main menus
 
-            int[] row = new int[subMenuIndex + 1];
+            int[] row = new int[menuCount + 1];
 
             foreach (DeviceElement element in deviceNode.deviceElements)
             {
@@ -95,7 +95,7 @@ namespace CalveRix.providers
             }
 
             //remove the columns of empty menus
-            for (int i = subMenuIndex; i > 0; i--)
+            for (int i = menuCount; i > 0; i--)
             {
                 if (workSheet.Cells[2, i * 8 - 7].Value2 == null)
                 {
@@ -104,7 +104,7 @@ namespace CalveRix.providers
                     workSheet.Range[workSheet.Cells[1, i * 8 - 7], workSheet.Cells[1, i * 8]].Cells.EntireColumn.Delete();
                 }
             }
-            for (int s = 0; s < subMenuIndex; s++)
+            for (int s = 0; s < menuCount; s++)
             {
                 int secondRow;
                 if (workSheet.Cells[2, s * 8 + 1].Value2 != null)
